@@ -1,0 +1,89 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Keeps the outside task banner in sync with user data, ticking about every 0.1 s.
+/// </summary>
+public class UICanvasTopMost : MonoBehaviour
+{
+	private Transform mChannelTaskUI;
+
+	/// <summary>
+	/// Starting above 0.1 makes the first Update tick at once.
+	/// </summary>
+	private float elapsed_time = 1.0f;
+
+	void Awake()
+	{
+		mChannelTaskUI = transform.Find("Canvas/RC/waiburenwu");
+		mChannelTaskUI.gameObject.SetActive(false);
+	}
+
+	void Start()
+	{
+		if (mChannelTaskUI != null) {
+			mChannelTaskUI.Find ("Btn_OK").GetComponent<Button>().onClick.AddListener(()=>{
+				zUserData.Instance.DoChnTaskJump();
+			});		
+		}
+	}
+
+	void Update()
+	{
+		if (elapsed_time > 0.1f)
+		{
+			_TickWaibuRenwu();
+			elapsed_time = 0;
+		}
+		elapsed_time += Time.deltaTime;
+	}
+
+	void _TickWaibuRenwu()
+	{
+		if (mChannelTaskUI == null)
+			return;
+
+		if (ui_loading.Instance != null)
+			mChannelTaskUI.gameObject.SetActive(false);
+		else
+			mChannelTaskUI.gameObject.SetActive(true);
+
+		bool bHasChnTask = zUserData.Instance.HasChnTask();
+		// Visibility finally follows whether an outside task exists.
+		mChannelTaskUI.gameObject.SetActive(bHasChnTask);
+
+		Button btnNogo = mChannelTaskUI.Find ("Btn_NotOK").GetComponent<Button>();
+		Button btnOk = mChannelTaskUI.Find ("Btn_OK").GetComponent<Button>();
+		Slider sluder = mChannelTaskUI.Find ("Slider").GetComponent<Slider>();
+
+		if (bHasChnTask)
+		{
+			zUserData.TASK_STATE nTaskState = zUserData.Instance.GetChnTaskState();
+			// NORMAL shows the countdown button and slider. SUCC shows only the OK button. Any
+			// other state hides all three.
+			btnNogo.gameObject.SetActive(nTaskState == zUserData.TASK_STATE.NORMAL);
+			btnOk.gameObject.SetActive(nTaskState == zUserData.TASK_STATE.SUCC);
+			sluder.gameObject.SetActive(nTaskState == zUserData.TASK_STATE.NORMAL);
+			if (nTaskState == zUserData.TASK_STATE.NORMAL)
+			{
+				double start_UTC, end_UTC;
+				zUserData.Instance.GetChnTaskStartEndTime(out start_UTC, out end_UTC);
+				double time_now = zTimeUtil.GetNowUtcTime();
+
+				// Elapsed fraction capped at 1, e.g. start 100, end 200, now 150 gives 0.5.
+				sluder.value = Mathf.Min(1.0f, (float)((time_now - start_UTC) / (end_UTC - start_UTC)));
+				// Remaining time, never below 0.
+				int endTime = Mathf.Max(0, (int)(end_UTC - time_now));
+
+				btnNogo.transform.Find ("Text").GetComponent<Text>().text = zUtils.Format(zData.GetString(5500), endTime);
+
+			}
+			else if (nTaskState == zUserData.TASK_STATE.SUCC)
+			{
+				btnOk.transform.Find ("Text").GetComponent<Text>().text = zData.GetString(5501);
+			}
+			
+
+		}
+	}
+}
