@@ -9,6 +9,7 @@ using DG.Tweening;
 public class ui_achievement : ui_base
 {
     public static ui_achievement Instance = null;
+    public enum UI_ACHIEVEMENT_STATE { OVERVIEW, ACHIEVEMENT }
     public abstract class PageBase
     {
         protected Transform ui_root;

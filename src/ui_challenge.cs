@@ -215,7 +215,7 @@ public class ui_challenge : ui_base
                 .GetComponent<Text>().text = string.Format(zData.GetString(620), zUtils.FormatTime(zUserData.Instance.cfg_Challenge_process_duration));
         }
         else if (state == zUserData.CHALLENGE_STATE.TIMEUP_AND_CAN_GETREWARD ||
-            state == zUserData.CHALLENGE_STATE.IN_PROCESS_CAN_GETREWARD || state == zUserData.CHALLENGE_STATE.NONE)
+            state == zUserData.CHALLENGE_STATE.IN_PROCESS_CAN_GETREWARD || state == zUserData.CHALLENGE_STATE.IN_PROCESS)
         {
             // 直接使用账户内的
             farm1 = zUserData.Instance.challenge_farm1;
@@ -227,7 +227,7 @@ public class ui_challenge : ui_base
             reward_coin = zUserData.Instance.challenge_reward_coin;
             reward_d = zUserData.Instance.challenge_reward_diamond;
 
-            if (state == zUserData.CHALLENGE_STATE.NONE ||
+            if (state == zUserData.CHALLENGE_STATE.IN_PROCESS ||
                 state == zUserData.CHALLENGE_STATE.IN_PROCESS_CAN_GETREWARD)
             {
                 // 限时, 进行中的时候显示

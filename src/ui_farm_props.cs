@@ -204,9 +204,9 @@ public class ui_farm_props : ui_base
             }
             else
             {
-                // For STORAGE_UPGRADE the buff arrow goes next to the description text; for other
+                // For ALL_REAPER_SPEEDUP the buff arrow goes next to the description text; for other
                 // buffs it goes next to the number text.
-                Text destTextRect = (checkBuffType == zUserData.BUFF_TYPE.STORAGE_UPGRADE) ? desc_txt : txt_number;
+                Text destTextRect = (checkBuffType == zUserData.BUFF_TYPE.ALL_REAPER_SPEEDUP) ? desc_txt : txt_number;
                 // The arrow shows only while the buff scales the value above 1.
                 bool bActive = zUserData.Instance.GetBuff(checkBuffType).GetBuffScale() > 1;
                 SpriteArrow.gameObject.SetActive(bActive);

@@ -608,7 +608,7 @@ public class ui_mainmenu_hud : ui_base
 					if( mtype == "coin" ) {
                         // The x2 float text plays only when the doubled price scale and the
                         // double-price reward are both active.
-                        zUIMan.UP_TYPE eUPType = (zUserData.Instance.double_price_scale > 1f && zUserData.Instance.IsDoublePriceEncourageInEffect()) ? zUIMan.UP_TYPE.UP_COIN_X2 : zUIMan.UP_TYPE.UP_COIN;
+                        zUIMan.UP_TYPE eUPType = (zUserData.Instance.double_price_scale > 1f && zUserData.Instance.IsDoublePriceEncourageInEffect()) ? zUIMan.UP_TYPE.UP_DOUBLE : zUIMan.UP_TYPE.UP_NORMAL;
 						zUIMan.Instance().PlayFloatUpText(Img_Gold.GetComponent<RectTransform>(), new Vector2(0, -100), "+" + zUtils.FormatMoney(value), 100, 1f, eUPType, 1f);
 					} else if(mtype == "diamond") {
 						zUIMan.Instance().PlayFloatUpText(Img_Diamond.GetComponent<RectTransform>(), new Vector2(0, -100), "+" + zUtils.FormatMoney(value), 100, 1f, zUIMan.UP_TYPE.UP_DIAMOND, 1f);

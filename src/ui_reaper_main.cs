@@ -207,7 +207,7 @@ public class ui_reaper_main : ui_base, IPointerClickHandler, IDragHandler, IBegi
         string t_farm_name = zUserData.Instance.GetFarmName(t_farm_id);
 
         string t_tips;
-        if (zUserData.Instance.host_reaper_cur_state == zUserData.REAPER_WORK_STATE.Resting)
+        if (zUserData.Instance.host_reaper_cur_state == zUserData.REAPER_WORK_STATE.Working_Manually)
         {
             t_tips = string.Format(zData.GetString(17), t_farm_name);
         }
@@ -497,7 +497,7 @@ public class ui_reaper_main : ui_base, IPointerClickHandler, IDragHandler, IBegi
 
             string t_farm_name = zUserData.Instance.GetFarmName(t_farm_id);
 
-            if (t_state == zUserData.REAPER_WORK_STATE.Resting)
+            if (t_state == zUserData.REAPER_WORK_STATE.Working_Manually)
             {
                 t_state_text = string.Format(zData.GetString((11).ToString()), t_farm_name);
             }
@@ -510,7 +510,7 @@ public class ui_reaper_main : ui_base, IPointerClickHandler, IDragHandler, IBegi
         transform.Find("Widget/Txt_State").GetComponent<Text>().text = t_state_text;
 
         // The button label depends only on whether the state is Resting.
-        transform.Find("Widget/Btn_Auto/Text").GetComponent<Text>().text = (t_state == zUserData.REAPER_WORK_STATE.Resting) ? zData.GetString(95): zData.GetString(96);
+        transform.Find("Widget/Btn_Auto/Text").GetComponent<Text>().text = (t_state == zUserData.REAPER_WORK_STATE.Working_Manually) ? zData.GetString(95): zData.GetString(96);
                 
     }
 

@@ -461,7 +461,7 @@ public class zEncourage_AutoSpeedUp : zEncourageReward
     bool ShouldOKForChallenge()
     {
         // challenge 未开始, 且在 challenge 开始时间之后第一次触发
-        if ((zUserData.Instance.GetChallengeState() == zUserData.ChallengeState.Empty)
+        if ((zUserData.Instance.GetChallengeState() == zUserData.CHALLENGE_STATE.IN_PROCESS)
             && mLastTakeEffectTime < zUserData.Instance.challenge_last_start_time
         )
         {
@@ -602,7 +602,7 @@ public class zEncourage_FillTrans : zEncourageReward
                     if (farm_id == view_farmid)
                     {
                         zUserData.Instance.OnTransporterLeave(idx);
-                        zEventManager.Instance.RaiseEvent(zEventManager.transporter_leave);
+                        zEventManager.Instance.RaiseEvent(zEventManager.transporter_leave, null);
                     }
                 }
             }
@@ -736,7 +736,7 @@ public class zEncourage_RecallTrans : zEncourageReward
                     if (farm_id == view_farmid)
                     {
                         zUserData.Instance.OnTransporterReturn(idx);
-                        zEventManager.Instance.RaiseEvent(zEventManager.transporter_return);
+                        zEventManager.Instance.RaiseEvent(zEventManager.transporter_return, null);
                     }
                 }
             }

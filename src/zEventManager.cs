@@ -1,4 +1,3 @@
-using Common.Utils;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1124,7 +1124,7 @@ public class zFarmLand : zSceneMap
     {
         // Buffs only appear once the host body part is level 2 or above. Below that, all buffs are
         // hidden.
-        if(zUserData.Instance.host_part_level[(int)zUserData.HOST_PART_TYPE.body] < 2)
+        if(zUserData.Instance.host_part_level[(int)zUserData.SKIN_TYPE.BODY] < 2)
         {
             for (int i = 0; i < mBuffObjs.Count; ++i)
             {
@@ -1732,7 +1732,7 @@ public class zFarmLand : zSceneMap
         }
 
         // 收割全部挑战
-        if(bag_cnt_end > bag_cnt_begin && zUserData.Instance.GetChallengeState() == zUserData.CHALLENGE_TASK_STATE.GOING)
+        if(bag_cnt_end > bag_cnt_begin && zUserData.Instance.GetChallengeState() == zUserData.CHALLENGE_STATE.IN_PROCESS)
         {
             if (zUserData.Instance.challenge_farm1 == fd.farmId || zUserData.Instance.challenge_farm2 == fd.farmId)
             {

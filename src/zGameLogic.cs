@@ -1,3 +1,4 @@
+using DG.Tweening;
 using UnityEngine;
 
 public class zGameLogic//逻辑流程管理，界面，开始，流程切换之类 mainApp

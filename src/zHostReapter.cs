@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Common.Utils;
 using System;
 using UnityEngine;
 
@@ -56,7 +55,7 @@ public class zHostReapter : zReaperBase
 	public void UpdateHostAutoOrManually()
 	{
 		workingMode = zUserData.Instance.host_reaper_cur_state;
-		zFollowCamera.Instance.SetTarget((workingMode == zUserData.REAPER_WORK_STATE.Working_Manual) ? base.transform : null);
+		zFollowCamera.Instance.SetTarget((workingMode == zUserData.REAPER_WORK_STATE.Working_Manually) ? base.transform : null);
 	}
 
 	public bool IsAutoMode()
@@ -110,7 +109,7 @@ public class zHostReapter : zReaperBase
 					for (int num2 = 0; num2 < num; num2++)
 					{
 						zPlantData zPlantData3 = plantDatas[num2];
-						if (zPlantData3 != null && zPlantData3.State == zConst.PLANT_STATE.MATURE)
+						if (zPlantData3 != null && zPlantData3.State == zPlantData.PLANT_STATE.NORMAL)
 						{
 							if (zPlantData2 != null && !((zPlantData3.m_Position - vector4).sqrMagnitude < (zPlantData2.m_Position - vector4).sqrMagnitude))
 							{

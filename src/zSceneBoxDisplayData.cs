@@ -12,6 +12,7 @@ public class zSceneBoxDisplayData
 		WAIT_TO_CARRY,
 		MOVING_TO_TRANSPORT,
 		DEAD,
+		OUT_OF_PACKAGE,
 	}
 
     public SCENEBOX_STATE State;

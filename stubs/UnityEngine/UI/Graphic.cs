@@ -1,0 +1,35 @@
+// Stand-in for the Unity engine (UnityEngine.UI): Graphic, the base of the drawn UI elements (colour, material).
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    // Nothing is drawn: a Graphic keeps its colour and material for the code and the screen print.
+    public abstract class Graphic : UIBehaviour
+    {
+        [SerializeField] Color m_Color = Color.white;
+        [SerializeField] Material m_Material;
+        static Material s_defaultMaterial;
+
+        static Material DefaultMaterial
+        {
+            get { return s_defaultMaterial ??= new Material { name = "Default UI Material" }; }
+        }
+
+        public Color color
+        {
+            get { return m_Color; }
+            set { m_Color = value; }
+        }
+
+        // As in Unity, a Graphic without a material of its own reports the default UI material.
+        public Material material
+        {
+            get { return m_Material != null ? m_Material : DefaultMaterial; }
+            set { m_Material = value; }
+        }
+
+        public RectTransform rectTransform { get { return transform as RectTransform; } }
+
+        public virtual void SetNativeSize() { }
+    }
+}
