@@ -44,8 +44,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; internal set; } = 1080;
-        public static int height { get; internal set; } = 1920;
+        public static int width { get; internal set; } = 720;
+        public static int height { get; internal set; } = 1280;
 
         public static Rect safeArea
         {

@@ -60,6 +60,21 @@ namespace UnityEngine
             }
         }
 
+        // Active along its parents, a prefab asset counting as active: GetComponent(s)InChildren on a loaded prefab
+        // finds its active parts, as in Unity (they are never awake all the same).
+        internal bool activeForSearch
+        {
+            get
+            {
+                if (m_destroyed) return false;
+                for (Transform t = transform; t != null; t = t.m_parent)
+                {
+                    if (!t.m_gameObject.m_activeSelf) return false;
+                }
+                return true;
+            }
+        }
+
         public void SetActive(bool value)
         {
             if (m_activeSelf == value || m_destroyed) return;
@@ -152,7 +167,7 @@ namespace UnityEngine
 
         internal T GetComponentInChildren<T>(bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) return default(T);
+            if (!includeInactive && !activeForSearch) return default(T);
             T found = GetComponent<T>();
             if (found != null) return found;
             foreach (Transform child in transform.m_children)
@@ -172,7 +187,7 @@ namespace UnityEngine
 
         internal void CollectInChildren<T>(List<T> list, bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) return;
+            if (!includeInactive && !activeForSearch) return;
             foreach (Component c in m_components)
             {
                 if (c is T t && !c.m_destroyed) list.Add(t);

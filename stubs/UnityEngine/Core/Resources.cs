@@ -43,10 +43,8 @@ namespace UnityEngine
         // What each extension loads as, in the order they are tried.
         static readonly string[] s_extensions = { ".prefab.json", ".json", ".txt", ".bytes", ".png", ".jpg", ".wav", ".mp3", ".ogg", ".mat" };
 
-        // Player loop hook: turns a prefab description file (<path>.prefab.json) into an asset hierarchy.
-#pragma warning disable CS0649
-        internal static Func<string, string, GameObject> s_prefabLoader;
-#pragma warning restore CS0649
+        // Turns a prefab description file (<path>.prefab.json) into an asset hierarchy (file, name).
+        internal static Func<string, string, GameObject> s_prefabLoader = PrefabLoader.Load;
 
         // The Resources folder; the host or tests may point it elsewhere.
         internal static string root

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine.EventSystems): EventSystem and its static current.
+// Stand-in for the Unity engine (UnityEngine.EventSystems): EventSystem, its static current, and the UI raycast over all canvases.
 using System.Collections.Generic;
+using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
 {
@@ -29,6 +30,29 @@ namespace UnityEngine.EventSystems
         void OnDisable()
         {
             s_enabled.Remove(this);
+        }
+
+        // The UI objects under the pointer, from every active GraphicRaycaster, topmost first: canvases without a
+        // camera (overlays) over those with one, then a later canvas in the scene over an earlier one.
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            var found = new List<(RaycastResult hit, bool overlay, int order)>();
+            var order = new Dictionary<GameObject, int>();
+            List<GameObject> scene = GameObject.SceneOrder();
+            for (int i = 0; i < scene.Count; i++) order[scene[i]] = i;
+            var hits = new List<RaycastResult>();
+            foreach (GameObject go in scene)
+            {
+                GraphicRaycaster raycaster = go.GetComponent<GraphicRaycaster>();
+                if (raycaster == null || !raycaster.IsActive()) continue;
+                bool overlay = GraphicRaycaster.EventCameraOf(go) == null;
+                hits.Clear();
+                raycaster.Raycast(eventData, hits);
+                foreach (RaycastResult r in hits) found.Add((r, overlay, order[r.gameObject]));
+            }
+            found.Sort((a, b) => a.overlay != b.overlay ? (a.overlay ? -1 : 1) : b.order.CompareTo(a.order));
+            foreach (var f in found) raycastResults.Add(f.hit);
         }
     }
 }

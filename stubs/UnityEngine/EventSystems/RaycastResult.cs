@@ -4,5 +4,7 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
+        public Vector2 screenPosition { get; set; }
+        public bool isValid { get { return gameObject != null; } }
     }
 }

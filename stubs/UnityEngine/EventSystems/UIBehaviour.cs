@@ -3,5 +3,10 @@ namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
     {
+        // As in Unity: the component is enabled and its object active in the hierarchy.
+        public virtual bool IsActive()
+        {
+            return m_isEnabled && !m_destroyed;
+        }
     }
 }

@@ -1,9 +1,10 @@
 // Stand-in for the Unity engine (UnityEngine.UI): Button and its onClick event.
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Button : Selectable
+    public class Button : Selectable, IPointerClickHandler
     {
         public class ButtonClickedEvent : UnityEvent { }
 
@@ -14,6 +15,13 @@ namespace UnityEngine.UI
         {
             get { return m_OnClick; }
             set { m_OnClick = value; }
+        }
+
+        // A click raises onClick only while the button is active and interactable, as in Unity.
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            m_OnClick.Invoke();
         }
     }
 }

@@ -8,6 +8,7 @@ namespace UnityEngine.UI
     {
         [SerializeField] Color m_Color = Color.white;
         [SerializeField] Material m_Material;
+        [SerializeField] bool m_RaycastTarget = true;
         static Material s_defaultMaterial;
 
         static Material DefaultMaterial
@@ -26,6 +27,13 @@ namespace UnityEngine.UI
         {
             get { return m_Material != null ? m_Material : DefaultMaterial; }
             set { m_Material = value; }
+        }
+
+        // Whether the UI raycast can hit this graphic (GraphicRaycaster).
+        public bool raycastTarget
+        {
+            get { return m_RaycastTarget; }
+            set { m_RaycastTarget = value; }
         }
 
         public RectTransform rectTransform { get { return transform as RectTransform; } }

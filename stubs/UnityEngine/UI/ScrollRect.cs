@@ -4,8 +4,10 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     // The scroll position is kept as a normalized position (0,0 = bottom left, 1,1 = top right); the
-    // content is not moved. It starts at the top left, where a scroll view opens.
-    public class ScrollRect : UIBehaviour
+    // content is not moved. It starts at the top left, where a scroll view opens. As in Unity it takes the drags
+    // that start on it or on its content (so they reach the other drag handlers on its object, such as a
+    // zCenterOnChild); a drag does not scroll it.
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         [SerializeField] RectTransform m_Content;
         [SerializeField] RectTransform m_Viewport;
@@ -28,5 +30,9 @@ namespace UnityEngine.UI
             get { return m_NormalizedPosition; }
             set { m_NormalizedPosition = value; }
         }
+
+        public virtual void OnBeginDrag(PointerEventData eventData) { }
+        public virtual void OnDrag(PointerEventData eventData) { }
+        public virtual void OnEndDrag(PointerEventData eventData) { }
     }
 }

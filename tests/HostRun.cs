@@ -1,0 +1,60 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text.Json;
+
+// Runs the host example in a process of its own, as a player would, with a save folder of its own.
+sealed class HostRun : IDisposable
+{
+    public readonly string SaveFolder;
+    public readonly System.Text.StringBuilder Log = new System.Text.StringBuilder(); // the game's Debug.Log lines
+    Process mProcess;
+
+    public HostRun(string saveFolder = null)
+    {
+        SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+    }
+
+    public HostRun Start(params string[] flags)
+    {
+        var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+        info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
+        info.ArgumentList.Add("--save");
+        info.ArgumentList.Add(SaveFolder);
+        foreach (string flag in flags) info.ArgumentList.Add(flag);
+        mProcess = Process.Start(info);
+        mProcess.ErrorDataReceived += (s, e) => { lock (Log) Log.AppendLine(e.Data); };
+        mProcess.BeginErrorReadLine();
+        return this;
+    }
+
+    // Sends one command and returns what it printed; a "wait 0" after it marks the end of a screen print.
+    public string Send(string command)
+    {
+        mProcess.StandardInput.WriteLine(command);
+        mProcess.StandardInput.WriteLine("wait 0");
+        mProcess.StandardInput.Flush();
+        string output = mProcess.StandardOutput.ReadLine() + "\n";
+        for (string line; (line = mProcess.StandardOutput.ReadLine()) != "ok" && line != null; )
+            output += line + "\n";
+        return output;
+    }
+
+    // Ends the input, so the game quits as Unity quits it, and waits for the process.
+    public void Quit()
+    {
+        mProcess.StandardInput.Close();
+        mProcess.StandardOutput.ReadToEnd();
+        mProcess.WaitForExit();
+    }
+
+    public JsonElement Save()
+    {
+        return JsonDocument.Parse(File.ReadAllText(Path.Combine(SaveFolder, "user_profile_4.dat"))).RootElement;
+    }
+
+    public void Dispose()
+    {
+        if (mProcess != null && !mProcess.HasExited) mProcess.Kill();
+    }
+}
