@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 
 // Runs the host example in a process of its own, as a player would, with a save folder of its own.
 sealed class HostRun : IDisposable
@@ -51,6 +52,19 @@ sealed class HostRun : IDisposable
     public JsonElement Save()
     {
         return JsonDocument.Parse(File.ReadAllText(Path.Combine(SaveFolder, "user_profile_4.dat"))).RootElement;
+    }
+
+    // A new game, started and quit once, whose save the test then changes.
+    public static HostRun WithSave(Action<JsonObject> edit)
+    {
+        var run = new HostRun().Start("--local-time");
+        run.Send("wait 1");
+        run.Quit();
+        string file = Path.Combine(run.SaveFolder, "user_profile_4.dat");
+        JsonObject save = JsonNode.Parse(File.ReadAllText(file)).AsObject();
+        edit(save);
+        File.WriteAllText(file, save.ToJsonString());
+        return new HostRun(run.SaveFolder);
     }
 
     public void Dispose()

@@ -14,7 +14,6 @@ namespace UnityEngine
             for (int i = 0; i < frames && !PlayerLoop.s_quit; i++) PlayerLoop.RunFrame();
         }
 
-        public static void Frame() { PlayerLoop.RunFrame(); }
 
         // The application goes to the background (OnApplicationPause(true)): no frame runs until Resume, real time goes on.
         public static void Pause() { PlayerLoop.SetPaused(true); }
@@ -28,8 +27,6 @@ namespace UnityEngine
 
         public static void SetSaveFolder(string folder) { Application.persistentDataPath = folder; }
 
-        public static void SetResourcesFolder(string folder) { Resources.root = folder; }
-
         // Input: each returns whether its target was found and the gesture done.
         public static bool Click(string path) { return PointerDriver.Click(path); }
         public static bool Type(string path, string text) { return PointerDriver.Type(path, text); }
@@ -37,11 +34,12 @@ namespace UnityEngine
         public static bool Drag(Vector2 from, Vector2 to, float seconds) { return PointerDriver.Drag(from, to, seconds); }
         public static bool Pinch(float factor, float seconds) { return PointerDriver.Pinch(factor, seconds); }
 
-        // The active UI under each enabled top-level Canvas, one node a line, indented by depth:
+        // The main camera's position, then the active UI under each enabled top-level Canvas, one node a line, indented by depth:
         // name, [controls], "text", isOn=, value=, fill= (when not 1), alpha= (when not 1), not-interactable.
         public static string Screen()
         {
             StringBuilder sb = new StringBuilder();
+            if (Camera.main != null) sb.AppendLine("camera " + Camera.main.transform.position);
             foreach (GameObject go in GameObject.SceneOrder())
             {
                 Canvas canvas = go.GetComponent<Canvas>();
