@@ -7,7 +7,7 @@ public class FarmTests
     // A new game on farm 1, past the 7-day calendar that opens over it.
     static HostRun NewGameOnFarm1()
     {
-        var game = new HostRun().Start("--local-time");
+        var game = new HostRun().Start("--local-time", "--skip-guide");
         game.Send("wait 5");
         game.Send("click ui_login_7days/Button_sign");
         game.Send("wait 1");
@@ -22,7 +22,7 @@ public class FarmTests
     [Fact]
     public void TappingAFarmOnTheOverviewEntersItWhenUnlockedElseOffersTheUnlock()
     {
-        using var game = HostRun.WithSave(save => { save["last_scene_id"] = 0; save["farm2"]["unlocked"] = 1; }).Start("--local-time");
+        using var game = HostRun.WithSave(save => { save["last_scene_id"] = 0; save["farm2"]["unlocked"] = 1; }).Start("--local-time", "--skip-guide");
         game.Send("wait 5");
         game.Send("click ui_login_7days/Button_sign");
         game.Send("tap Farm3");
@@ -84,7 +84,7 @@ public class FarmTests
     [Fact]
     public void NoVibrationWhenTheSettingIsOff()
     {
-        using var game = HostRun.WithSave(save => save["shake"] = 0).Start("--local-time");
+        using var game = HostRun.WithSave(save => save["shake"] = 0).Start("--local-time", "--skip-guide");
         game.Send("wait 5");
         game.Send("click ui_login_7days/Button_sign");
         game.Send("drag 360 700 360 900 3");
@@ -96,7 +96,7 @@ public class FarmTests
     [Fact]
     public void ModeSwitchesBetweenManualAndAutoAndSummonBringsTheReaper()
     {
-        using var game = HostRun.WithSave(save => { save["farm2"]["unlocked"] = 1; save["host_reaper_in_farmId"] = 2; }).Start("--local-time");
+        using var game = HostRun.WithSave(save => { save["farm2"]["unlocked"] = 1; save["host_reaper_in_farmId"] = 2; }).Start("--local-time", "--skip-guide");
         game.Send("wait 5");
         game.Send("click ui_login_7days/Button_sign");
         Assert.Equal("ok\n", game.Send("click ui_mainmenu_hud/Widget/LT/Btn_Summon"));

@@ -57,7 +57,7 @@ sealed class HostRun : IDisposable
     // A new game, started and quit once, whose save the test then changes.
     public static HostRun WithSave(Action<JsonObject> edit)
     {
-        var run = new HostRun().Start("--local-time");
+        var run = new HostRun().Start("--local-time", "--skip-guide");
         run.Send("wait 1");
         run.Quit();
         string file = Path.Combine(run.SaveFolder, "user_profile_4.dat");

@@ -20,7 +20,7 @@ public class StartTests
     [Fact]
     public void PauseSavesAndASecondStartLoadsTheSave()
     {
-        using var first = new HostRun().Start("--local-time");
+        using var first = new HostRun().Start("--local-time", "--skip-guide");
         first.Send("wait 5");
         Assert.Equal("ok\n", first.Send("click ui_mainmenu_hud/Widget/LT/Btn_Mode")); // the reaper works by itself
         first.Send("wait 60");
@@ -35,7 +35,7 @@ public class StartTests
         long money = first.Save().GetProperty("money").GetInt64();
         Assert.True(money > moneyAtPause); // production runs again once online
 
-        using var second = new HostRun(first.SaveFolder).Start("--local-time");
+        using var second = new HostRun(first.SaveFolder).Start("--local-time", "--skip-guide");
         second.Send("wait 0.2");
         Assert.Contains("Text \"" + zUtils.FormatMoney(money) + "\"", second.Send("screen"));
         second.Quit();
