@@ -509,7 +509,7 @@ public class ui_reaper_main : ui_base, IPointerClickHandler, IDragHandler, IBegi
 
         transform.Find("Widget/Txt_State").GetComponent<Text>().text = t_state_text;
 
-        // The button label depends only on whether the state is Resting.
+        // The button label depends only on whether the state is Working_Manually.
         transform.Find("Widget/Btn_Auto/Text").GetComponent<Text>().text = (t_state == zUserData.REAPER_WORK_STATE.Working_Manually) ? zData.GetString(95): zData.GetString(96);
                 
     }

@@ -81,6 +81,11 @@ public static class zConfig
     public static bool debug_skip_guide = true;
     public static float buff_ad_probability = 0.5f;
     public static float channel_task_duration = 15;
+    /// <summary>
+    /// The channel's task server, asked with the task token once the countdown ends; this machine
+    /// by default, where stubs/TaskServer answers.
+    /// </summary>
+    public static string channel_task_url = "http://127.0.0.1:47231/channel_task";
     public static bool enable_debug = false;
 
 

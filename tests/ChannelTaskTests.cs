@@ -1,0 +1,52 @@
+using System.IO;
+using Xunit;
+
+public class ChannelTaskTests
+{
+    // A new game opened by the channel's link, left in the save folder as the native side leaves it.
+    static HostRun OpenedByLink(string token)
+    {
+        var game = new HostRun();
+        Directory.CreateDirectory(game.SaveFolder);
+        File.WriteAllText(Path.Combine(game.SaveFolder, "on_open_url_content"), "gecaobigsale://?token=" + token);
+        return game.Start("--local-time", "--skip-guide");
+    }
+
+    static string LogOf(HostRun game)
+    {
+        lock (game.Log) return game.Log.ToString();
+    }
+
+    // The 15 s countdown, then frames until the server's answer (which takes real time) is handled.
+    static string ScreenAfterAnswer(HostRun game)
+    {
+        game.Send("wait 16");
+        for (int i = 0; i < 100 && !LogOf(game).Contains("channel task checked"); i++) game.Send("wait 1");
+        return game.Send("screen");
+    }
+
+    [Fact]
+    public void TheServerConfirmsTheTaskAndOkOpensTheReturnLink()
+    {
+        using var server = new TaskServer();
+        using var game = OpenedByLink("tk42");
+        Assert.Matches(@"waiburenwu\n\s+Btn_NotOK \[Button\]\n\s+Text ""Keep playing: 1\ds left""", game.Send("wait 3") + game.Send("screen"));
+        Assert.Matches(@"waiburenwu\n\s+Btn_OK \[Button\]\n\s+Text ""Task done! Tap to go back""", ScreenAfterAnswer(game));
+        Assert.Equal("ok\n", game.Send("click RC/waiburenwu/Btn_OK"));
+        Assert.DoesNotContain("waiburenwu", game.Send("screen"));
+        game.Quit();
+        Assert.Contains("Application.OpenURL: http://127.0.0.1:47231/return?token=tk42", LogOf(game));
+        Assert.Equal("", game.Save().GetProperty("chn_task").GetProperty("token").GetString());
+    }
+
+    [Fact]
+    public void WithTheServerDownTheTaskEndsInError()
+    {
+        using var game = OpenedByLink("tk42");
+        string screen = ScreenAfterAnswer(game);
+        Assert.Matches(@"waiburenwu\n(?!\s+(Btn_|Slider))", screen); // the banner stays, empty
+        game.Quit();
+        Assert.Contains("channel task checked: ERROR", LogOf(game));
+        Assert.Equal((int)zUserData.TASK_STATE.ERROR, game.Save().GetProperty("chn_task").GetProperty("sta").GetInt32());
+    }
+}
