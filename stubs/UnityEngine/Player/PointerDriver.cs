@@ -166,7 +166,8 @@ namespace UnityEngine
             return new[] { new Touch { position = c - half, phase = phase, fingerId = 0 }, new Touch { position = c + half, phase = phase, fingerId = 1 } };
         }
 
-        // The object at the path below the first enabled Canvas that has it active (or else has it at all).
+        // The object at the path below the first enabled Canvas that has it active (or else has it at all). A part
+        // "name#N" is the Nth child of that name (from 1), for lists whose copies share one name.
         static GameObject FindUI(string path)
         {
             if (string.IsNullOrEmpty(path)) return null;
@@ -175,12 +176,30 @@ namespace UnityEngine
             {
                 Canvas canvas = go.GetComponent<Canvas>();
                 if (canvas == null || !canvas.enabled || !go.activeInHierarchy) continue;
-                Transform t = go.transform.Find(path);
+                Transform t = FindPath(go.transform, path);
                 if (t == null) continue;
                 if (t.gameObject.activeInHierarchy) return t.gameObject;
                 if (inactive == null) inactive = t.gameObject;
             }
             return inactive;
+        }
+
+        static Transform FindPath(Transform t, string path)
+        {
+            foreach (string part in path.Split('/'))
+            {
+                if (t == null || part.Length == 0) continue;
+                int hash = part.LastIndexOf('#'), n;
+                if (hash < 0 || !int.TryParse(part.Substring(hash + 1), out n)) { t = t.Find(part); continue; }
+                string name = part.Substring(0, hash);
+                Transform found = null;
+                foreach (Transform child in t.m_children)
+                {
+                    if (child.name == name && --n == 0) { found = child; break; }
+                }
+                t = found;
+            }
+            return t;
         }
 
         // The centre of the object's rectangle on the screen.
