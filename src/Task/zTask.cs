@@ -26,6 +26,8 @@ namespace Task
     /// <summary>
     /// One row of data/task (EXP_TASK). Its progress is measured like an achievement of the same
     /// type, its state is kept in zUserData's task states, and Complete grants the reward.
+    /// Row: id, farm (0 = host reaper), name, explain, type (an ACHIEVMENT_TYPE), target, gold (seconds
+    /// of earnings), diamond, jump (a TASK_JUMP_MODE), jump_param ([farm, farm-props page] or [reaper page]).
     /// </summary>
     public class zTask
     {
@@ -65,7 +67,8 @@ namespace Task
         public void Tick()
         {
             TASK_STATE state = curState;
-            if (state == TASK_STATE.INVALID)
+            // A farm's tasks are taken on once that farm is unlocked; host reaper tasks (farm 0) at once.
+            if (state == TASK_STATE.INVALID && (farmID == 0 || zUserData.Instance.IsFarmUnlocked(farmID)))
                 state = TASK_STATE.ACCEPTED;
             if (state == TASK_STATE.ACCEPTED && _measure.GetProgressValue() >= _target)
                 state = TASK_STATE.DONE;
