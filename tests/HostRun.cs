@@ -69,6 +69,7 @@ sealed class HostRun : IDisposable
 
     public void Dispose()
     {
-        if (mProcess != null && !mProcess.HasExited) mProcess.Kill();
+        if (mProcess != null && !mProcess.HasExited) { mProcess.Kill(); mProcess.WaitForExit(); }
+        if (Directory.Exists(SaveFolder)) Directory.Delete(SaveFolder, true);
     }
 }
