@@ -60,11 +60,17 @@ sealed class HostRun : IDisposable
         var run = new HostRun().Start("--local-time", "--skip-guide");
         run.Send("wait 1");
         run.Quit();
-        string file = Path.Combine(run.SaveFolder, "user_profile_4.dat");
+        return run.EditSave(edit);
+    }
+
+    // Changes the save of a game that has quit, and gives a run for its next start.
+    public HostRun EditSave(Action<JsonObject> edit)
+    {
+        string file = Path.Combine(SaveFolder, "user_profile_4.dat");
         JsonObject save = JsonNode.Parse(File.ReadAllText(file)).AsObject();
         edit(save);
         File.WriteAllText(file, save.ToJsonString());
-        return new HostRun(run.SaveFolder);
+        return new HostRun(SaveFolder);
     }
 
     public void Dispose()

@@ -24,16 +24,6 @@ public class ProgressTests
 
     static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
 
-    // The save a quit game left, changed, for a second run.
-    static HostRun Edited(HostRun quit, Action<JsonObject> edit)
-    {
-        string file = Path.Combine(quit.SaveFolder, "user_profile_4.dat");
-        JsonObject save = JsonNode.Parse(File.ReadAllText(file)).AsObject();
-        edit(save);
-        File.WriteAllText(file, save.ToJsonString());
-        return new HostRun(quit.SaveFolder);
-    }
-
     // The challenge's real conditions: the guide done (the first save holds it), body Lv.11, two farms with an auto reaper.
     static HostRun ChallengeGame(Action<JsonObject> edit)
     {
@@ -61,7 +51,7 @@ public class ProgressTests
         long coin = started.GetProperty("c_coin").GetInt64();
         Assert.True(coin > 0 && started.GetProperty("c_n1").GetInt32() > 0 && started.GetProperty("c_n2").GetInt32() > 0);
 
-        using var again = Signed(Edited(game, save => { save["c_c1"] = save["c_n1"].GetValue<int>(); save["c_c2"] = save["c_n2"].GetValue<int>(); }).Start("--local-time"));
+        using var again = Signed(game.EditSave(save => { save["c_c1"] = save["c_n1"].GetValue<int>(); save["c_c2"] = save["c_n2"].GetValue<int>(); }).Start("--local-time"));
         long gold = Hud(again, "Img_Gold"), diamond = Hud(again, "Img_Diamond");
         again.Send("click ui_mainmenu_hud/Widget/LT/Btn_Challenge2");
         again.Send("click ui_challenge/Widget/Btn_GetReward");

@@ -15,15 +15,6 @@ public class RewardTests
         return game;
     }
 
-    // Changes the save of a game that has quit, for its next start.
-    static void Edit(HostRun game, Action<JsonObject> edit)
-    {
-        string file = Path.Combine(game.SaveFolder, "user_profile_4.dat");
-        JsonObject save = JsonNode.Parse(File.ReadAllText(file)).AsObject();
-        edit(save);
-        File.WriteAllText(file, save.ToJsonString());
-    }
-
     // The click path of the UI object called name in a screen print: its parents by indentation.
     static string PathOf(string screen, string name)
     {
@@ -180,7 +171,7 @@ public class RewardTests
         Assert.DoesNotContain("ui_offline", game.Send("screen"));
         game.Quit();
 
-        Edit(game, save => save["offline_time"] = (double)save["offline_time"] - 3600);
+        game.EditSave(save => save["offline_time"] = (double)save["offline_time"] - 3600);
         using var next = new HostRun(game.SaveFolder).Start("--local-time", "--skip-guide");
         next.Send("wait 2");
         screen = next.Send("screen");
@@ -207,7 +198,7 @@ public class RewardTests
         game.Quit();
         Assert.Equal(1, game.Save().GetProperty("daily_cnt").GetInt32());
 
-        Edit(game, save => { save["daily_cnt"] = 6; save["daily_time"] = (double)save["daily_time"] - 24 * 3600; }); // day 6 signed yesterday
+        game.EditSave(save => { save["daily_cnt"] = 6; save["daily_time"] = (double)save["daily_time"] - 24 * 3600; }); // day 6 signed yesterday
         using var day7 = new HostRun(game.SaveFolder).Start("--local-time", "--skip-guide");
         day7.Send("wait 5");
         Assert.Matches(@"icon1\n\s+sfx", day7.Send("screen")); // day 7 is the one to take
@@ -218,7 +209,7 @@ public class RewardTests
         Assert.Equal(30, save.GetProperty("diamond").GetInt64());
         Assert.Equal(8, save.GetProperty("host_skin_directly_unlock_0").GetProperty("0").GetInt32());
 
-        Edit(game, save => save["daily_time"] = (double)save["daily_time"] - 24 * 3600);
+        game.EditSave(save => save["daily_time"] = (double)save["daily_time"] - 24 * 3600);
         using var after = new HostRun(game.SaveFolder).Start("--local-time", "--skip-guide");
         after.Send("wait 6");
         Assert.DoesNotContain("ui_login_7days", after.Send("screen")); // all seven taken
