@@ -4,11 +4,12 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The bonus offer dialog: shows the reason, the reward and its count, plays the rewarded ad on
-/// accept and then runs the take-effect callback; cancel and close run the cancel callback.
+/// accept (when the offer can still take effect) and then runs the take-effect callback; cancel and close run the cancel callback.
 /// </summary>
 public class ui_encouragement : ui_base {
     Action mTakeEffectCallback;
     Action mCancelCallback;
+    zEncourageReward.ENCOURAGE_TYPE mType;
     bool mCloseOnTakeEffect = true;
     int m_RefreshTimer = 0;
 
@@ -16,6 +17,7 @@ public class ui_encouragement : ui_base {
     {
         mTakeEffectCallback = onTakeEffect;
         mCancelCallback = onCancel;
+        mType = nType;
 
         this.transform.Find("Widget/Txt_Reason").GetComponent<Text>().text = reason;
         this.transform.Find("Widget/Txt_Desc").GetComponent<Text>().text = desc;
@@ -60,6 +62,14 @@ public class ui_encouragement : ui_base {
         base.OnCreate();
         this.transform.Find("Widget/Btn_Yes").GetComponent<Button>().onClick.AddListener(delegate
         {
+            // An offer at its cap, or cooling down, or cancelled while this stayed open: no ad for nothing.
+            if (!zUserData.Instance.CheckEncourage(mType))
+            {
+                zUIMan.Instance().UISound(3008);
+                zUIMan.Instance().FlashTip(zData.GetString(618));
+                DestroyPanel();
+                return;
+            }
             zSDKManager.Instance.LoadAndShow(delegate
             {
                 if (mTakeEffectCallback != null)

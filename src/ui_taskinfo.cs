@@ -69,6 +69,7 @@ public class ui_taskinfo : ui_base {
 
 	private void Refresh() {
 		zTask curTask = zTaskMgr.instance.curTrackingTask;
+		if(curTask == null) return;	// the task manager closed this panel; it goes at the end of the frame
 		// Buttons, icons and texts are rebuilt only when the tracked task or its state changes.
 		// Progress below updates every frame.
 		if(curTask != _curTask || _lastState != curTask.curState) {

@@ -51,6 +51,7 @@ public class ui_tasktip : ui_base {
 
 	private void Refresh() {
 		zTask curTask = zTaskMgr.instance.curTrackingTask;
+		if(curTask == null) return;	// the task manager closed this panel; it goes at the end of the frame
 		// Rebuild only when the task or its state changes. Progress still updates every frame.
 		if(curTask != _curTask || _lastState != curTask.curState) {
 

@@ -1624,6 +1624,7 @@ public class zFarmLand : zSceneMap
         {
             trans.CleanUp();
         }
+        mTransporters = null;
         foreach (zSceneBoxDisplayData data in mListDeadBoxes)
         {
             data.CleanUp();

@@ -545,7 +545,8 @@ public class zHomeLand : zSceneMap {
             }
         }
 
-        if( !_bCheckDone )
+        // The blocks are gone after CleanUp; this object's last Update still runs before it is destroyed.
+        if( !_bCheckDone && mFarmBlocks != null )
         {
             UpdatePlantFields();
         }

@@ -31,6 +31,7 @@ public partial class zUserData
 	public void OnChannelTask(string token)
 	{
 		Debug.Log("channel task begins");
+		ClearChnTask();
 		m_ChannelTaskToken = token;
 		m_ChannelTaskStartTime = zTimeUtil.GetNowUtcTime();
 		m_ChannelTaskFinishTime = m_ChannelTaskStartTime + zConfig.channel_task_duration;

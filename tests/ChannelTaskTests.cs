@@ -18,10 +18,10 @@ public class ChannelTaskTests
     }
 
     // The 15 s countdown, then frames until the server's answer (which takes real time) is handled.
-    static string ScreenAfterAnswer(HostRun game)
+    static string ScreenAfterAnswer(HostRun game, string state)
     {
         game.Send("wait 16");
-        for (int i = 0; i < 100 && !LogOf(game).Contains("channel task checked"); i++) game.Send("wait 1");
+        for (int i = 0; i < 100 && !LogOf(game).Contains("channel task checked: " + state); i++) game.Send("wait 1");
         return game.Send("screen");
     }
 
@@ -31,7 +31,7 @@ public class ChannelTaskTests
         using var server = new TaskServer();
         using var game = OpenedByLink("tk42");
         Assert.Matches(@"waiburenwu\n\s+Btn_NotOK \[Button\]\n\s+Text ""Keep playing: 1\ds left""", game.Send("wait 3") + game.Send("screen"));
-        Assert.Matches(@"waiburenwu\n\s+Btn_OK \[Button\]\n\s+Text ""Task done! Tap to go back""", ScreenAfterAnswer(game));
+        Assert.Matches(@"waiburenwu\n\s+Btn_OK \[Button\]\n\s+Text ""Task done! Tap to go back""", ScreenAfterAnswer(game, "SUCC"));
         Assert.Equal("ok\n", game.Send("click RC/waiburenwu/Btn_OK"));
         Assert.DoesNotContain("waiburenwu", game.Send("screen"));
         game.Quit();
@@ -40,13 +40,19 @@ public class ChannelTaskTests
     }
 
     [Fact]
-    public void WithTheServerDownTheTaskEndsInError()
+    public void WithTheServerDownTheTaskEndsInErrorUntilANewLinkStartsItAgain()
     {
         using var game = OpenedByLink("tk42");
-        string screen = ScreenAfterAnswer(game);
+        string screen = ScreenAfterAnswer(game, "ERROR");
         Assert.Matches(@"waiburenwu\n(?!\s+(Btn_|Slider))", screen); // the banner stays, empty
-        game.Quit();
-        Assert.Contains("channel task checked: ERROR", LogOf(game));
+        game.Send("pause");
         Assert.Equal((int)zUserData.TASK_STATE.ERROR, game.Save().GetProperty("chn_task").GetProperty("sta").GetInt32());
+
+        using var server = new TaskServer();
+        File.WriteAllText(Path.Combine(game.SaveFolder, "on_open_url_content"), "gecaobigsale://?token=tk43");
+        game.Send("resume"); // the native side hands the new link over as the app comes back
+        Assert.Matches(@"waiburenwu\n\s+Btn_OK \[Button\]", ScreenAfterAnswer(game, "SUCC"));
+        game.Quit();
+        Assert.Equal((int)zUserData.TASK_STATE.SUCC, game.Save().GetProperty("chn_task").GetProperty("sta").GetInt32());
     }
 }

@@ -3,6 +3,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Runs the host example in a process of its own, as a player would, with a save folder of its own.
 sealed class HostRun : IDisposable
@@ -41,12 +45,15 @@ sealed class HostRun : IDisposable
         return output;
     }
 
-    // Ends the input, so the game quits as Unity quits it, and waits for the process.
+    // Ends the input, so the game quits as Unity quits it, and waits for the process; fails if the game logged an exception.
     public void Quit()
     {
         mProcess.StandardInput.Close();
         mProcess.StandardOutput.ReadToEnd();
         mProcess.WaitForExit();
+        Match exception;
+        lock (Log) exception = Regex.Match(Log.ToString(), @"(?m)^Exception: .*(\n\s+at .*)*");
+        Assert.False(exception.Success, exception.Value);
     }
 
     public JsonElement Save()

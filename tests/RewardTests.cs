@@ -184,6 +184,22 @@ public class RewardTests
     }
 
     [Fact]
+    public void AfterAnAdTheNextAbsenceStillEarnsOffline()
+    {
+        using var game = Farm1();
+        TakeOffer(game, "Btn_PriceUp"); // the ad pauses and resumes the app: that absence pays nothing
+        game.Send("click ui_encouragement/Widget/Btn_Close");
+        game.Send("pause");
+        game.Send("wait 60");
+        game.Send("resume");
+        game.Send("wait 1");
+        string screen = game.Send("screen");
+        Assert.Contains("Txt_Desc \"You were away for 59s. Earnings counted for 59s.\"", screen);
+        Assert.True(Number(screen, @"Detail\n\s+Txt_Desc ""\+(\d+)""") > 0);
+        game.Quit();
+    }
+
+    [Fact]
     public void TheCalendarPaysTheDaysRewardOnceADay()
     {
         using var game = new HostRun().Start("--local-time", "--skip-guide");

@@ -1,4 +1,5 @@
-// Stand-in for the MSDK ad SDK: a rewarded video that always loads and is always watched to the end, answered on the next frame.
+// Stand-in for the MSDK ad SDK: a rewarded video that always loads and is always watched to the end, answered on the next frame,
+// with the app paused and resumed around it.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -30,13 +31,14 @@ namespace MSDK
             MSDKDispatcher.Post(() => { ready = true; Answer("loaded_succ"); });
         }
 
-        // The ad is watched to the end: "reward" and then "play_close" on the next frame.
+        // The ad is watched to the end on the next frame: it takes the screen, so the app is paused and then
+        // resumed, as on a device; then "reward" and "play_close".
         public void showAd()
         {
             if (!ready) { Debug.LogWarning("[MSDK] showAd with no ad ready"); return; }
             ready = false;
             Debug.Log("[MSDK] showAd unit=" + unitId);
-            MSDKDispatcher.Post(() => { Answer("reward"); Answer("play_close"); });
+            MSDKDispatcher.Post(() => { Player.Pause(); Player.Resume(); Answer("reward"); Answer("play_close"); });
         }
 
         void Answer(string cbType) => MSDKRewardedVideoListener.Instance.callback?.Invoke(cbType, unitId ?? "", "", "");
