@@ -50,12 +50,17 @@ static class Program
 
     static string Ok(bool done, string what) { return done ? "ok" : "not found: " + what; }
 
+    static string Ok(bool done, string what, string blockedBy) { return blockedBy != null ? "blocked: " + what + " by " + blockedBy : Ok(done, what); }
+
     static string Run(string[] w, string rest)
     {
         switch (w[0])
         {
             case "wait": Player.Run(F(w[1])); return "ok";
-            case "click": return Ok(Player.Click(rest), rest);
+            case "click": return Ok(Player.Click(rest, out string cover), rest, cover);
+            case "hold": // the path may hold spaces: the seconds are the last word
+                string held = rest.Substring(0, rest.Length - w[w.Length - 1].Length).Trim();
+                return Ok(Player.Hold(held, F(w[w.Length - 1]), out string holdCover), held, holdCover);
             case "type": return Ok(Player.Type(w[1], rest.Substring(w[1].Length).Trim()), w[1]);
             case "tap": return Ok(Player.Tap(rest), rest);
             case "drag": return Ok(Player.Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4])), F(w[5])), "drag");

@@ -33,6 +33,7 @@ public class GuideTests
     {
         using var game = new HostRun().Start("--local-time");
         Assert.DoesNotContain("Btn_BoxLevel", Play(game, "wait 5"));
+        Assert.Equal("blocked: " + Hud + "CT/Btn_Setting by ui_guide_worker\n", game.Send("click " + Hud + "CT/Btn_Setting")); // only what the guide shows
         Assert.Matches(@"Img_Gold\n\s+Text ""100""", Play(game, "click ui_guide_reward/Widget/Btn_Get", "wait 0.5"));
         Play(game, Tap);
         Drive(game); // to the first bag, which the camera follows for 3 s
@@ -40,14 +41,14 @@ public class GuideTests
         Drive(game); // to the first box
         Assert.Contains("Btn_BoxLevel", Play(game, Tap)); // step 7: the box page
         Play(game, "click " + Hud + "CB/Btn_BoxLevel", "wait 0.5", "click " + Props + "subpanels/ui_box/Widget/Items/commonItem/Btn_LevelUp",
-            "click " + Props + "Btn_Close", "wait 0.5");
+            "wait 1", "click " + Props + "Btn_Close", "wait 0.5");
         Assert.Contains("ui_reaper_main", Play(game, "click " + Hud + "CB/Btn_HostReaper", "wait 0.5")); // step 10: the harvester panel
         Play(game, Tap);
         Drive(game); // until the harvester can level up
         Play(game, "click " + Hud + "CT/HostReaperInfo/Btn_HostLevelUp", "wait 0.5", "click ui_levelup_reward/Widget/Buttons/Btn_Get",
             "click " + Hud + "CB/Btn_HostReaper", "wait 0.5", "click " + Reaper + "ToggleGroup/Toggle_Blade", "click " + Reaper + "LevelInfo/Btn_LevelUp");
         Assert.Matches("Btn_Transporter(.|\n)*Btn_Auto", Play(game, Tap)); // step 19: trucks and auto harvesters
-        Play(game, "click " + Hud + "CB/Btn_Transporter", "wait 0.5", "click " + Props + "subpanels/ui_transporter1/Widget/Items/commonItem1/Btn_LevelUp",
+        Play(game, "wait 0.5", "click " + Hud + "CB/Btn_Transporter", "wait 0.5", "click " + Props + "subpanels/ui_transporter1/Widget/Items/commonItem1/Btn_LevelUp",
             "wait 0.5", Tap);
         Drive(game); // to 200 coins
         Play(game, "click " + Hud + "CB/Btn_Auto", "wait 0.5", "click " + Props + "subpanels/ui_auto/Widget/Scroll View/Viewport/Content/commonItem0/Btn_Buy", Tap);
@@ -56,7 +57,7 @@ public class GuideTests
         Drive(game); // to 50 coins
         Assert.Contains("Btn_Mode", Play(game, "click " + Hud + "CB/Btn_HostReaper", "wait 0.5", "click " + Reaper + "ToggleGroup/Toggle_Wheel",
             "click " + Reaper + "LevelInfo/Btn_LevelUp", Tap, Tap, Tap)); // step 36: auto or manual
-        Play(game, "click " + Hud + "LT/Btn_Mode", Tap);
+        Play(game, "wait 0.5", "click " + Hud + "LT/Btn_Mode", Tap);
         WaitFor(game, "speed up the trucks"); // the harvester earns by itself
         Assert.Contains("Btn_Home", Play(game, "click " + Hud + "CB/Btn_Transporter", "wait 0.5",
             "click " + Props + "subpanels/ui_transporter1/Widget/Items/commonItem2/Btn_LevelUp", "wait 0.5")); // step 41: home

@@ -126,6 +126,7 @@ public class ProgressTests
             save["achievement"] = got;
         }).Start("--local-time", "--skip-guide"));
         game.Send("click ui_mainmenu_hud/Widget/LT/Btn_Honor");
+        game.Send("wait 1");
         game.Send("click ui_achievement/Widget/ToggleGroup/Toggle_Achievement");
         long diamond = Hud(game, "Img_Diamond");
         game.Send("click " + Achievements + "Scroll View/Viewport/Content/Item/RewardInfo/Btn_Reward");

@@ -22,6 +22,7 @@ public class StartTests
     {
         using var first = new HostRun().Start("--local-time", "--skip-guide");
         first.Send("wait 5");
+        first.Send("click ui_login_7days/Button_sign"); // the 7-day calendar opens over a new game
         Assert.Equal("ok\n", first.Send("click ui_mainmenu_hud/Widget/LT/Btn_Mode")); // the reaper works by itself
         first.Send("wait 60");
         string saveFile = Path.Combine(first.SaveFolder, "user_profile_4.dat");

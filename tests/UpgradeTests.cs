@@ -43,6 +43,8 @@ public class UpgradeTests
         game.Send("wait 1");
         Assert.Contains("Txt_Desc \"+50\"", Click(game, Reaper + "LevelInfo/Btn_LevelUp"));
         Assert.DoesNotContain("ui_levelup_reward", Click(game, "ui_levelup_reward/Widget/Buttons/Btn_Get"));
+        Click(game, Reaper + "Btn_Close");
+        game.Send("wait 0.5");
         string refused = Click(game, "ui_mainmenu_hud/Widget/CT/HostReaperInfo/Btn_HostLevelUp"); // 90 of the 210 for Lv.3
         Assert.Contains("Text \"Not enough experience\"", refused);
         Assert.DoesNotContain("ui_levelup_reward", refused);
@@ -159,8 +161,8 @@ public class UpgradeTests
         game.Send("wait 1");
         Assert.Contains("Text \"Buy auto harvester 1 first\"", Click(game, Auto + "1/Btn_Buy"));
         game.Send("click " + Auto + "0/Btn_Buy"); // 200 coins
-        game.Send("click " + Auto + "0/Btn_LevelUp"); // 80 coins
-        Assert.Contains("Text \"Not enough coins\"", Click(game, Auto + "1/Btn_Buy")); // 900 coins
+        Assert.Equal("ok\n", game.Send("hold " + Auto + "0/Btn_LevelUp 1")); // held down: it levels up again and again
+        Assert.Contains("Text \"Not enough coins\"", Click(game, Auto + "1/Btn_Buy")); // 900 coins, of 624 left
         game.Send("click " + Props + "Btn_Close");
         game.Send("wait 1");
         game.Send("drag 100 600 600 600 1"); // pan to the new reaper at the field's left edge
@@ -171,7 +173,7 @@ public class UpgradeTests
         game.Send("wait 20");
         game.Quit();
         var save = game.Save();
-        Assert.Equal(2, Int(save, "farm1.auto0.lv"));
+        Assert.Equal(3, Int(save, "farm1.auto0.lv")); // bought, then levelled up once at the long press and once at the release
         Assert.Equal(0, Int(save, "farm1.auto1.lv"));
         Assert.True(Int(save, "host_exp") > 0);
     }

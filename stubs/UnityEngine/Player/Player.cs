@@ -27,8 +27,10 @@ namespace UnityEngine
 
         public static void SetSaveFolder(string folder) { Application.persistentDataPath = folder; }
 
-        // Input: each returns whether its target was found and the gesture done.
-        public static bool Click(string path) { return PointerDriver.Click(path); }
+        // Input: each returns whether its target was found and the gesture done. A click or hold on UI that something
+        // else covers is not done: blockedBy names what covers it.
+        public static bool Click(string path, out string blockedBy) { return PointerDriver.Touch(path, 0f, out blockedBy); }
+        public static bool Hold(string path, float seconds, out string blockedBy) { return PointerDriver.Touch(path, seconds, out blockedBy); }
         public static bool Type(string path, string text) { return PointerDriver.Type(path, text); }
         public static bool Tap(string name) { return PointerDriver.Tap(name); }
         public static bool Drag(Vector2 from, Vector2 to, float seconds) { return PointerDriver.Drag(from, to, seconds); }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): the player API's pointer: the input state (touches, simulated mouse) and the UI events of clicks, taps, drags and pinches.
+// Stand-in for the Unity engine (UnityEngine): the player API's pointer: the input state (touches, simulated mouse) and the UI events of clicks, holds, taps, drags and pinches.
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -47,11 +47,14 @@ namespace UnityEngine
             events?.Invoke();
         }
 
-        // Clicks the UI object at a path below an enabled Canvas: presses in one frame, releases in the next, at the
-        // centre of its rectangle on the screen. False when it is missing, inactive, handles no pointer event, or
-        // its click goes to a control that is not interactable.
-        internal static bool Click(string path)
+        // A finger on the UI object at a path below an enabled Canvas, at the centre of its rectangle on the screen:
+        // pressed in one frame, held down for the seconds, released in the next frame. The press goes to what the
+        // raycast finds topmost there. False when the object is missing, inactive, handles no pointer event, its
+        // click goes to a control that is not interactable, or something else covers that point: then blockedBy
+        // names what is on top ("nothing" when no UI is there), and nothing is pressed.
+        internal static bool Touch(string path, float seconds, out string blockedBy)
         {
+            blockedBy = null;
             if (!CanRun()) return false;
             GameObject go = FindUI(path);
             if (go == null || !go.activeInHierarchy) return false;
@@ -60,8 +63,17 @@ namespace UnityEngine
             Selectable control = click != null ? click.GetComponent<Selectable>() : null;
             if (control != null && !control.IsInteractable()) return false;
             Vector2 p = ScreenPointOf(go);
-            Frame(() => Press(p, go), One(p, TouchPhase.Began));
-            Frame(() => Release(p, go), One(p, TouchPhase.Ended));
+            GameObject top = RaycastAt(new PointerEventData(EventSystem.current) { position = p }).gameObject;
+            Transform t = top != null ? top.transform : null;
+            while (t != null && t != go.transform) t = t.parent;
+            if (t == null)
+            {
+                blockedBy = top != null ? top.name : "nothing";
+                return false;
+            }
+            Frame(() => Press(p), One(p, TouchPhase.Began));
+            for (int i = seconds > 0f ? Frames(seconds) : 0; i > 0; i--) Frame(null, null);
+            Frame(() => Release(p), One(p, TouchPhase.Ended));
             Frame(null, null);
             return true;
         }
@@ -92,8 +104,8 @@ namespace UnityEngine
                 Vector3 s = cam.WorldToScreenPoint(box.transform.TransformPoint(box.center));
                 if (s.z <= 0f || s.x < 0f || s.y < 0f || s.x >= Screen.width || s.y >= Screen.height) continue;
                 Vector2 p = new Vector2(s.x, s.y);
-                Frame(() => Press(p, null), One(p, TouchPhase.Began));
-                Frame(() => Release(p, null), One(p, TouchPhase.Ended));
+                Frame(() => Press(p), One(p, TouchPhase.Began));
+                Frame(() => Release(p), One(p, TouchPhase.Ended));
                 Frame(null, null);
                 return true;
             }
@@ -106,7 +118,7 @@ namespace UnityEngine
         {
             if (!CanRun()) return false;
             int n = Frames(seconds);
-            Frame(() => Press(from, null), One(from, TouchPhase.Began));
+            Frame(() => Press(from), One(from, TouchPhase.Began));
             Vector2 last = from;
             for (int i = 1; i <= n; i++)
             {
@@ -114,7 +126,7 @@ namespace UnityEngine
                 Frame(() => Move(p), One(p, p == last ? TouchPhase.Stationary : TouchPhase.Moved));
                 last = p;
             }
-            Frame(() => Release(to, null), One(to, TouchPhase.Ended));
+            Frame(() => Release(to), One(to, TouchPhase.Ended));
             Frame(null, null);
             return true;
         }
@@ -211,9 +223,8 @@ namespace UnityEngine
         }
 
         // The topmost UI object under the point, from the current EventSystem's raycast (none without one).
-        static RaycastResult RaycastAt(PointerEventData data, GameObject forced)
+        static RaycastResult RaycastAt(PointerEventData data)
         {
-            if (forced != null) return new RaycastResult { gameObject = forced, screenPosition = data.position };
             EventSystem es = EventSystem.current;
             if (es == null) return new RaycastResult();
             var results = new List<RaycastResult>();
@@ -221,11 +232,11 @@ namespace UnityEngine
             return results.Count > 0 ? results[0] : new RaycastResult();
         }
 
-        static void Press(Vector2 p, GameObject forced)
+        static void Press(Vector2 p)
         {
             var data = new PointerEventData(EventSystem.current) { position = p, pressPosition = p, eligibleForClick = true };
             s_pointer = data;
-            data.pointerCurrentRaycast = data.pointerPressRaycast = RaycastAt(data, forced);
+            data.pointerCurrentRaycast = data.pointerPressRaycast = RaycastAt(data);
             GameObject over = data.pointerCurrentRaycast.gameObject;
             Hover(data, over);
             if (over == null) return;
@@ -241,7 +252,7 @@ namespace UnityEngine
             if (data == null) return;
             data.delta = p - data.position;
             data.position = p;
-            data.pointerCurrentRaycast = RaycastAt(data, null);
+            data.pointerCurrentRaycast = RaycastAt(data);
             Hover(data, data.pointerCurrentRaycast.gameObject);
             if (data.pointerDrag == null) return;
             if (!data.dragging && (p - data.pressPosition).sqrMagnitude >= DragThreshold * DragThreshold)
@@ -260,14 +271,14 @@ namespace UnityEngine
             Execute<IDragHandler>(data.pointerDrag, data, (h, d) => h.OnDrag(d));
         }
 
-        static void Release(Vector2 p, GameObject forced)
+        static void Release(Vector2 p)
         {
             PointerEventData data = s_pointer;
             s_pointer = null;
             if (data == null) return;
             data.delta = p - data.position;
             data.position = p;
-            data.pointerCurrentRaycast = RaycastAt(data, forced);
+            data.pointerCurrentRaycast = RaycastAt(data);
             GameObject over = data.pointerCurrentRaycast.gameObject;
             Execute<IPointerUpHandler>(data.pointerPress, data, (h, d) => h.OnPointerUp(d));
             GameObject click = over != null ? GetEventHandler<IPointerClickHandler>(over) : null;
