@@ -1,13 +1,14 @@
 // Stand-in for the Unity engine (UnityEngine): Quaternion, rotations in Unity's left-handed space.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
     [Serializable]
     public partial struct Quaternion : IEquatable<Quaternion>
     {
-        public const float kEpsilon = 0.000001f;
+        // How close to (anti)parallel two unit directions must be for FromToRotation to treat them as such.
+        const float Parallel = 1e-6f;
+
         public float x, y, z, w;
 
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
@@ -30,27 +31,24 @@ namespace UnityEngine
                 v.z + q.w * tz + (q.x * ty - q.y * tx));
         }
 
-        public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+        static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
-        // Unity compares rotations: equal when the dot product is within 1e-6 of one.
-        public static bool operator ==(Quaternion lhs, Quaternion rhs) => Dot(lhs, rhs) > 1f - kEpsilon;
-        public static bool operator !=(Quaternion lhs, Quaternion rhs) => !(lhs == rhs);
-
+        // The conjugate over the squared length; identity for the zero quaternion.
         public static Quaternion Inverse(Quaternion rotation)
         {
-            float n = Dot(rotation, rotation);
-            if (n < Mathf.Epsilon) return identity;
-            return new Quaternion(-rotation.x / n, -rotation.y / n, -rotation.z / n, rotation.w / n);
+            float lengthSq = Dot(rotation, rotation);
+            if (lengthSq == 0f) return identity;
+            return new Quaternion(-rotation.x / lengthSq, -rotation.y / lengthSq, -rotation.z / lengthSq, rotation.w / lengthSq);
         }
 
+        // Scaled to unit length; the zero quaternion becomes identity.
         public static Quaternion Normalize(Quaternion q)
         {
-            float mag = (float)Math.Sqrt(Dot(q, q));
-            if (mag < Mathf.Epsilon) return identity;
-            return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
+            float lengthSq = Dot(q, q);
+            if (lengthSq == 0f) return identity;
+            float scale = 1f / (float)Math.Sqrt(lengthSq);
+            return new Quaternion(q.x * scale, q.y * scale, q.z * scale, q.w * scale);
         }
-        public void Normalize() { this = Normalize(this); }
-        public Quaternion normalized => Normalize(this);
 
         public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
@@ -90,7 +88,6 @@ namespace UnityEngine
                 }
                 return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
             }
-            set { this = Euler(value); }
         }
 
         static float Wrap(double radians)
@@ -105,8 +102,8 @@ namespace UnityEngine
             Vector3 a = fromDirection.normalized, b = toDirection.normalized;
             if (a.sqrMagnitude == 0f || b.sqrMagnitude == 0f) return identity;
             float d = Vector3.Dot(a, b);
-            if (d >= 1f - kEpsilon) return identity;
-            if (d <= -1f + kEpsilon)
+            if (d >= 1f - Parallel) return identity;
+            if (d <= -1f + Parallel)
             {
                 Vector3 axis = Vector3.Cross(a, Math.Abs(a.x) < 0.9f ? Vector3.right : Vector3.up).normalized;
                 return new Quaternion(axis.x, axis.y, axis.z, 0f);
@@ -174,12 +171,6 @@ namespace UnityEngine
 
         public bool Equals(Quaternion other) => x == other.x && y == other.y && z == other.z && w == other.w;
         public override bool Equals(object other) => other is Quaternion q && Equals(q);
-        public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
-
-        public override string ToString()
-        {
-            var c = CultureInfo.InvariantCulture;
-            return "(" + x.ToString("F5", c) + ", " + y.ToString("F5", c) + ", " + z.ToString("F5", c) + ", " + w.ToString("F5", c) + ")";
-        }
+        public override int GetHashCode() => HashCode.Combine(x, y, z, w);
     }
 }

@@ -3,9 +3,7 @@ namespace UnityEngine
 {
     public static partial class Random
     {
-        static System.Random rng = new System.Random();
-
-        public static void InitState(int seed) { rng = new System.Random(seed); }
+        static readonly System.Random rng = new System.Random();
 
         // In [0, 1], both ends included, as Unity's value is.
         public static float value => rng.NextInt64(0, (1L << 24) + 1) / (float)(1 << 24);

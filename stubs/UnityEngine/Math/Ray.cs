@@ -1,19 +1,13 @@
-// Stand-in for the Unity engine (UnityEngine): Ray, an origin and a unit direction.
-using System;
-
+// Stand-in for the Unity engine (UnityEngine): Ray, a starting point and a unit direction.
 namespace UnityEngine
 {
     public partial struct Ray
     {
-        Vector3 m_Origin, m_Direction;
+        readonly Vector3 start, heading;
 
-        public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
+        public Ray(Vector3 origin, Vector3 direction) { start = origin; heading = direction.normalized; }
 
-        public Vector3 origin { get => m_Origin; set => m_Origin = value; }
-        public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
-
-        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
-
-        public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
+        public Vector3 origin => start;
+        public Vector3 direction => heading;
     }
 }

@@ -7,33 +7,37 @@ namespace UnityEngine
     [Serializable]
     public partial struct Vector2 : IEquatable<Vector2>
     {
-        public const float kEpsilon = 0.00001f;
+        // Shorter than this a vector has no direction, and two vectors this close count as the same.
+        const float Tiny = 1e-5f;
+
         public float x, y;
 
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public static Vector2 zero => new Vector2(0f, 0f);
-        public static Vector2 one => new Vector2(1f, 1f);
         public static Vector2 up => new Vector2(0f, 1f);
-        public static Vector2 down => new Vector2(0f, -1f);
-        public static Vector2 left => new Vector2(-1f, 0f);
-        public static Vector2 right => new Vector2(1f, 0f);
 
         public float sqrMagnitude => x * x + y * y;
-        public float magnitude => (float)Math.Sqrt(x * x + y * y);
-        public Vector2 normalized { get { var v = this; v.Normalize(); return v; } }
+        public float magnitude => (float)Math.Sqrt(sqrMagnitude);
 
-        public void Set(float newX, float newY) { x = newX; y = newY; }
-        public void Normalize()
+        // The unit vector along this one; zero for a vector too short to have a direction.
+        public Vector2 normalized
         {
-            float mag = magnitude;
-            this = mag > kEpsilon ? this / mag : zero;
+            get
+            {
+                float length = magnitude;
+                if (length <= Tiny) return zero;
+                return new Vector2(x / length, y / length);
+            }
         }
 
-        public static float Dot(Vector2 lhs, Vector2 rhs) => lhs.x * rhs.x + lhs.y * rhs.y;
-        public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-        public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) => new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
+        public void Set(float newX, float newY) { x = newX; y = newY; }
+
+        public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return a + (b - a) * t;
+        }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
@@ -42,8 +46,8 @@ namespace UnityEngine
         public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 
-        // Unity's == is approximate: the difference must be shorter than 1e-5.
-        public static bool operator ==(Vector2 lhs, Vector2 rhs) => (lhs - rhs).sqrMagnitude < kEpsilon * kEpsilon;
+        // == is approximate in Unity: two points closer than Tiny are equal. Equals stays exact.
+        public static bool operator ==(Vector2 lhs, Vector2 rhs) => (lhs - rhs).magnitude < Tiny;
         public static bool operator !=(Vector2 lhs, Vector2 rhs) => !(lhs == rhs);
 
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
@@ -51,14 +55,9 @@ namespace UnityEngine
 
         public bool Equals(Vector2 other) => x == other.x && y == other.y;
         public override bool Equals(object other) => other is Vector2 v && Equals(v);
-        public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2);
+        public override int GetHashCode() => HashCode.Combine(x, y);
 
-        public override string ToString() => ToString(null);
-        public string ToString(string format)
-        {
-            if (string.IsNullOrEmpty(format)) format = "F2";
-            var c = CultureInfo.InvariantCulture;
-            return "(" + x.ToString(format, c) + ", " + y.ToString(format, c) + ")";
-        }
+        // Two decimals, invariant culture: "(1.00, 2.50)".
+        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
     }
 }
