@@ -108,10 +108,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                {
-                    if (needed != null && needed != type && GetComponent(needed) == null) AddComponent(needed);
-                }
+                if (req.needed != null && req.needed != type && GetComponent(req.needed) == null) AddComponent(req.needed);
             }
             if (typeof(Transform).IsAssignableFrom(type))
             {
