@@ -1,7 +1,8 @@
 // Stand-in for the channel's task server: it answers zUserData.PostTaskRequest on this machine.
 // GET /channel_task?token=T&sign=S: S must be the HMAC-SHA256 of T (lowercase hex) keyed by the secret that
 // zUtils.GenToken uses; then 200 {"state":"succ","scheme":"","url":<return link>,"btn":..}, otherwise
-// 403 {"state":"error"}. Usage: TaskServer [--port N] [--secret S] [--return URL]
+// 403 {"state":"error"}. The return link is only handed to the game (its OpenURL logs it); nothing here serves it.
+// Usage: TaskServer [--port N] [--secret S] [--return URL]
 using System;
 using System.Net;
 using System.Security.Cryptography;
@@ -65,10 +66,6 @@ public sealed class TaskServer : IDisposable
         {
             string url = mReturnUrl + (mReturnUrl.Contains("?") ? "&" : "?") + "token=" + Uri.EscapeDataString(token);
             body = "{\"state\":\"succ\",\"scheme\":\"\",\"url\":\"" + url + "\",\"btn\":\"Back to the channel\"}";
-        }
-        else if (context.Request.Url.AbsolutePath == "/return")
-        {
-            body = "{\"state\":\"done\"}";
         }
         else
         {

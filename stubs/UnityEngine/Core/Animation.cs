@@ -45,11 +45,6 @@ namespace UnityEngine
             return m_parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
         }
 
-        internal object GetParameter(string name)
-        {
-            return m_parameters.TryGetValue(name, out object v) ? v : null;
-        }
-
         public void Update(float deltaTime)
         {
         }

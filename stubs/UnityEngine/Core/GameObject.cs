@@ -301,11 +301,6 @@ namespace UnityEngine
             return Array.IndexOf(s_layerNames, layerName);
         }
 
-        internal static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < s_layerNames.Length ? s_layerNames[layer] : "";
-        }
-
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

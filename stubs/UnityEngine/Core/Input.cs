@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         static readonly bool[] s_held = new bool[3];
         static readonly bool[] s_up = new bool[3];
-        static readonly bool[] s_down = new bool[3];
         static Touch[] s_touches = new Touch[0];
 
         public static Vector3 mousePosition { get; internal set; }
@@ -36,17 +35,12 @@ namespace UnityEngine
             return button >= 0 && button < 3 && s_up[button];
         }
 
-        internal static bool GetMouseButtonDown(int button)
-        {
-            return button >= 0 && button < 3 && s_down[button];
-        }
-
         // Player API hooks: press or release a mouse button this frame; set the touches of this frame.
         internal static void SetMouseButton(int button, bool pressed)
         {
             if (s_held[button] == pressed) return;
             s_held[button] = pressed;
-            if (pressed) s_down[button] = true; else s_up[button] = true;
+            if (!pressed) s_up[button] = true;
         }
 
         internal static void SetTouches(Touch[] value)
@@ -54,10 +48,10 @@ namespace UnityEngine
             s_touches = value ?? new Touch[0];
         }
 
-        // Player loop hook, at the end of a frame: the Down/Up flags last one frame.
+        // Player loop hook, at the end of a frame: a release shows in GetMouseButtonUp for one frame.
         internal static void EndFrame()
         {
-            for (int i = 0; i < 3; i++) { s_up[i] = false; s_down[i] = false; }
+            for (int i = 0; i < 3; i++) s_up[i] = false;
         }
     }
 }

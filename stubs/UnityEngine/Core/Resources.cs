@@ -36,21 +36,16 @@ namespace UnityEngine
 
     public static class Resources
     {
-        static string s_root;
         static Dictionary<string, string> s_index; // lower-case relative path with its extension -> file
         static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
 
         // What each extension loads as, in the order they are tried.
         static readonly string[] s_extensions = { ".prefab.json", ".json", ".txt", ".bytes", ".png", ".jpg", ".wav", ".mp3", ".ogg", ".mat" };
 
-        // Turns a prefab description file (<path>.prefab.json) into an asset hierarchy (file, name).
-        internal static Func<string, string, GameObject> s_prefabLoader = PrefabLoader.Load;
-
-        // The Resources folder; the host or tests may point it elsewhere.
-        internal static string root
+        // The Resources folder, copied next to the assemblies.
+        static string Root
         {
-            get { return s_root ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }
-            set { s_root = value; s_index = null; s_cache.Clear(); }
+            get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
         }
 
         public static Object Load(string path)
@@ -104,7 +99,7 @@ namespace UnityEngine
         {
             if (s_index != null) return s_index;
             s_index = new Dictionary<string, string>();
-            string dir = root;
+            string dir = Root;
             if (!Directory.Exists(dir)) return s_index;
             foreach (string file in Directory.EnumerateFiles(dir, "*", SearchOption.AllDirectories))
             {
@@ -120,7 +115,7 @@ namespace UnityEngine
             switch (ext)
             {
                 case ".prefab.json":
-                    asset = s_prefabLoader != null ? s_prefabLoader(file, name) : null;
+                    asset = PrefabLoader.Load(file, name);
                     break;
                 case ".json":
                 case ".txt":
@@ -158,7 +153,7 @@ namespace UnityEngine
             return new Texture2D(w, h);
         }
 
-        // A material file may hold a JSON object of property values: numbers or arrays of up to four numbers.
+        // A material file may hold a JSON object of float property values.
         static Material ReadMaterial(string file)
         {
             Material m = new Material();
@@ -170,20 +165,7 @@ namespace UnityEngine
                 {
                     foreach (JsonProperty p in doc.RootElement.EnumerateObject())
                     {
-                        if (p.Value.ValueKind == JsonValueKind.Number)
-                        {
-                            m.SetFloat(p.Name, p.Value.GetSingle());
-                        }
-                        else if (p.Value.ValueKind == JsonValueKind.Array)
-                        {
-                            float[] v = new float[4];
-                            int i = 0;
-                            foreach (JsonElement e in p.Value.EnumerateArray())
-                            {
-                                if (i < 4) v[i++] = e.GetSingle();
-                            }
-                            m.SetVector(p.Name, new Vector4(v[0], v[1], v[2], v[3]));
-                        }
+                        if (p.Value.ValueKind == JsonValueKind.Number) m.SetFloat(p.Name, p.Value.GetSingle());
                     }
                 }
             }

@@ -5,6 +5,5 @@ namespace UnityEngine.EventSystems
     {
         public GameObject gameObject { get; set; }
         public Vector2 screenPosition { get; set; }
-        public bool isValid { get { return gameObject != null; } }
     }
 }

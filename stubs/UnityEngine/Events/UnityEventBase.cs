@@ -19,13 +19,6 @@ namespace UnityEngine.Events
             m_snapshot = null;
         }
 
-        // Removes every registration of the delegate (same target and method).
-        private protected void RemoveCall(Delegate call)
-        {
-            if (call == null) return;
-            if (m_calls.RemoveAll(c => c.Equals(call)) > 0) m_snapshot = null;
-        }
-
         private protected Delegate[] Calls
         {
             get { return m_snapshot ??= m_calls.ToArray(); }
