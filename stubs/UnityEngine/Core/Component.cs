@@ -96,7 +96,7 @@ namespace UnityEngine
             if (routine == null) return null;
             if (m_gameObject == null || !m_gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
+                Debug.LogError("StartCoroutine: " + name + " is not active, so the coroutine does not run");
                 return null;
             }
             Coroutine co = new Coroutine(this, routine);

@@ -17,7 +17,7 @@ namespace UnityEngine
 
         internal static Object Clone(Object original, Transform parent, bool worldPositionStays)
         {
-            if (!Object.IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (!Object.IsAlive(original)) throw new ArgumentException("Instantiate: the original is null or destroyed");
             GameObject go = original as GameObject ?? (original as Component)?.gameObject;
             if (go == null)
             {

@@ -77,7 +77,7 @@ namespace UnityEngine
         public static void Destroy(Object obj)
         {
             if (!IsAlive(obj) || s_pendingDestroy.Contains(obj)) return;
-            if (obj is Transform) { Debug.LogError("Destroying the Transform component is not allowed."); return; }
+            if (obj is Transform) { Debug.LogError("Destroy: a Transform goes only with its GameObject"); return; }
             s_pendingDestroy.Add(obj);
         }
 

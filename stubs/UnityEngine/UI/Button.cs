@@ -9,19 +9,19 @@ namespace UnityEngine.UI
         public class ButtonClickedEvent : UnityEvent { }
 
         // Not serialized: a clone gets its own event with no listeners (the code adds them at run time).
-        ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        ButtonClickedEvent m_clicked = new ButtonClickedEvent();
 
         public ButtonClickedEvent onClick
         {
-            get { return m_OnClick; }
-            set { m_OnClick = value; }
+            get { return m_clicked; }
+            set { m_clicked = value; }
         }
 
         // A click raises onClick only while the button is active and interactable, as in Unity.
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             if (!IsActive() || !IsInteractable()) return;
-            m_OnClick.Invoke();
+            m_clicked.Invoke();
         }
     }
 }

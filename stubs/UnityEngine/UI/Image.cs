@@ -3,13 +3,13 @@ namespace UnityEngine.UI
 {
     public class Image : Graphic
     {
-        [SerializeField] float m_FillAmount = 1f;
+        [SerializeField] float m_filled = 1f;
 
         // Clamped to 0..1 as in Unity.
         public float fillAmount
         {
-            get { return m_FillAmount; }
-            set { m_FillAmount = Mathf.Clamp01(value); }
+            get { return m_filled; }
+            set { m_filled = Mathf.Clamp01(value); }
         }
     }
 }

@@ -3,12 +3,12 @@ namespace UnityEngine.UI
 {
     public class InputField : Selectable
     {
-        [SerializeField] string m_Text = "";
+        [SerializeField] string m_typed = "";
 
         public string text
         {
-            get { return m_Text; }
-            set { m_Text = value ?? ""; }
+            get { return m_typed; }
+            set { m_typed = value ?? ""; }
         }
     }
 }

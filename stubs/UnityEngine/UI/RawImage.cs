@@ -3,20 +3,20 @@ namespace UnityEngine.UI
 {
     public class RawImage : Graphic
     {
-        [SerializeField] Texture m_Texture;
+        [SerializeField] Texture m_shown;
 
         public Texture texture
         {
-            get { return m_Texture; }
-            set { m_Texture = value; }
+            get { return m_shown; }
+            set { m_shown = value; }
         }
 
         // Sizes the rectangle to the texture's pixel size, as Unity does (nothing happens without a texture).
         public override void SetNativeSize()
         {
             RectTransform rt = rectTransform;
-            if (m_Texture == null || rt == null) return;
-            rt.sizeDelta = new Vector2(m_Texture.width, m_Texture.height);
+            if (m_shown == null || rt == null) return;
+            rt.sizeDelta = new Vector2(m_shown.width, m_shown.height);
         }
     }
 }

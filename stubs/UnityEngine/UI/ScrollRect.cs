@@ -9,26 +9,26 @@ namespace UnityEngine.UI
     // zCenterOnChild); a drag does not scroll it.
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
-        [SerializeField] RectTransform m_Content;
-        [SerializeField] RectTransform m_Viewport;
-        [SerializeField] Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
+        [SerializeField] RectTransform m_contentRect;
+        [SerializeField] RectTransform m_viewRect;
+        [SerializeField] Vector2 m_scrolledTo = new Vector2(0f, 1f);
 
         public RectTransform content
         {
-            get { return m_Content; }
-            set { m_Content = value; }
+            get { return m_contentRect; }
+            set { m_contentRect = value; }
         }
 
         public RectTransform viewport
         {
-            get { return m_Viewport; }
-            set { m_Viewport = value; }
+            get { return m_viewRect; }
+            set { m_viewRect = value; }
         }
 
         public Vector2 normalizedPosition
         {
-            get { return m_NormalizedPosition; }
-            set { m_NormalizedPosition = value; }
+            get { return m_scrolledTo; }
+            set { m_scrolledTo = value; }
         }
 
         public virtual void OnBeginDrag(PointerEventData eventData) { }

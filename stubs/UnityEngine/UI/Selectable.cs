@@ -7,17 +7,17 @@ namespace UnityEngine.UI
     // up the hierarchy); it draws no transition, so it does nothing with them.
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
     {
-        [SerializeField] bool m_Interactable = true;
+        [SerializeField] bool m_canInteract = true;
 
         public bool interactable
         {
-            get { return m_Interactable; }
-            set { m_Interactable = value; }
+            get { return m_canInteract; }
+            set { m_canInteract = value; }
         }
 
         public virtual bool IsInteractable()
         {
-            return m_Interactable;
+            return m_canInteract;
         }
 
         public virtual void OnPointerDown(PointerEventData eventData) { }

@@ -3,20 +3,20 @@ namespace UnityEngine.UI
 {
     public class Slider : Selectable
     {
-        [SerializeField] float m_Value;
-        [SerializeField] RectTransform m_FillRect;
+        [SerializeField] float m_amount;
+        [SerializeField] RectTransform m_fillShown;
 
         // The range is Unity's default 0..1; a value outside it is clamped, as Unity does.
         public float value
         {
-            get { return m_Value; }
-            set { m_Value = Mathf.Clamp01(value); }
+            get { return m_amount; }
+            set { m_amount = Mathf.Clamp01(value); }
         }
 
         public RectTransform fillRect
         {
-            get { return m_FillRect; }
-            set { m_FillRect = value; }
+            get { return m_fillShown; }
+            set { m_fillShown = value; }
         }
     }
 }

@@ -5,28 +5,28 @@ namespace UnityEngine.UI
 {
     public class Text : Graphic
     {
-        [SerializeField] string m_Text = "";
-        [SerializeField] int m_FontSize = 14;
-        [SerializeField] TextAnchor m_Alignment = TextAnchor.UpperLeft;
+        [SerializeField] string m_shownText = "";
+        [SerializeField] int m_size = 14;
+        [SerializeField] TextAnchor m_anchor = TextAnchor.UpperLeft;
 
         static readonly Regex s_richTextTag = new Regex(@"</?(b|i|size|color|material|quad)(=[^>]*)?>");
 
         public string text
         {
-            get { return m_Text; }
-            set { m_Text = value ?? ""; }
+            get { return m_shownText; }
+            set { m_shownText = value ?? ""; }
         }
 
         public int fontSize
         {
-            get { return m_FontSize; }
-            set { m_FontSize = value; }
+            get { return m_size; }
+            set { m_size = value; }
         }
 
         public TextAnchor alignment
         {
-            get { return m_Alignment; }
-            set { m_Alignment = value; }
+            get { return m_anchor; }
+            set { m_anchor = value; }
         }
 
         // No font is rasterised: the width of the widest line is estimated, a full-width (CJK, kana, hangul,
@@ -37,10 +37,10 @@ namespace UnityEngine.UI
             get
             {
                 float widest = 0f;
-                foreach (string line in s_richTextTag.Replace(m_Text, "").Split('\n'))
+                foreach (string line in s_richTextTag.Replace(m_shownText, "").Split('\n'))
                 {
                     float w = 0f;
-                    foreach (char c in line) w += IsFullWidth(c) ? m_FontSize : m_FontSize * 0.5f;
+                    foreach (char c in line) w += IsFullWidth(c) ? m_size : m_size * 0.5f;
                     if (w > widest) widest = w;
                 }
                 return widest;

@@ -8,23 +8,23 @@ namespace UnityEngine.UI
     {
         public class ToggleEvent : UnityEvent<bool> { }
 
-        [SerializeField] bool m_IsOn;
-        [SerializeField] ToggleGroup m_Group;
-        [System.NonSerialized] ToggleGroup m_Listed; // the group this toggle is listed in while it is active
+        [SerializeField] bool m_on;
+        [SerializeField] ToggleGroup m_chosenGroup;
+        [System.NonSerialized] ToggleGroup m_listedIn; // the group this toggle is listed in while it is active
         // Not serialized: a clone gets its own event with no listeners.
-        ToggleEvent m_OnValueChanged = new ToggleEvent();
+        ToggleEvent m_changed = new ToggleEvent();
 
         public ToggleEvent onValueChanged
         {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
+            get { return m_changed; }
+            set { m_changed = value; }
         }
 
         // The group named in the prefab; without one, a ToggleGroup on the parent object (the tab bars' layout).
         public ToggleGroup group
         {
-            get { return m_Group != null ? m_Group : transform.parent != null ? transform.parent.GetComponent<ToggleGroup>() : null; }
-            set { m_Group = value; if (IsActive()) JoinGroup(); }
+            get { return m_chosenGroup != null ? m_chosenGroup : transform.parent != null ? transform.parent.GetComponent<ToggleGroup>() : null; }
+            set { m_chosenGroup = value; if (IsActive()) JoinGroup(); }
         }
 
         // As in Unity, setting a different value raises onValueChanged with it, whether code or a click sets it;
@@ -32,18 +32,18 @@ namespace UnityEngine.UI
         // the last one on stays on unless the group allows switching off (then onValueChanged(true) is raised).
         public bool isOn
         {
-            get { return m_IsOn; }
+            get { return m_on; }
             set
             {
-                if (m_IsOn == value) return;
-                m_IsOn = value;
-                ToggleGroup g = m_Listed;
-                if (g != null && g.IsActive() && IsActive() && (m_IsOn || (!g.AnyTogglesOn() && !g.allowSwitchOff)))
+                if (m_on == value) return;
+                m_on = value;
+                ToggleGroup g = m_listedIn;
+                if (g != null && g.IsActive() && IsActive() && (m_on || (!g.AnyOn() && !g.allowSwitchOff)))
                 {
-                    m_IsOn = true;
-                    g.NotifyToggleOn(this);
+                    m_on = true;
+                    g.TurnOthersOff(this);
                 }
-                m_OnValueChanged.Invoke(m_IsOn);
+                m_changed.Invoke(m_on);
             }
         }
 
@@ -60,17 +60,17 @@ namespace UnityEngine.UI
 
         void OnDisable()
         {
-            if (m_Listed != null) m_Listed.Unregister(this);
-            m_Listed = null;
+            if (m_listedIn != null) m_listedIn.Leave(this);
+            m_listedIn = null;
         }
 
         void JoinGroup()
         {
-            if (m_Listed != null) m_Listed.Unregister(this);
-            m_Listed = group;
-            if (m_Listed == null) return;
-            m_Listed.Register(this);
-            if (m_IsOn) m_Listed.NotifyToggleOn(this);
+            if (m_listedIn != null) m_listedIn.Leave(this);
+            m_listedIn = group;
+            if (m_listedIn == null) return;
+            m_listedIn.Join(this);
+            if (m_on) m_listedIn.TurnOthersOff(this);
         }
     }
 }

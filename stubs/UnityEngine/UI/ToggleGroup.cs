@@ -7,51 +7,46 @@ namespace UnityEngine.UI
     // The active toggles of the group list themselves here (see Toggle.group).
     public class ToggleGroup : UIBehaviour
     {
-        [SerializeField] bool m_AllowSwitchOff;
-        readonly List<Toggle> m_Toggles = new List<Toggle>();
+        [SerializeField] bool m_allOffAllowed;
+        readonly List<Toggle> m_members = new List<Toggle>();
 
         public bool allowSwitchOff
         {
-            get { return m_AllowSwitchOff; }
-            set { m_AllowSwitchOff = value; }
+            get { return m_allOffAllowed; }
+            set { m_allOffAllowed = value; }
         }
 
-        internal void Register(Toggle toggle)
+        internal void Join(Toggle toggle)
         {
-            if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle);
+            if (!m_members.Contains(toggle)) m_members.Add(toggle);
         }
 
-        internal void Unregister(Toggle toggle)
+        internal void Leave(Toggle toggle)
         {
-            m_Toggles.Remove(toggle);
+            m_members.Remove(toggle);
         }
 
         // Turns every other toggle of the group off (each raises its onValueChanged(false)).
-        public void NotifyToggleOn(Toggle toggle)
+        internal void TurnOthersOff(Toggle toggle)
         {
-            foreach (Toggle t in m_Toggles.ToArray())
+            foreach (Toggle t in m_members.ToArray())
             {
                 if (t != toggle) t.isOn = false;
             }
         }
 
-        public bool AnyTogglesOn()
+        internal bool AnyOn()
         {
-            return m_Toggles.Exists(t => t.isOn);
-        }
-
-        void Start()
-        {
-            EnsureValidState();
+            return m_members.Exists(t => t.isOn);
         }
 
         // As in Unity when the group starts: with none on (and switching off not allowed) the first is turned on;
         // with several on, only the first stays on.
-        public void EnsureValidState()
+        void Start()
         {
-            if (!m_AllowSwitchOff && !AnyTogglesOn() && m_Toggles.Count != 0) m_Toggles[0].isOn = true;
-            Toggle first = m_Toggles.Find(t => t.isOn);
-            foreach (Toggle t in m_Toggles.ToArray())
+            if (!m_allOffAllowed && !AnyOn() && m_members.Count != 0) m_members[0].isOn = true;
+            Toggle first = m_members.Find(t => t.isOn);
+            foreach (Toggle t in m_members.ToArray())
             {
                 if (t != first && t.isOn) t.isOn = false;
             }
