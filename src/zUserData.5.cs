@@ -30,8 +30,8 @@ public partial class zUserData
 	
 	public void OnChannelTask(string token)
 	{
-		Debug.Log("channel task begins");
 		ClearChnTask();
+		Debug.Log("channel task begins");
 		m_ChannelTaskToken = token;
 		m_ChannelTaskStartTime = zTimeUtil.GetNowUtcTime();
 		m_ChannelTaskFinishTime = m_ChannelTaskStartTime + zConfig.channel_task_duration;

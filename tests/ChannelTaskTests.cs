@@ -12,16 +12,11 @@ public class ChannelTaskTests
         return game.Start("--local-time", "--skip-guide");
     }
 
-    static string LogOf(HostRun game)
-    {
-        lock (game.Log) return game.Log.ToString();
-    }
-
     // The 15 s countdown, then frames until the server's answer (which takes real time) is handled.
     static string ScreenAfterAnswer(HostRun game, string state)
     {
         game.Send("wait 16");
-        for (int i = 0; i < 100 && !LogOf(game).Contains("channel task checked: " + state); i++) game.Send("wait 1");
+        for (int i = 0; i < 100 && !game.LogText().Contains("channel task checked: " + state); i++) game.Send("wait 1");
         return game.Send("screen");
     }
 
@@ -35,7 +30,7 @@ public class ChannelTaskTests
         Assert.Equal("ok\n", game.Send("click RC/waiburenwu/Btn_OK"));
         Assert.DoesNotContain("waiburenwu", game.Send("screen"));
         game.Quit();
-        Assert.Contains("Application.OpenURL: http://127.0.0.1:47231/return?token=tk42", LogOf(game));
+        Assert.Contains("Application.OpenURL: http://127.0.0.1:47231/return?token=tk42", game.LogText());
         Assert.Equal("", game.Save().GetProperty("chn_task").GetProperty("token").GetString());
     }
 

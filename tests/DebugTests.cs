@@ -55,6 +55,8 @@ public class DebugTests
         Assert.Contains("not in any farm", game.Send("screen"));
         Run(game, 3, "777");    // the panel still works after the exception
         Assert.Contains("Text \"777\"", game.Send("screen"));
-        Assert.Contains("FormatException", game.Log.ToString());
+        for (int i = 0; i < 100 && !game.LogText().Contains("FormatException"); i++)
+            System.Threading.Thread.Sleep(50); // the log arrives a little later than the screen
+        Assert.Contains("FormatException", game.LogText());
     }
 }

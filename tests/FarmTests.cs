@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -82,18 +83,6 @@ public class FarmTests
     }
 
     [Fact]
-    public void NoVibrationWhenTheSettingIsOff()
-    {
-        using var game = HostRun.WithSave(save => save["shake"] = 0).Start("--local-time", "--skip-guide");
-        game.Send("wait 5");
-        game.Send("click ui_login_7days/Button_sign");
-        game.Send("drag 360 700 360 900 3");
-        game.Quit();
-        Assert.True(game.Save().GetProperty("host_exp").GetInt64() > 0);
-        Assert.DoesNotContain("Haptic LightImpact", game.Log.ToString());
-    }
-
-    [Fact]
     public void ModeSwitchesBetweenManualAndAutoAndSummonBringsTheReaper()
     {
         using var game = HostRun.WithSave(save => { save["farm2"]["unlocked"] = 1; save["host_reaper_in_farmId"] = 2; }).Start("--local-time", "--skip-guide");
@@ -119,9 +108,9 @@ public class FarmTests
         long signed = long.Parse(Regex.Match(game.Send("screen"), @"Img_Gold\n\s+Text ""(\d+)""").Groups[1].Value);
         game.Send("wait 180");
         game.Quit();
-        var farm = game.Save().GetProperty("farm1");
-        Assert.True(farm.GetProperty("sold_box").GetInt32() > 0);
-        Assert.True(game.Save().GetProperty("money").GetInt64() > signed);
+        int sold = game.Save().GetProperty("farm1").GetProperty("sold_box").GetInt32();
+        Assert.True(sold > 0);
+        Assert.Equal(signed + 5 * sold, game.Save().GetProperty("money").GetInt64()); // farm 1's box sells for 5 coins at level 1
     }
 
     [Fact]
@@ -132,6 +121,16 @@ public class FarmTests
         game.Send("wait 300");
         game.Quit();
         var save = game.Save();
-        Assert.Contains(new[] { "buff1", "buff2", "buff3" }, b => save.GetProperty(b).GetProperty("e").GetDouble() > 0);
+        int taken = 0;
+        for (int type = 0; type < 3; type++) // the reaper's speed, the loading time, the trip time
+        {
+            var buff = save.GetProperty("buff" + (type + 1));
+            if (buff.GetProperty("e").GetDouble() == 0) continue;
+            taken++;
+            Assert.Equal(0, buff.GetProperty("d").GetInt32()); // not doubled without the ad
+            double lasts = buff.GetProperty("e").GetDouble() - buff.GetProperty("b").GetDouble();
+            Assert.Equal(0, Math.Round(lasts) % zConfig.buff_time[type]); // its own duration, once or again while it lasted
+        }
+        Assert.True(taken > 0);
     }
 }

@@ -56,6 +56,12 @@ sealed class HostRun : IDisposable
         Assert.False(exception.Success, exception.Value);
     }
 
+    // What the game has logged so far (it arrives on a thread of its own).
+    public string LogText()
+    {
+        lock (Log) return Log.ToString();
+    }
+
     public JsonElement Save()
     {
         return JsonDocument.Parse(File.ReadAllText(Path.Combine(SaveFolder, "user_profile_4.dat"))).RootElement;

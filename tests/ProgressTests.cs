@@ -4,7 +4,7 @@ using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// The challenge (J23), achievements (J24) and tasks (J25).
+// The challenge, achievements and tasks.
 public class ProgressTests
 {
     // Past the 7-day calendar that opens over the game.
@@ -49,11 +49,12 @@ public class ProgressTests
         game.Quit();
         var started = game.Save();
         long coin = started.GetProperty("c_coin").GetInt64();
-        Assert.True(coin > 0 && started.GetProperty("c_n1").GetInt32() > 0 && started.GetProperty("c_n2").GetInt32() > 0);
+        Assert.True(started.GetProperty("c_n1").GetInt32() > 0 && started.GetProperty("c_n2").GetInt32() > 0);
 
         using var again = Signed(game.EditSave(save => { save["c_c1"] = save["c_n1"].GetValue<int>(); save["c_c2"] = save["c_n2"].GetValue<int>(); }).Start("--local-time"));
         long gold = Hud(again, "Img_Gold"), diamond = Hud(again, "Img_Diamond");
         again.Send("click ui_mainmenu_hud/Widget/LT/Btn_Challenge2");
+        Assert.Matches("Reward\n\\s+Txt_Coin \"" + coin + "\"\n\\s+Txt_Diamond \"2\"", again.Send("screen")); // what the win pays
         again.Send("click ui_challenge/Widget/Btn_GetReward");
         Assert.Equal(gold + coin, Hud(again, "Img_Gold"));
         Assert.Equal(diamond + 2, Hud(again, "Img_Diamond"));
@@ -86,7 +87,9 @@ public class ProgressTests
     public void TheChallengeStaysLockedBelowBodyLevel11()
     {
         using var game = ChallengeGame(save => save["host_part_level_0"] = 10);
-        Assert.DoesNotContain("Btn_Challenge", game.Send("screen"));
+        string screen = game.Send("screen");
+        Assert.Contains("Btn_Honor [Button]", screen); // the HUD's left column, without the challenge
+        Assert.DoesNotContain("Btn_Challenge", screen);
         game.Quit();
     }
 

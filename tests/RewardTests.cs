@@ -151,6 +151,7 @@ public class RewardTests
             var buff = save.GetProperty(name);
             return buff.GetProperty("d").GetInt32() == 1 && buff.GetProperty("e").GetDouble() - buff.GetProperty("b").GetDouble() >= 120;
         });
+        game.Quit();
         Assert.Contains("[MSDK] showAd", game.Log.ToString());
     }
 
@@ -206,7 +207,7 @@ public class RewardTests
         game.Send("wait 5");
         Assert.Matches(@"day1\n.*\n.*\n\s+unsigned\n\s+text ""Coins""", game.Send("screen"));
         game.Send("click ui_login_7days/Button_sign");
-        Assert.True(Gold(game) > 0);
+        Assert.Equal(114, Gold(game)); // day 1: 600 s of a new farm 1's offline earnings
         game.Send("pause");
         game.Send("resume"); // Online() asks again the same day
         game.Send("wait 1");

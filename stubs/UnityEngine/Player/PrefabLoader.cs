@@ -8,7 +8,7 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    // The format is DESIGN's "Prefab descriptions": one node per GameObject (name, active, tag, layer, position,
+    // The format: one JSON node per GameObject (name, active, tag, layer, position,
     // rotation in Euler degrees, local scale, components, children); a component is a type name or an object
     // with "type" and member values. Object references are resolved once the whole tree is built.
     internal static class PrefabLoader
@@ -132,7 +132,7 @@ namespace UnityEngine
             }
         }
 
-        // Sets a field (its own name, or Unity's m_Name behind a property) or a property with a setter.
+        // Sets a field or a property with a setter, by its name.
         static bool SetMember(object target, Type type, string name, JsonElement value, GameObject root, string file)
         {
             FieldInfo f = FindField(type, name);
@@ -143,8 +143,6 @@ namespace UnityEngine
                 prop.SetValue(target, Convert(value, prop.PropertyType, root, file));
                 return true;
             }
-            f = name.Length > 0 ? FindField(type, "m_" + char.ToUpperInvariant(name[0]) + name.Substring(1)) : null;
-            if (f != null) { f.SetValue(target, Convert(value, f.FieldType, root, file)); return true; }
             return false;
         }
 
