@@ -4,7 +4,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The bonus offer dialog: shows the reason, the reward and its count, plays the rewarded ad on
-/// accept (when the offer can still take effect) and then runs the take-effect callback; cancel and close run the cancel callback.
+/// accept (when the offer can still take effect) and then runs the take-effect callback; cancel
+/// and close run the cancel callback.
 /// </summary>
 public class ui_encouragement : ui_base {
     Action mTakeEffectCallback;

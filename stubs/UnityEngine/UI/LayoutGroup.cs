@@ -23,18 +23,17 @@ namespace UnityEngine.UI
                 RectTransform row = child as RectTransform;
                 if (row == null || !child.gameObject.activeSelf) continue;
                 Rect size = row.rect;
-                Vector3 place = row.localPosition;
+                float z = row.localPosition.z;
                 if (Vertical)
                 {
-                    place = new Vector3(area.center.x - size.center.x, next - size.yMax, place.z);
+                    row.localPosition = new Vector3(area.center.x - size.center.x, next - size.yMax, z);
                     next -= size.height + spacing;
                 }
                 else
                 {
-                    place = new Vector3(next - size.xMin, area.center.y - size.center.y, place.z);
+                    row.localPosition = new Vector3(next - size.xMin, area.center.y - size.center.y, z);
                     next += size.width + spacing;
                 }
-                row.localPosition = place;
             }
         }
     }
