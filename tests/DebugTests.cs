@@ -27,6 +27,8 @@ public class DebugTests
     {
         using var game = TapDebugTenTimes("--local-time", "--skip-guide", "--debug");
         Assert.Contains("\"Debug Mode Open\"", game.Send("screen"));
+        game.Send("tap Farm1"); // on a farm the debug button lies beside the farm's own buttons
+        game.Send("wait 3");
         Assert.Equal("ok\n", game.Send("click ui_mainmenu_hud/DEBUG/Button_DebugCmd"));
         Run(game, 3, "5000");   // set coins
         Run(game, 23, "40");    // add experience
