@@ -155,14 +155,20 @@ public class UpgradeTests
     [Fact]
     public void AutoReapersAreBoughtInTurnThenAppearReapAndLevelUp()
     {
-        // The host reaper works in farm 2, so farm 1's camera is free and only the auto reaper reaps there.
-        using var game = Prepared(save => { save["money"] = 1000; save["farm2"]["unlocked"] = 1; save["host_reaper_in_farmId"] = 2; });
+        // The host reaper works in farm 2, so farm 1's camera is free and only the auto reapers reap there.
+        // 16776 coins: the four reapers (200, 900, 3500, 12000) and two level-ups (80, 96).
+        using var game = Prepared(save => { save["money"] = 16776; save["farm2"]["unlocked"] = 1; save["host_reaper_in_farmId"] = 2; });
         game.Send("click ui_mainmenu_hud/Widget/CB/Btn_Auto");
         game.Send("wait 1");
         Assert.Contains("Text \"Buy auto harvester 1 first\"", Click(game, Auto + "1/Btn_Buy"));
-        game.Send("click " + Auto + "0/Btn_Buy"); // 200 coins
+        game.Send("click " + Auto + "0/Btn_Buy");
         Assert.Equal("ok\n", game.Send("hold " + Auto + "0/Btn_LevelUp 1")); // held down: it levels up again and again
-        Assert.Contains("Text \"Not enough coins\"", Click(game, Auto + "1/Btn_Buy")); // 900 coins, of 624 left
+        game.Send("click " + Auto + "1/Btn_Buy");
+        game.Send("click " + Auto + "2/Btn_Buy");
+        Assert.StartsWith("blocked: ", game.Send("click " + Auto + "3/Btn_Buy")); // below the list's viewport
+        game.Send("drag 360 300 360 600 0.5"); // the list scrolls up
+        game.Send("click " + Auto + "3/Btn_Buy");
+        Assert.Contains("Text \"Not enough coins\"", Click(game, Auto + "3/Btn_LevelUp"));
         game.Send("click " + Props + "Btn_Close");
         game.Send("wait 1");
         game.Send("drag 100 600 600 600 1"); // pan to the new reaper at the field's left edge
@@ -173,9 +179,24 @@ public class UpgradeTests
         game.Send("wait 20");
         game.Quit();
         var save = game.Save();
-        Assert.Equal(3, Int(save, "farm1.auto0.lv")); // bought, then levelled up once at the long press and once at the release
-        Assert.Equal(0, Int(save, "farm1.auto1.lv"));
+        // the first bought, then levelled up once at the long press and once at the release
+        Assert.Equal(new[] { 3, 1, 1, 1 }, new[] { Int(save, "farm1.auto0.lv"), Int(save, "farm1.auto1.lv"), Int(save, "farm1.auto2.lv"), Int(save, "farm1.auto3.lv") });
         Assert.True(Int(save, "host_exp") > 0);
+    }
+
+    [Fact]
+    public void TheBottomBarCentresTheOpenFarmAndADragPicksTheFarmLeftAtItsCentre()
+    {
+        using var game = Prepared(save => { for (int farm = 2; farm <= 6; farm++) save["farm" + farm]["unlocked"] = 1; save["last_scene_id"] = 5; });
+        string bar = Props + "Img_BottomBar/Scroll View/Viewport/Content/farm_";
+        game.Send("click ui_mainmenu_hud/Widget/CB/Btn_BoxLevel");
+        game.Send("wait 1");
+        Assert.Equal("ok\n", game.Send("click " + bar + "5/ToggleItem"));
+        Assert.StartsWith("blocked: ", game.Send("click " + bar + "2/ToggleItem")); // off the screen's left edge
+        game.Send("drag 300 70 450 70 0.5"); // one item to the right: farm 4's
+        game.Send("wait 1");
+        Assert.Contains("Txt_Name \"Sunflower Seeds\"", game.Send("screen"));
+        game.Quit();
     }
 
     [Fact]

@@ -26,8 +26,9 @@ namespace UnityEngine
             if (s_quit) return;
             Install();
             if (s_paused) { Time.realtimeSinceStartup += FrameTime; return; }
-            Guard(PointerDriver.BeginFrame);
+            // The frame's time first: the touches and UI events act in it, as they do in Unity's own Update.
             Time.Advance(FrameTime);
+            Guard(PointerDriver.BeginFrame);
             // The behaviours that exist now; those created during the frame start in the next one.
             List<MonoBehaviour> frame = Behaviours(false);
             foreach (MonoBehaviour b in frame)

@@ -6,18 +6,20 @@ namespace UnityEngine.UI
 {
     // The hit test of the canvas on this object: each active Graphic that is a raycast target (and, since controls
     // here often have no image, each active Selectable on an object without a Graphic) whose rectangle holds the
-    // screen point, unless an ICanvasRaycastFilter on it or on a parent turns the point away. What lies below a
-    // nested Canvas is left to that canvas's own raycaster. Topmost first: a later object in the hierarchy is
-    // drawn over an earlier one (a parent under its children).
+    // screen point, unless an ICanvasRaycastFilter on it or on a parent turns the point away; a point off the screen
+    // hits nothing. What lies below a nested Canvas is left to that canvas's own raycaster. Topmost first: a later
+    // object in the hierarchy is drawn over an earlier one (a parent under its children).
     public class GraphicRaycaster : UIBehaviour
     {
         public void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             Canvas canvas = GetComponent<Canvas>();
             if (eventData == null || canvas == null || !canvas.m_isEnabled) return;
+            Vector2 sp = eventData.position;
+            if (sp.x < 0f || sp.y < 0f || sp.x > Screen.width || sp.y > Screen.height) return;
             Camera cam = EventCameraOf(canvas.gameObject);
             var hits = new List<RaycastResult>();
-            Collect(canvas.transform, canvas.transform, eventData.position, cam, hits);
+            Collect(canvas.transform, canvas.transform, sp, cam, hits);
             for (int i = hits.Count - 1; i >= 0; i--) resultAppendList.Add(hits[i]);
         }
 
