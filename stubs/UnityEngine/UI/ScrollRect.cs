@@ -116,7 +116,7 @@ namespace UnityEngine.UI
         // The finger's point in the viewport's space.
         Vector2 Finger(PointerEventData eventData)
         {
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(m_viewRect != null ? m_viewRect : m_contentRect, eventData.position, GraphicRaycaster.EventCameraOf(gameObject), out Vector2 local);
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(m_viewRect, eventData.position, GraphicRaycaster.EventCameraOf(gameObject), out Vector2 local);
             return local;
         }
     }
