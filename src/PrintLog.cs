@@ -16,7 +16,7 @@ public static class PrintLog
 
     public static void W(string s)
     {
-        if (bDebug)
+        if (bDebug && zUIMan.Instance() != null)
         {
             zUIMan.Instance().FlashTip(s);
         }

@@ -25,8 +25,7 @@ public class zData
             for (var i = 0; i < sound_suffix.Length; i++)
                 if (res.EndsWith(sound_suffix[i]))
                 {
-                    // Replace removes every occurrence, not only the trailing one.
-                    res = res.Replace(sound_suffix[i], "");
+                    res = res.Substring(0, res.Length - sound_suffix[i].Length);
                 }
         }
 
@@ -52,8 +51,7 @@ public class zData
             loop = _safe_read_int(jd, "loop", 0) == 1;
             volume = _safe_read_int(jd, "volume", 0);
             CorrectResPath();
-            // Entries without an id all get 0, and the second such entry makes mAllSoundInfo.Add
-            // throw.
+            // Entries without an id all get 0.
             id = _safe_read_int(jd, "id", 0);
             return true;
         }
@@ -99,9 +97,8 @@ public class zData
                 var si = new SoundInfo();
                 si.ReadJson(jd);
 
-                // Add throws on a repeated id, which stops the rest of the sound table from
-                // loading.
-                mAllSoundInfo.Add(si.id, si);
+                // A repeated id replaces the earlier entry.
+                mAllSoundInfo[si.id] = si;
             }
         });
 
@@ -128,9 +125,12 @@ public class zData
 
     public static JsonData GetData(string tableName, string id, string key)
     {
-        // LitJSON's indexer throws on a missing key rather than returning null, so this null check
-        // only covers entries holding JSON null.
-        var data = mDataRaw[tableName][id][key];
+        // LitJSON's indexer throws on a missing key, so each level is looked up before it is read.
+        JsonData data = null;
+        if (mDataRaw.ContainsKey(tableName) && mDataRaw[tableName].ContainsKey(id) && mDataRaw[tableName][id].ContainsKey(key))
+        {
+            data = mDataRaw[tableName][id][key];
+        }
         if (data == null)
         {
             Debug.LogError(string.Format("Faield to get data: {0},{1},{2}", tableName, id, key));

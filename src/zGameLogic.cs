@@ -107,7 +107,11 @@ public class zGameLogic//逻辑流程管理，界面，开始，流程切换之�
         }
         else
         {
-            m_CurWorld.GetComponent<zSceneMap>().OnChangedMap();
+            // While the world is still loading there is none yet; its load calls OnChangedMap.
+            if (m_CurWorld != null)
+            {
+                m_CurWorld.GetComponent<zSceneMap>().OnChangedMap();
+            }
             return;
         }
 

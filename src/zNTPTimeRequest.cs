@@ -40,6 +40,11 @@ public class zNTPTimeRequest
 
         m_QueryCallback = callback;
         mainThreadContext = SynchronizationContext.Current;
+        lock (locker)
+        {
+            m_Fetched.Clear();
+            m_FailedList.Clear();
+        }
         foreach (string one in s_all_ntp_server_list)
         {
             Thread thread = new Thread(async_getWebTime_Inner);
@@ -96,7 +101,7 @@ public class zNTPTimeRequest
 
             IPEndPoint ipEndPoint = new IPEndPoint(Dns.GetHostEntry(ntpServer.ToString()).AddressList[0], 123);
             //NTP uses UDP
-            Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            using Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 
             socket.Connect(ipEndPoint);
             //Stops code hang if NTP is blocked

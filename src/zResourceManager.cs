@@ -46,6 +46,11 @@ public class zResourceManager : MonoBehaviour
                 }
             });
         }
+        // With no paths no load answers, so the empty list is handed on here.
+        if (total == 0)
+        {
+            onLoadFinish(retList);
+        }
         return true;
     }
 
@@ -71,8 +76,8 @@ public class zResourceManager : MonoBehaviour
             }
             return true;
         }
-        // Two requests for the same uncached path both start loads; the later one overwrites the
-        // entry with count 1.
+        // Two requests for the same uncached path both start loads; the later one adds its count
+        // to the entry.
         StartCoroutine(CoroutineAsyncLoad(path, onLoadFinish));
         return true;
     }
@@ -88,7 +93,8 @@ public class zResourceManager : MonoBehaviour
             }
             return false;
         }
-        if (mCache.ContainsKey(path))
+        // Only an entry of the asked type answers; a path cached as another type is loaded again.
+        if (mCache.ContainsKey(path) && mCache[path].obj is T)
         {
             mCache[path].count++;
             if (onLoadFinish != null)
@@ -104,14 +110,16 @@ public class zResourceManager : MonoBehaviour
     {
         ResourceRequest rr = Resources.LoadAsync(path);
         yield return rr;
-        // Caches the result even when the asset is null, so a missing path gets a cached null
-        // entry.
+        // A missing asset is answered with null and not cached.
         if (rr.isDone)
         {
             Cache c = new Cache();
-            c.count = 1;
+            c.count = mCache.ContainsKey(path) ? mCache[path].count + 1 : 1;
             c.obj = rr.asset;
-            mCache[path] = c;
+            if (c.obj != null)
+            {
+                mCache[path] = c;
+            }
             if (onLoadFinish != null)
             {
                 onLoadFinish(c.obj);
@@ -130,9 +138,12 @@ public class zResourceManager : MonoBehaviour
         if (rr.isDone)
         {
             Cache c = new Cache();
-            c.count = 1;
+            c.count = mCache.ContainsKey(path) ? mCache[path].count + 1 : 1;
             c.obj = rr.asset;
-            mCache[path] = c;
+            if (c.obj != null)
+            {
+                mCache[path] = c;
+            }
             if (onLoadFinish != null)
             {
                 onLoadFinish(c.obj);
@@ -194,7 +205,8 @@ public class zResourceManager : MonoBehaviour
             }
             return false;
         }
-        if (mCache.ContainsKey(path))
+        // Only an entry of the asked type answers; a path cached as another type is loaded again.
+        if (mCache.ContainsKey(path) && mCache[path].obj is T)
         {
             mCache[path].count++;
             if (onLoadFinish != null)

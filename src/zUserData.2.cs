@@ -146,6 +146,7 @@ public partial class zUserData
 	{
 		double duration = bDouble ? zConfig.buff_time_ad[(int)bt] : zConfig.buff_time[(int)bt];
 		Buff buff = mBuffs[(int)bt];
+		int oldScale = buff.GetBuffScale();
 		buff.TakeEffect(duration, bDouble);
 		for(int i = 0;i<9;++i)
 		{
@@ -154,8 +155,8 @@ public partial class zUserData
 			for(int j = 0;j<fd.transporters.Length;++j)
 			{
 				TRANSPORTOR transporter = fd.transporters[j];
-				// Trucks already loading or in CD have their end time shortened at once, by
-				// dividing the full duration by the new scale.
+				// Trucks already loading or in CD have their end time shortened at once, by the new
+				// scale over the one their duration already has.
 				if((bt == BUFF_TYPE.ALL_TRANSPORTS_LOAD_SPEEDUP&&
 				   transporter.cur_state == TRANSPORTOR.TRANSPORTER_STATE.PUT_BOX_IN_TRUCK)||
 				   (bt == BUFF_TYPE.ALL_TRANSPORTS_CD_SPEEDUP&&
@@ -163,7 +164,7 @@ public partial class zUserData
 				{
 					double total = transporter.state_end_timestamp - transporter.state_begin_timestamp;
 					int scale = buff.GetBuffScale();
-					double end = transporter.state_begin_timestamp + total/scale;
+					double end = transporter.state_begin_timestamp + total*oldScale/scale;
 					transporter.state_end_timestamp = end;
 				}
 			}

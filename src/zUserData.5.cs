@@ -115,13 +115,16 @@ public partial class zUserData
 		jdData["st"] = m_ChannelTaskStartTime;
 		jdData["et"] = m_ChannelTaskFinishTime;
 		jdData["sta"] = (int)m_State;
+		jdData["scheme"] = m_returnScheme;
+		jdData["url"] = m_returnURL;
+		jdData["btn"] = m_btnText;
 		saveData["chn_task"] = jdData;
 	}
 	
 	private void LoadChnTask(JsonData loadData)
 	{
-		// The checking flag and the return links are not saved, so after a load a task that is
-		// past due is checked again.
+		// The checking flag is not saved, so after a load a task that is past due and not yet
+		// answered is checked again.
 		if(loadData.ContainsKey("chn_task"))
 		{
 			JsonData jdData = loadData["chn_task"];
@@ -129,6 +132,9 @@ public partial class zUserData
 			m_ChannelTaskStartTime = zUtils.ReadJsonDouble(jdData, "st", 0);
 			m_ChannelTaskFinishTime = zUtils.ReadJsonDouble(jdData, "et", 0);
 			m_State = (TASK_STATE)zUtils.ReadJsonInt(jdData, "sta", 0);
+			m_returnScheme = jdData.ContainsKey("scheme") ? (string)jdData["scheme"] : "";
+			m_returnURL = jdData.ContainsKey("url") ? (string)jdData["url"] : "";
+			m_btnText = jdData.ContainsKey("btn") ? (string)jdData["btn"] : "";
 		}
 	}
     //------------------ channel task end

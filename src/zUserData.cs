@@ -1239,7 +1239,7 @@ public partial class zUserData
 			load_lv = (int)jdTrans["load_lv"];
 			cd_lv = (int)jdTrans["cd_lv"];
 			_real_state = (TRANSPORTER_STATE)((int)jdTrans["cur_state"]);
-			state_begin_timestamp = (double)jdTrans["s_b_t"];
+			state_begin_timestamp = zUtils.ReadJsonDouble(jdTrans, "s_b_t");
 			state_end_timestamp = (double)jdTrans["state_end_timestamp"];
 			box_loaded_cnt = (int)jdTrans["box_loaded_cnt"];
 			// Older saves stored only the end time; the begin time is rebuilt from the current CD
@@ -1575,7 +1575,7 @@ public partial class zUserData
 			{
 				double expAuto = 0;
 				AUTO_REAPER ar = fd.autos[i];
-				if(ar.lv>0)
+				if(ar.lv>0 && ar.rest == 0)
 				{
 					//
 					float oneAutoCoin = fd.GenBoxSpeedAutoEx(i, coef) * (float)deltaTime;
@@ -2423,12 +2423,13 @@ public partial class zUserData
         {
             string saveStr = File.ReadAllText(zConfig.user_save_file());
             JsonData loadedData = JsonMapper.ToObject(saveStr);
-            host_part_level[0] = (byte)((int)loadedData["host_part_level_0"]);
-            host_part_level[1] = (byte)((int)loadedData["host_part_level_1"]);
-            host_part_level[2] = (byte)((int)loadedData["host_part_level_2"]);
-            host_part_skin[0] = (byte)((int)loadedData["host_part_skin_0"]);
-            host_part_skin[1] = (byte)((int)loadedData["host_part_skin_1"]);
-            host_part_skin[2] = (byte)((int)loadedData["host_part_skin_2"]);
+            // A key that an older save lacks keeps its default, so the farms below are still read.
+            host_part_level[0] = (byte)zUtils.ReadJsonInt(loadedData, "host_part_level_0", host_part_level[0]);
+            host_part_level[1] = (byte)zUtils.ReadJsonInt(loadedData, "host_part_level_1", host_part_level[1]);
+            host_part_level[2] = (byte)zUtils.ReadJsonInt(loadedData, "host_part_level_2", host_part_level[2]);
+            host_part_skin[0] = (byte)zUtils.ReadJsonInt(loadedData, "host_part_skin_0", host_part_skin[0]);
+            host_part_skin[1] = (byte)zUtils.ReadJsonInt(loadedData, "host_part_skin_1", host_part_skin[1]);
+            host_part_skin[2] = (byte)zUtils.ReadJsonInt(loadedData, "host_part_skin_2", host_part_skin[2]);
 
             LoadBuff(loadedData);
             LoadTask(loadedData);
@@ -2448,21 +2449,19 @@ public partial class zUserData
                     }
                 }
             }
-            host_exp = (long)(loadedData["host_exp"]);
-            money = (long)(loadedData["money"]);
-			diamond = (long)(loadedData["diamond"]);
-            extra_money_for_exp = (long)(loadedData["extra_money_for_exp"]);
-            host_reaper_in_farmId = (int)(loadedData["host_reaper_in_farmId"]);
+            host_exp = zUtils.ReadJsonLong(loadedData, "host_exp", host_exp);
+            money = zUtils.ReadJsonLong(loadedData, "money", money);
+			diamond = zUtils.ReadJsonLong(loadedData, "diamond", diamond);
+            extra_money_for_exp = zUtils.ReadJsonLong(loadedData, "extra_money_for_exp", extra_money_for_exp);
+            host_reaper_in_farmId = zUtils.ReadJsonInt(loadedData, "host_reaper_in_farmId", host_reaper_in_farmId);
             host_reaper_cur_state = (REAPER_WORK_STATE)((int)_Read(loadedData, "host_reaper_cur_state"));
             host_rest = (byte)((int)_Read(loadedData, "host_rest"));
             last_process_time = _ReadDouble(loadedData, "last_process_time");
             offline_time = zUtils.ReadJsonDouble(loadedData, "offline_time");
             last_scene_id = (int)_Read(loadedData, "last_scene_id");
             calc_acc_time = (float)_ReadDouble(loadedData, "calc_acc_time");
-            // Volumes are saved as doubles but read back as ints, so a fractional volume is
-            // truncated.
-            setting_bgm = zUtils.ReadJsonInt(loadedData, "bgm", 1);
-            setting_sfx = zUtils.ReadJsonInt(loadedData, "sfx", 1);
+            setting_bgm = (float)zUtils.ReadJsonDouble(loadedData, "bgm", 1);
+            setting_sfx = (float)zUtils.ReadJsonDouble(loadedData, "sfx", 1);
             setting_shake = zUtils.ReadJsonInt(loadedData, "shake", 1);
             setting_notify = zUtils.ReadJsonInt(loadedData, "notify");
             manual_auto_acc = zUtils.ReadJsonDouble(loadedData, "mode_acc");
@@ -2500,8 +2499,8 @@ public partial class zUserData
                 else
                 {
                     FarmData fd = new FarmData(farmId);
-                    fd.LoadT(jdFarm);
                     mFarmMap.Add(farmId, fd);
+                    fd.LoadT(jdFarm);
                 }
             }
             for(int i = 0;i<mAllEncourages.Length;++i)
@@ -2615,7 +2614,7 @@ public partial class zUserData
         string content = zUtils.GetSystemClipBoard();
         // Clipboard text wrapped in "#" is handled once; the last handled text is stored in a file
         // so it is not handled again.
-        if (content.StartsWith("#") && content.EndsWith("#"))
+        if (content.Length > 1 && content.StartsWith("#") && content.EndsWith("#"))
         {
             string path = UnityEngine.Application.persistentDataPath + "/last_clip_board_info";
             string lastContent = "";
@@ -2866,11 +2865,8 @@ public partial class zUserData
     {
         int transCap = GetTransporterCap(farmId, transId);
         float loadtime = GetTransporterLoadTime_ForDisplay(farmId, transId);
+        // GetTransporterCD already applies the CD buff.
         float cd = GetTransporterCD(farmId, transId);
-        // The CD buff is applied here again on top of GetTransporterCD, so an active buff divides
-        // the displayed CD by 4.
-        int scale = GetBuff(BUFF_TYPE.ALL_TRANSPORTS_CD_SPEEDUP).GetBuffScale();
-        cd /= scale;
         return 60f * transCap / (loadtime * transCap + cd);
     }
 

@@ -49,5 +49,11 @@ public class ChannelTaskTests
         Assert.Matches(@"waiburenwu\n\s+Btn_OK \[Button\]", ScreenAfterAnswer(game, "SUCC"));
         game.Quit();
         Assert.Equal((int)zUserData.TASK_STATE.SUCC, game.Save().GetProperty("chn_task").GetProperty("sta").GetInt32());
+
+        using var again = new HostRun(game.SaveFolder).Start("--local-time", "--skip-guide");
+        again.Send("wait 1");
+        Assert.Equal("ok\n", again.Send("click RC/waiburenwu/Btn_OK")); // the answer's return link was saved with it
+        again.Quit();
+        Assert.Contains("Application.OpenURL: http://127.0.0.1:47231/return?token=tk43", again.LogText());
     }
 }

@@ -40,5 +40,12 @@ public class StartTests
         second.Send("wait 0.2");
         Assert.Contains("Text \"" + zUtils.FormatMoney(money) + "\"", second.Send("screen"));
         second.Quit();
+
+        // a save from before a key was added still loads its farms
+        using var older = second.EditSave(save => save.Remove("extra_money_for_exp")).Start("--local-time", "--skip-guide");
+        older.Send("wait 5");
+        Assert.Contains("Txt_HostLevel \"Lv.1\"", older.Send("screen"));
+        older.Quit();
+        Assert.Equal(money, older.Save().GetProperty("money").GetInt64());
     }
 }
