@@ -306,9 +306,10 @@ public class zUIGuideMan : MonoBehaviour, ICanvasRaycastFilter, IPointerClickHan
         else if (nextData == "delay")
         {
             // Without trigger_param the step waits 3 seconds. The delay task is not cancelled when
-            // the step ends another way.
+            // the step ends another way, so it moves on only if this step is still the current one.
             int passSecond = this.TryGetNumber("trigger_param", 3);
-            zTimer.Instance.RunDelayTask(passSecond, () => { this.TryNext(); });
+            JsonData delayGuide = mCurrentGuide;
+            zTimer.Instance.RunDelayTask(passSecond, () => { if (mCurrentGuide == delayGuide) this.TryNext(); });
         }
         else if (nextData == "check")
         {

@@ -304,7 +304,7 @@ public class zUIMan : MonoBehaviour
 
     /// <summary>
     /// Skips entries whose Unity object was already destroyed, but the list is still cleared
-    /// afterwards.
+    /// afterwards. As in CloseUI, closing the popup queue's head moves the queue on.
     /// </summary>
     public void CleanUp()
     {
@@ -315,8 +315,11 @@ public class zUIMan : MonoBehaviour
             ui.OnDestroyed();
             zUtils.DestroyGameObject(ui.gameObject);
             zResourceManager.Instance.ReleaseResource(ui.GetPath());
+            if (m_uiPopQueue.Count > 0 && m_uiPopQueue[0].path == ui.GetPath())
+                m_uiPopQueue.RemoveAt(0);
         }
         m_ShowUIList.Clear();
+        PopUIWaitQueue();
     }
 
     // close

@@ -65,8 +65,9 @@ public class zUIScrollContentMark : MonoBehaviour
 
         if (upHasMore && downHasMore)
         {
-            upHasMore.SetActive(orig_pos.y < -1);
-            downHasMore.SetActive(orig_pos.y + content.rect.height > viewPort.rect.height + 1);
+            // y grows upward, so content scrolled down from the top has a positive y.
+            upHasMore.SetActive(orig_pos.y > 1);
+            downHasMore.SetActive(content.rect.height - orig_pos.y > viewPort.rect.height + 1);
         }
 
     }

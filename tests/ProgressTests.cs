@@ -76,6 +76,7 @@ public class ProgressTests
         game.Send("click ui_challenge/Widget/Btn_Start");
         game.Send("wait 1");
         game.Send("click ui_mainmenu_hud/Widget/LT/Btn_Challenge1");
+        Assert.Matches(@"Txt_Progress "".*\d+/\d+.*""[\s\S]*Txt_Coin ""\d+""[\s\S]*Btn_Processing \[Button\]\n\s+Txt_TimeLimit ""Time left", game.Send("screen")); // the running challenge
         game.Send("click ui_challenge/Widget/Btn_Cancel");
         Assert.Contains("Challenge abandoned", game.Send("screen"));
         game.Quit();
