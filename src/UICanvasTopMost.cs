@@ -49,8 +49,8 @@ public class UICanvasTopMost : MonoBehaviour
 			mChannelTaskUI.gameObject.SetActive(true);
 
 		bool bHasChnTask = zUserData.Instance.HasChnTask();
-		// Visibility finally follows whether an outside task exists.
-		mChannelTaskUI.gameObject.SetActive(bHasChnTask);
+		// Visibility finally follows whether an outside task exists, and stays hidden while loading.
+		mChannelTaskUI.gameObject.SetActive(bHasChnTask && ui_loading.Instance == null);
 
 		Button btnNogo = mChannelTaskUI.Find ("Btn_NotOK").GetComponent<Button>();
 		Button btnOk = mChannelTaskUI.Find ("Btn_OK").GetComponent<Button>();

@@ -18,7 +18,7 @@ public class fx_finger_effect : MonoBehaviour
         // With the default 1.3 total, time2 is 0.7, so the dot and ring tweens end at 0.5 + 0.1 +
         // 0.7 = 1.3 and each loop lasts totalDuration.
         float time2 = totalDuration - 0.5f - 0.1f;
-        Sequence seq = DOTween.Sequence();
+        Sequence seq = m_Seq = DOTween.Sequence();
 
         Vector3 fingerStartPos = finger.localPosition;
         Sequence d0 = DOTween.Sequence();
@@ -65,10 +65,17 @@ public class fx_finger_effect : MonoBehaviour
     {
     }
 
+    // The endless sequence is killed with this object so it never runs on destroyed targets.
+    void OnDestroy()
+    {
+        m_Seq.Kill();
+    }
+
     /// <summary>
     /// Values below 0.6 make time2 negative, so keep this above 0.5 + 0.1.
     /// </summary>
     public float totalDuration = 1.3f;
     private Color colorNormal = Color.white;
     private Color colorTrans = new Color(1, 1, 1, 0);
+    private Sequence m_Seq;
 }

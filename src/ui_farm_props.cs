@@ -843,7 +843,8 @@ public class ui_farm_props : ui_base
         Transform hud_part = zUIMan.Instance().FindControl(targetControlObj);
         zUIMan.Instance().FlyGfxP2P(tfLvUp, Vector3.down * 40,
             hud_part, Vector3.zero, 1.0f, 2.0f);
-        zUIMan.PlayBtnFx(tfLvUp, 1.0f);
+        if (bPlayButton)
+            zUIMan.PlayBtnFx(tfLvUp, 1.0f);
     }
 
     /// <summary>

@@ -513,13 +513,16 @@ public class ui_mainmenu_hud : ui_base
 			if(currFarmId != 0 && zUserData.Instance.host_reaper_in_farmId != currFarmId) 
 			{
 				// set data
+				int lastFarmId = zUserData.Instance.host_reaper_in_farmId;
 				zUserData.Instance.host_reaper_in_farmId = zGameLogic.Instance().GetCurFarmID();
                 zUIMan.Instance().UISound(3011);
 
 				// summon prefab resource
 				zFarmLand farmLand = zGameLogic.Instance().GetFarm();
-				// With no loaded farm, the summon is skipped but the event and tip still go out.
+				// With no loaded farm, the summon is skipped but the event and tip still go out. A
+				// failed summon leaves the reaper where it was.
 				if(farmLand && !farmLand.TrySummonHostReaper()) {
+					zUserData.Instance.host_reaper_in_farmId = lastFarmId;
 					Debug.LogWarning("Failed to summon host reaper");
 					return;
 				}

@@ -303,15 +303,17 @@ public class ui_reaper_main : ui_base, IPointerClickHandler, IDragHandler, IBegi
             // confirmation tip below still shows when it is already here.
             if (zUserData.Instance.host_reaper_in_farmId != t_current_farmid)
             {
+                int t_last_farmid = zUserData.Instance.host_reaper_in_farmId;
                 zUserData.Instance.host_reaper_in_farmId = zGameLogic.Instance().GetCurFarmID();
                 zUIMan.Instance().UISound(zSFXConfigs.SFX.UI_HostReaper);
                 zFarmLand t_farm = zGameLogic.Instance().GetFarm();
                 if (t_farm)
                 {
-                    // If the summon fails, this returns before the state event and the tip. The
-                    // farm id has already been changed by then.
+                    // If the summon fails, this returns before the state event and the tip, and
+                    // the farm id goes back to where the reaper still is.
                     if( ! t_farm.TrySummonHostReaper() )
                     {
+                        zUserData.Instance.host_reaper_in_farmId = t_last_farmid;
                         Debug.LogWarning("Failed to summon host reaper");
                         return;
                     }

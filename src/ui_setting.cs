@@ -7,6 +7,10 @@ using DG.Tweening;
 {      
     public override void OnCreate()
     {
+        // The stored states are set before the listeners are attached, so opening the panel runs
+        // none of them.
+        RefreshUI();
+
         //Back
         transform.Find("Widget/Btn_Close").GetComponent<Button>().onClick.AddListener(() =>
         {
@@ -57,14 +61,10 @@ using DG.Tweening;
             else
                 zUIMan.Instance().FlashTip(zData.GetString(80021));
         });
-
-        RefreshUI();
     }
 
     void RefreshUI()
     {
-        // Listeners are already attached, so a changed isOn here runs them, including the sound
-        // and the tip.
         transform.Find("Widget/Toggle_Music").GetComponent<Toggle>().isOn = zUserData.Instance.setting_bgm > 0.0f;
         transform.Find("Widget/Toggle_SFX").GetComponent<Toggle>().isOn = zUserData.Instance.setting_sfx > 0.0f;
         transform.Find("Widget/Toggle_Shake").GetComponent<Toggle>().isOn = zUserData.Instance.setting_shake != 0;

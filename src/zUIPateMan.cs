@@ -68,6 +68,7 @@ public class zUIPateMan : MonoBehaviour
 							fxObj.transform.SetParent(mCanvas.transform, false);
 							zTimer.Instance.RunDelayTask(3.0f, delegate
 							{
+								zResourceManager.Instance.ReleaseResource(assetPathFx);
 								zUtils.DestroyGameObject(fxObj);
 							});
 						});
