@@ -2060,14 +2060,14 @@ public class zFarmLand : zSceneMap
         //对temp【进行解析显示】
         int len = Math.Min(temp.Length, nItems);	// minimum
         UnityEngine.Debug.Log("size:" + temp.Length +  "  " + nItems);
-        double now_time = zTimeUtil.GetNowUtcTime();
+        float now_time = Time.realtimeSinceStartup;
         for (int i = 0; i < len; i++)
         {
             zPlantData _data = mListPlantData[i];
             if (temp[i] == 0)
             {
                 //已经死亡
-                _data.SetState(zPlantData.PLANT_STATE.DEAD, (float)now_time, _data.GetDeadDuration());
+                _data.SetState(zPlantData.PLANT_STATE.DEAD, now_time, _data.GetDeadDuration());
             }
         }
         return true;

@@ -311,11 +311,9 @@ public class zHomeLand : zSceneMap {
     {
         range_hori = new Vector2( -15, -5 );
         range_vert = new Vector2( 9, 18 );
-        // SetNearFar is called on the instance before the null check that follows.
-        zFollowCamera.Instance.SetNearFar( -10f, -25f );
-
         if( zFollowCamera.Instance != null )
         {
+            zFollowCamera.Instance.SetNearFar( -10f, -25f );
             zFollowCamera.Instance.transform.position = zConfig.fix_home_entry_cameraPos;
         }
 

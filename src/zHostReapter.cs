@@ -89,12 +89,12 @@ public class zHostReapter : zReaperBase
 		if (mAttachedFarm != null)
 		{
 			float bodyWidth = GetBodyWidth();
-			Vector3 vector2 = mAttachedFarm.gameObject.transform.TransformPoint(mAttachedFarm.plantRect.min);
-			Vector3 vector3 = mAttachedFarm.gameObject.transform.TransformPoint(mAttachedFarm.plantRect.max);
-			// Touching the x side within one body width. plantRect.y maps to world z, as in
-			// TransformPoint of the 2D min and max.
+			Vector3 vector2 = mAttachedFarm.gameObject.transform.TransformPoint(new Vector3(mAttachedFarm.plantRect.min.x, 0f, mAttachedFarm.plantRect.min.y));
+			Vector3 vector3 = mAttachedFarm.gameObject.transform.TransformPoint(new Vector3(mAttachedFarm.plantRect.max.x, 0f, mAttachedFarm.plantRect.max.y));
+			// Touching the x side within one body width. plantRect.y maps to the farm's local z, as
+			// where the plants are laid out.
 			bool flag = vector.x <= vector2.x + bodyWidth || vector.x >= vector3.x - bodyWidth;
-			bool flag2 = vector.z <= vector2.y + bodyWidth || vector.z >= vector3.y - bodyWidth;
+			bool flag2 = vector.z <= vector2.z + bodyWidth || vector.z >= vector3.z - bodyWidth;
 			if (flag || flag2)
 			{
 				Vector3 one = Vector3.one;

@@ -73,6 +73,7 @@ public class zModelView : MonoBehaviour
 		if (mModelViewObj != null)
 		{
 			zUtils.DestroyGameObject(mModelViewObj);
+			RenderTexture.ReleaseTemporary(mRT);
 			mModelViewObj = null;
 			mDisplayModel = null;
 			ArrangeModelViewRoot();

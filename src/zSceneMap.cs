@@ -55,7 +55,7 @@ public class zSceneMap : MonoBehaviour
 				
 				Ray lastTouchRay = Camera.main.ScreenPointToRay(zTouchManager.Instance.GetLastPos());
 				RaycastHit raycastHit;
-				if(Physics.Raycast(lastTouchRay, out raycastHit, LayerMask.GetMask("CLICK_ENTRY")))
+				if(Physics.Raycast(lastTouchRay, out raycastHit, float.PositiveInfinity, LayerMask.GetMask("CLICK_ENTRY")))
 				{
                     string clickTag = raycastHit.collider.gameObject.tag;
 					// Tags are matched with Contains and checked in this order, so a tag holding

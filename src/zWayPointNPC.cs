@@ -225,7 +225,7 @@ public class zWayPointNPC : MonoBehaviour
 
     bool IsLandCreaturee()
     {
-        return mNpcType == NPC_TYPE.ANIMAL || mNpcType == NPC_TYPE.ANIMAL;
+        return mNpcType == NPC_TYPE.HUMAN || mNpcType == NPC_TYPE.ANIMAL;
     }
 
     void OnReachWayPoint()

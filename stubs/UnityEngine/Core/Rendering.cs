@@ -146,6 +146,11 @@ namespace UnityEngine
             rt.name = "TempBuffer";
             return rt;
         }
+
+        // Nothing is drawn, so a texture holds no memory to give back.
+        public static void ReleaseTemporary(RenderTexture temp)
+        {
+        }
     }
 
     public static class Graphics
