@@ -31,6 +31,7 @@ public class zAutoReaper : zReaperBase
 
     // control auto_mode init stop
     private bool m_bInitCD = false;
+    private int m_InitCDSerial = 0;
 
     void Start()
     {
@@ -242,10 +243,13 @@ public class zAutoReaper : zReaperBase
         }
 
         m_bInitCD = true;
-        // The 2-second cooldown keeps the reaper still after it is repositioned.
+        // The 2-second cooldown keeps the reaper still after it is repositioned; only the task of
+        // the last reset ends it.
+        int initCDSerial = ++m_InitCDSerial;
         zTimer.Instance.RunDelayTask(2, () =>
         {
-            m_bInitCD = false;
+            if (initCDSerial == m_InitCDSerial)
+                m_bInitCD = false;
         });
   
     }

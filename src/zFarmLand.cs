@@ -127,10 +127,10 @@ public class zFarmLand : zSceneMap
         {
             if (mAllBoxSlots[i] != null)
             {
-                // This finds the row number of the highest filled slot in the first layer,
-                // rounding up. For example, slot 34 gives (34+9)/10 = 4. It returns 0 when the
+                // This counts the rows up to the highest filled slot in the first layer. For
+                // example, slot 34 gives 34/10+1 = 4 and slot 0 gives 1. It returns 0 when the
                 // layer is empty.
-                row = (i + fix_pile_row - 1) / fix_pile_row;
+                row = i / fix_pile_row + 1;
                 return;
             }
         }
@@ -718,6 +718,7 @@ public class zFarmLand : zSceneMap
                     zSceneBoxDisplayData boxData = FindCanBeTakenAwayBox(transId);
                     if (boxData != null)
                     {
+                        boxData.State = zSceneBoxDisplayData.SCENEBOX_STATE.WAIT_TO_CARRY;
                         m_ReadyToRemoveQueue.Enqueue(boxData);
                     }
                     else

@@ -81,8 +81,7 @@ public class zFollowCamera : MonoBehaviour
     }
     public void FastSetPos(Vector3 vec)
     {
-        Vector3 deltaPos = vec - transform.position;
-        transform.position = transform.position + deltaPos * 0.2f;
+        transform.position = vec;
     }
     public void SetOtherTarget(Transform otherTarget, float duration)
     {

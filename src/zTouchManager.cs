@@ -198,6 +198,7 @@ public class zTouchManager : MonoBehaviour
                     mNowState = TouchState.PRESSED;
                     LastTouchPos = newPos;
                     LogicOrig = LastTouchPos;
+                    DeltaToOrig = Vector3.zero;
                     m_PressStartTime = Time.realtimeSinceStartup;
                 }
 
@@ -254,6 +255,7 @@ public class zTouchManager : MonoBehaviour
                 mNowState = TouchState.PRESSED;
                 LastTouchPos = newPos;
                 LogicOrig = LastTouchPos;
+                DeltaToOrig = Vector3.zero;
                 m_PressStartTime = Time.realtimeSinceStartup;
             }
 

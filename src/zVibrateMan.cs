@@ -49,10 +49,9 @@ public class zVibrateMan : MonoBehaviour
                 m_RemainTime = c_interval;
                 m_bOn = false;
             }
-            // Keeps counting down while a request is pending so the next pulse waits out the full
-            // interval.
-            m_RemainTime -= Time.deltaTime;
         }
+        // Counts down with or without a pending request, so a late request plays at once.
+        m_RemainTime -= Time.deltaTime;
     }
 
     void OnDestroy()
