@@ -127,10 +127,10 @@ public class zFarmLand : zSceneMap
         {
             if (mAllBoxSlots[i] != null)
             {
-                // This finds the row number of the highest filled slot in the first layer,
-                // rounding up. For example, slot 34 gives (34+9)/10 = 4. It returns 0 when the
+                // This counts the rows up to the highest filled slot in the first layer. For
+                // example, slot 34 gives 34/10+1 = 4 and slot 0 gives 1. It returns 0 when the
                 // layer is empty.
-                row = (i + fix_pile_row - 1) / fix_pile_row;
+                row = i / fix_pile_row + 1;
                 return;
             }
         }
@@ -718,6 +718,7 @@ public class zFarmLand : zSceneMap
                     zSceneBoxDisplayData boxData = FindCanBeTakenAwayBox(transId);
                     if (boxData != null)
                     {
+                        boxData.State = zSceneBoxDisplayData.SCENEBOX_STATE.WAIT_TO_CARRY;
                         m_ReadyToRemoveQueue.Enqueue(boxData);
                     }
                     else
@@ -2060,14 +2061,14 @@ public class zFarmLand : zSceneMap
         //对temp【进行解析显示】
         int len = Math.Min(temp.Length, nItems);	// minimum
         UnityEngine.Debug.Log("size:" + temp.Length +  "  " + nItems);
-        double now_time = zTimeUtil.GetNowUtcTime();
+        float now_time = Time.realtimeSinceStartup;
         for (int i = 0; i < len; i++)
         {
             zPlantData _data = mListPlantData[i];
             if (temp[i] == 0)
             {
                 //已经死亡
-                _data.SetState(zPlantData.PLANT_STATE.DEAD, (float)now_time, _data.GetDeadDuration());
+                _data.SetState(zPlantData.PLANT_STATE.DEAD, now_time, _data.GetDeadDuration());
             }
         }
         return true;
