@@ -36,11 +36,7 @@ public static class zConfig
 
     public static Vector3 fix_home_entry_cameraPos = new Vector3(-6.6f, 0, 11.1f);
     public static Vector3 fix_farm_entry_cameraPos = new Vector3(3.8f, 0, -3.8f);
-    /// <summary>
-    /// Equals fix_reaper_cut_sfx_cd, 0.1, so the slowest reaper speed tracks the cut sound
-    /// cooldown.
-    /// </summary>
-    public static float fix_min_reaper_speed = zConfig.fix_reaper_cut_sfx_cd;
+    public static float fix_min_reaper_speed = 0.1f;
     public const float fix_max_reaper_speed = 8;
     public static Vector3 fix_worker_carry_offset = Vector3.up * 0.4f + Vector3.forward * 0.12f;
     public const float fix_worker_carry_box_to_truck = 3.5f;
@@ -90,12 +86,11 @@ public static class zConfig
 
 
     /// <summary>
-    /// Keys 0, 1 and 2 match the GAIN_MONEY, DOUBLE_PRICE and REAP_ALL values of
-    /// zEncourageReward.ENCOURAGE_TYPE; entry 0 reuses sfx_max_dist, so it is 20.
+    /// Keys 0, 1 and 2 are the zUserData.BUFF_TYPE values; durations in seconds.
     /// </summary>
     public static Dictionary<int, float> buff_time = new Dictionary<int, float>
     {
-        { 0, sfx_max_dist },
+        { 0, 20 },
         { 2, 30 },
         { 1, 30 }
     };
