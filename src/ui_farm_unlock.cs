@@ -50,7 +50,7 @@ public class ui_farm_unlock : ui_base {
         //Condition
         int level;
         bool isLevelOk = zUserData.Instance.IsFarmUnlocked_ConditionLv(buy_farmId, out level);
-        bool isCondtionPrevOk = zUserData.Instance.IsFarmUnlocked_CondtionPrev(buy_farmId);
+        bool isCondtionPrevOk = zUserData.Instance.IsFarmUnlocked_ConditionPrev(buy_farmId);
         transform.Find("Widget/Condition1/RawImg_Yes").gameObject.SetActive(isLevelOk);
         transform.Find("Widget/Condition1/RawImg_No").gameObject.SetActive(!isLevelOk);
         // The required level comes from the out value and is shown even when the condition is

@@ -1060,7 +1060,7 @@ public class ui_mainmenu_hud : ui_base
 			{
 				int nLevel;
 				bool t1 = zUserData.Instance.IsFarmUnlocked_ConditionLv(nCurrFarmId, out nLevel);
-				bool t2 = zUserData.Instance.IsFarmUnlocked_CondtionPrev(nCurrFarmId);
+				bool t2 = zUserData.Instance.IsFarmUnlocked_ConditionPrev(nCurrFarmId);
 				if( t1 && t2 )
 				{
 					bCanUnlockNextFarm = true;

@@ -55,13 +55,13 @@ public partial class zUserData
 	/// are only granted by daily login. Level-up rows are read as keys "1".."Count", so a gap in
 	/// the keys throws.
 	/// </summary>
-	private void __BuildOneLvUp(string EXP_TABLE_NAME, SKIN_TYPE st)
+	private void __BuildOneLvUp(string tableName, SKIN_TYPE st)
 	{
 		Dictionary<byte, int> oneUnlock = new Dictionary<byte, int>();
 		Dictionary<int, byte> oneLvToUnlock = new Dictionary<int, byte>();
 		List<byte> skinSeq = new List<byte>();
 		//
-		JsonData cfgData = zData.GetDataTable(EXP_TABLE_NAME);
+		JsonData cfgData = zData.GetDataTable(tableName);
 		int count = cfgData.Count;
 		for(int j = 1;j<=count;++j)
 		{
@@ -758,7 +758,7 @@ public partial class zUserData
 	{
 		int needLv = 0;
 		bool conditionLv = IsFarmUnlocked_ConditionLv(farmId, out needLv);
-		bool condDirect = IsFarmUnlocked_CondtionPrev(farmId);
+		bool condDirect = IsFarmUnlocked_ConditionPrev(farmId);
 		if(!conditionLv || !condDirect)
 		{
 			zUIMan.Instance().FlashTip(zData.GetString(58));
@@ -870,10 +870,10 @@ public partial class zUserData
 		fd.loading_box_cnt--;
 		to.box_loaded_cnt++;
         fd.sold_box_online++;
-        long perPrice = 0;
+        long lvUpCost = 0;
         long price = 0;
 		// The first out value is the level-up cost, which is not used here; only the price is.
-		GetPackagePriceAndLvUpCost(farmId, out perPrice, out price);
+		GetPackagePriceAndLvUpCost(farmId, out lvUpCost, out price);
 		if(IsDoublePriceEncourageInEffect())
 		{
 			price *= 2;
@@ -947,11 +947,11 @@ public partial class zUserData
 		}
 		for(int i = 0;i<results.Length;++i)
 		{
-			bool curBounsFetching = IsEncourageInEffect((zEncourageReward.ENCOURAGE_TYPE)i);
-			if(zEncourageReward.m_InEffectStates[i]!=curBounsFetching)
+			bool curInEffect = IsEncourageInEffect((zEncourageReward.ENCOURAGE_TYPE)i);
+			if(zEncourageReward.m_InEffectStates[i]!=curInEffect)
 			{
 				bChange = true;
-				zEncourageReward.m_InEffectStates[i] = curBounsFetching;
+				zEncourageReward.m_InEffectStates[i] = curInEffect;
 			}
 		}
 		if(bChange)
@@ -1501,13 +1501,13 @@ public partial class zUserData
         CHALLENGE_STATE challenge_sta, double deltaTime, out double expAddFromHost)
     {
 		expAddFromHost = 0;
-		float hostCoinGain = fd.GenBoxSpeedHostEx(coef) * (float)deltaTime;
+		float hostBoxGain = fd.GenBoxSpeedHostEx(coef) * (float)deltaTime;
 		// Bag counts are taken before and after adding plants, so only bags newly crossed this
 		// tick are shown on the farm and counted for the challenge.
 		int nPackOldHost = (int)(fd.cur_storage/plant2Bag);
 		
 		// Gains are truncated to whole plants each tick, so fractions of a plant are lost.
-		long newPlantHost = (long)(hostCoinGain * plant2Box);
+		long newPlantHost = (long)(hostBoxGain * plant2Box);
 		fd.cur_storage += newPlantHost;
 		
 		int nPackNowHost = (int)(fd.cur_storage/plant2Bag);
@@ -1533,11 +1533,10 @@ public partial class zUserData
             Instance.CheckAchievementNotify(out bHasDontKnow);
         }
 		
-		// Index 1 is the blade and index 2 the wheel; the local name bodyLv actually holds the
-		// blade level.
-		int bodyLv = Instance.host_part_level[1];
+		// Index 1 is the blade and index 2 the wheel.
+		int bladeLv = Instance.host_part_level[1];
 		int wheelLv = Instance.host_part_level[2];
-		expAddFromHost = Instance.GetHostReaperPerSecond(bodyLv, wheelLv) * deltaTime;
+		expAddFromHost = Instance.GetHostReaperPerSecond(bladeLv, wheelLv) * deltaTime;
     }
 
 	void _TickFarmInput(FarmData fd, double nowTime, bool isCurFarm, out double addExpInThisFarm)
@@ -1578,10 +1577,10 @@ public partial class zUserData
 				if(ar.lv>0 && ar.rest == 0)
 				{
 					//
-					float oneAutoCoin = fd.GenBoxSpeedAutoEx(i, coef) * (float)deltaTime;
+					float autoBoxGain = fd.GenBoxSpeedAutoEx(i, coef) * (float)deltaTime;
 					int nPackOld = (int)(fd.cur_storage/plant2Bag);
 					
-					long newPlant = (long)(oneAutoCoin * plant2Box);
+					long newPlant = (long)(autoBoxGain * plant2Box);
 					fd.cur_storage += newPlant;
 					
 					int nPackNow = (int)(fd.cur_storage/plant2Bag);
@@ -1769,13 +1768,13 @@ public partial class zUserData
 			{
 				// Day change is checked every 10 s using local-time day-of-year. A year change
 				// from Dec 31 to Jan 1 also counts, since the day numbers differ.
-				System.DateTime date_pre = zTimeUtil.s_dt_1970_utc + TimeSpan.FromSeconds(now);
+				System.DateTime date_now = zTimeUtil.s_dt_1970_utc + TimeSpan.FromSeconds(now);
 				System.DateTime date_last = zTimeUtil.s_dt_1970_utc + TimeSpan.FromSeconds(last_tick_day_time_time);
 				
-				System.DateTime date_pre_local = TimeZone.CurrentTimeZone.ToLocalTime(date_pre); 
+				System.DateTime date_now_local = TimeZone.CurrentTimeZone.ToLocalTime(date_now); 
 				System.DateTime date_last_local = TimeZone.CurrentTimeZone.ToLocalTime(date_last);
 				
-				if(date_pre_local.DayOfYear != date_last_local.DayOfYear)
+				if(date_now_local.DayOfYear != date_last_local.DayOfYear)
 				{
 					Instance.RefreshEncourageCrossDay();
 				}
@@ -2292,11 +2291,11 @@ public partial class zUserData
 
 
         Debug.Log("performing UserData.Load");
-        string path1 = zConfig.user_save_file();
+        string savePath = zConfig.user_save_file();
         this._lazyInitGuideData();
 		_PrepareAchievementCfg();
         // try to load
-        if (!File.Exists(path1))
+        if (!File.Exists(savePath))
         {
             // A new game is saved at once so the file exists next time.
             LoadDefaultData();
@@ -2636,13 +2635,13 @@ public partial class zUserData
                 Debug.Log("already handled this content");
             }
         }
-        string content2 = UnityEngine.Application.persistentDataPath + "/on_open_url_content";
-        if (File.Exists(content2))
+        string openUrlPath = UnityEngine.Application.persistentDataPath + "/on_open_url_content";
+        if (File.Exists(openUrlPath))
         {
-            string strContent = System.IO.File.ReadAllText(content2);
+            string strContent = System.IO.File.ReadAllText(openUrlPath);
             bool bRecv = _tryHandleChnTextInner(strContent, false);
             // The open-url file is deleted after it is read, so each one is handled once.
-            System.IO.File.Delete(content2);
+            System.IO.File.Delete(openUrlPath);
             if (bRecv)
             {
                 return true;
@@ -2787,10 +2786,10 @@ public partial class zUserData
     
     public double Offline_GetFarmGain(int farmId, double seconds)
     {
-        double a = Offline_GetFarmCoinGain(farmId, seconds);
-        double b = Offline_GetFarmTransportGain(farmId, seconds);
+        double coinGain = Offline_GetFarmCoinGain(farmId, seconds);
+        double transportGain = Offline_GetFarmTransportGain(farmId, seconds);
         // A farm earns at the slower of its production and its transport.
-        return Math.Min(a, b);
+        return Math.Min(coinGain, transportGain);
     }
     public double Offline_GetCalcMoneyWithTime(double seconds)
     {
@@ -3059,7 +3058,7 @@ public partial class zUserData
     }
 
 
-    public bool IsFarmUnlocked_CondtionPrev(int farmId)
+    public bool IsFarmUnlocked_ConditionPrev(int farmId)
     {
         return true;
     }
