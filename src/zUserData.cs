@@ -163,7 +163,7 @@ public partial class zUserData
 		JsonData number = tableData[autoLv.ToString()]["speed" + farmId];
 		if(number.IsDouble)
 		{
-			speed = (float)(double)((double)number);
+			speed = (float)(double)number;
 		}
 		else
 		{
@@ -259,7 +259,7 @@ public partial class zUserData
 		JsonData number = zData.GetData("EXP_TRANSPORT_LOAD_TIME", fd.transporters[transId].load_lv.ToString(), key);
 		if(number.IsDouble)
 		{
-			loadTime = (float)(double)((double)number);
+			loadTime = (float)(double)number;
 		}
 		else
 		{
@@ -315,7 +315,7 @@ public partial class zUserData
 		float transT = 0;
 		if(number.IsDouble)
 		{
-			transT = (float)(double)((double)number);
+			transT = (float)(double)number;
 		}
 		else if(number.IsInt)
 		{
@@ -530,7 +530,7 @@ public partial class zUserData
 		DecMoney(cost);
         zSDKManager.SendEvent(SDKDataEvents.cost_coin, new Dictionary<string, object>() { { "num", cost }, { "type", "levelup" } });
         host_part_level[(int)st]++;
-		string itemName = string.Format(zData.GetString(60), zData.GetString((int)(51+(int)st)));
+		string itemName = string.Format(zData.GetString(60), zData.GetString(51+(int)st));
 		zUIMan.Instance().FlashTip(itemName);
 		byte id = GetUnlockResOfLevel(st, host_part_level[(int)st]);
 		if(id > 0)
@@ -1486,7 +1486,7 @@ public partial class zUserData
 				}
 				else
 				{
-					oneT = string.Format("\n   运{0}: 状态:{1} -> 结束:{2}", i + 1, zData.GetString(50001+(int)trans.cur_state), (float)(((int)((trans.state_end_timestamp - now)*100))/100.0f));
+					oneT = string.Format("\n   运{0}: 状态:{1} -> 结束:{2}", i + 1, zData.GetString(50001+(int)trans.cur_state), ((int)((trans.state_end_timestamp - now)*100))/100.0f);
 				}
 				debugInfo += oneT;
 			}
@@ -1793,8 +1793,7 @@ public partial class zUserData
         if (!IsEncourageUnlocked())
             return false;
 
-		bool conditionlIsOk = mAllEncourages[(int)encourageType].IsConditionOK();
-        return conditionlIsOk;
+        return mAllEncourages[(int)encourageType].IsConditionOK();
     }
 
 	public bool EncourageTakeEffect(zEncourageReward.ENCOURAGE_TYPE encourageType)
@@ -2364,13 +2363,13 @@ public partial class zUserData
             }
             saveData["shake"] = setting_shake;
             saveData["notify"] = setting_notify;
-            saveData["mode_acc"] = (double)manual_auto_acc;
-            saveData["init_tm"] = (double)first_login_time;
+            saveData["mode_acc"] = manual_auto_acc;
+            saveData["init_tm"] = first_login_time;
 			// The current session's login time is saved, so on the next load it becomes
 			// last_login_time.
-			saveData["last_login"] = (double)this_login_time;
-			saveData["daily_cnt"] = (int)daily_reward_count;
-			saveData["daily_time"] = (double)last_daily_reward_get_time;
+			saveData["last_login"] = this_login_time;
+			saveData["daily_cnt"] = daily_reward_count;
+			saveData["daily_time"] = last_daily_reward_get_time;
             saveData["double_price_scale"] = (double)double_price_scale;
 			saveData["camdist"] = (double)camera_dist;
 
@@ -2799,8 +2798,7 @@ public partial class zUserData
             int farmId = i + 1;
             if (GetFarmData(farmId).unlocked != 0)
             {
-                double one = Offline_GetFarmGain(farmId, seconds);
-                total += one;
+                total += Offline_GetFarmGain(farmId, seconds);
             }
         }
         return total;
@@ -2820,7 +2818,7 @@ public partial class zUserData
                 JsonData number = zData.GetData("EXP_TRANSPORT_LOAD_TIME", "3", key);
                 if (number.IsDouble)
                 {
-                    Debug.Log("double" + (float)(double)((double)number));
+                    Debug.Log("double" + (float)(double)number);
                 }
                 else
                 {
@@ -2846,7 +2844,7 @@ public partial class zUserData
         JsonData data = zData.GetData("EXP_FARM_PLANT", farmId.ToString(), "resis");
         if(data.IsDouble)
         {
-            return (float)(double)(double)data;
+            return (float)(double)data;
         }
         return (int)data;
     }
@@ -2855,7 +2853,7 @@ public partial class zUserData
         JsonData data = zData.GetData("EXP_FARM_PLANT", farmId.ToString(), "rebirth");
         if (data.IsDouble)
         {
-            return (float)(double)(double)data;
+            return (float)(double)data;
         }
         return (int)data;
     }
@@ -3126,8 +3124,7 @@ public partial class zUserData
 			return 0;
 		}
         // Cost is one diamond per started minute. For example, 61 s left costs (61+59)/60 = 2.
-        long ret = (((long)(recallTime - now))+59)/60;
-        return ret;
+        return ((long)(recallTime - now)+59)/60;
     }
     public int GetTransporterLoadedCount(int farmId, int transId)
     {
