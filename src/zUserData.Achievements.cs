@@ -143,7 +143,7 @@ public partial class zUserData
 			case ACHIEVMENT_TYPE.UNLOCK_FARM:
 				{
 					int decoratedForm = 0;
-					for(int i = 0;i<9;++i)
+					for(int i = 0;i<zConfig.fix_farm_count;++i)
 					{
 						int farmId = i+1;
 						if(zUserData.Instance.GetFarmData(farmId).unlocked>0)
@@ -160,7 +160,7 @@ public partial class zUserData
 			case ACHIEVMENT_TYPE.AUTO_REAPER_CNT:
 				{
 					int autoReaper = 0;
-					for(int i= 0;i<9;++i)
+					for(int i= 0;i<zConfig.fix_farm_count;++i)
 					{
 						int farmId = i+1;
 						FarmData fd = zUserData.Instance.GetFarmData(farmId);

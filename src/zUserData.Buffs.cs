@@ -148,7 +148,7 @@ public partial class zUserData
 		Buff buff = mBuffs[(int)bt];
 		int oldScale = buff.GetBuffScale();
 		buff.TakeEffect(duration, bDouble);
-		for(int i = 0;i<9;++i)
+		for(int i = 0;i<zConfig.fix_farm_count;++i)
 		{
 			int farmId = i+1;
 			FarmData fd = GetFarmData(farmId);

@@ -7,7 +7,7 @@ public partial class zUserData
 	public double cfg_Challenge_cd_time_finish = 1800;
 	public double cfg_Challenge_cd_time_cancel = 60;
 	
-	public double cfg_Challenge_process_duration = 300;
+	public double cfg_Challenge_process_duration = zConfig.fix_challenge_duration;
 	
 	public double challenge_last_start_time;
 	double challenge_last_end_time_real;
@@ -192,7 +192,7 @@ public partial class zUserData
 		int nCount = 0;
 		// Searches from the highest farm down and picks the first two unlocked farms that own an
 		// auto reaper.
-		for(int i = 8;i>=0;--i)
+		for(int i = zConfig.fix_farm_count - 1;i>=0;--i)
 		{
 			int farmId = i + 1;
 			FarmData fd = GetFarmData(farmId);
@@ -254,7 +254,7 @@ public partial class zUserData
         {
             return false;
         }
-        if (host_part_level[0] < 11)
+        if (host_part_level[0] < zConfig.challenge_unlock_min_lv)
         {
             return false;
         }

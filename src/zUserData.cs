@@ -40,7 +40,7 @@ public partial class zUserData
 	public int setting_notify = 1;
 
 	public float double_price_scale = 1.0f;
-	public zEncourageReward[] mAllEncourages = new zEncourageReward[6];
+	public zEncourageReward[] mAllEncourages = new zEncourageReward[(int)zEncourageReward.ENCOURAGE_TYPE.ENCOURAGE_MAX];
 
 	Dictionary<byte, int>[] cacheSkinUnlock = new Dictionary<byte, int>[(int)SKIN_TYPE.MAX_TYPES];
 	Dictionary<int, byte>[] cacheLevelToUnlock = new Dictionary<int, byte>[(int)SKIN_TYPE.MAX_TYPES];
@@ -546,9 +546,9 @@ public partial class zUserData
             CheckAchievementNotify(out bHasNotiDontcare);
 			// Reaching body level 11 starts the challenge guide; this is the same threshold used
 			// by IsChallengeUnlocked.
-			if(host_part_level[0] == 11 && !zConfig.debug_skip_guide)
+			if(host_part_level[0] == zConfig.challenge_unlock_min_lv && !zConfig.debug_skip_guide)
 			{
-				zUIGuideMan.Instance.StartGuide(1001);
+				zUIGuideMan.Instance.StartGuide(zConfig.fix_challenge_guide_begin);
 			}
 		}
 		return true;
@@ -1098,7 +1098,7 @@ public partial class zUserData
 
     private bool m_isFirstTimeOnline = true;
 	//--------------------------------------------
-    bool [] results = new bool[6];
+    bool [] results = new bool[(int)zEncourageReward.ENCOURAGE_TYPE.ENCOURAGE_MAX];
 	public class DeduceData
 	{
 		public double curStageElapsedTime;
@@ -1196,7 +1196,7 @@ public partial class zUserData
 			state_begin_timestamp = nowTime;
 			// Fetching a box always takes 3.5 s; the sold-box event fires halfway, 1.75 s before
 			// the end.
-			state_end_timestamp = nowTime + 3.5;
+			state_end_timestamp = nowTime + zConfig.fix_worker_carry_box_to_truck;
 		}
 		
 		public double state_begin_timestamp;
@@ -1283,8 +1283,8 @@ public partial class zUserData
 				autos[i] = new AUTO_REAPER();
 			}
 			// Every farm always has exactly 2 transporters; the save, load and tick loops
-			// hard-code that 2.
-			transporters = new TRANSPORTOR[2];
+			// count on that.
+			transporters = new TRANSPORTOR[zConfig.fix_transporter_count];
 			for(int i = 0;i<transporters.Length;++i)
 			{
 				transporters[i] = new TRANSPORTOR(farmId, i);
@@ -1339,7 +1339,7 @@ public partial class zUserData
 				autos[i].SaveT(jdAuto);
 				jdFarm["auto"+i] = jdAuto;
 			}
-			for(int i = 0;i<2;++i)
+			for(int i = 0;i<zConfig.fix_transporter_count;++i)
 			{
 				JsonData jdTrans = new JsonData();
 				transporters[i].SaveT(jdTrans);
@@ -1371,7 +1371,7 @@ public partial class zUserData
 					autos[i].LoadT(jdAuto);
 				}
 			}
-			for(int i = 0;i<2;++i)
+			for(int i = 0;i<zConfig.fix_transporter_count;++i)
 			{
 				JsonData jdTrans = jdFarm["trans"+i];
 				transporters[i].LoadT(jdTrans, farmId, i);
@@ -1401,10 +1401,10 @@ public partial class zUserData
 			zUserData.Instance.GetAutoReaperSpeedEx(farmId, ar.lv, out force, out cost);
             if (zUserData.Instance.IsAutoSpeedUpInEffect())
             {
-                force = Mathf.Min(8, force + 2);
+                force = Mathf.Min(zConfig.fix_max_reaper_speed, force + zConfig.fix_reaper_speed_up);
             }
 			int scale = zUserData.Instance.GetBuff(BUFF_TYPE.ALL_REAPER_SPEEDUP).GetBuffScale();
-			force = Mathf.Min(8, force * scale);
+			force = Mathf.Min(zConfig.fix_max_reaper_speed, force * scale);
 			// Speed is capped at 8 before scaling. With force 8, PlantAmount 4900 and Plant2Box
 			// 100, the result is 8*0.8*4900/16900 ≈ 1.86 boxes per second.
 			return multiplier * force * 0.8f * PlantAmount() / (169*Plant2Box());
@@ -1445,10 +1445,10 @@ public partial class zUserData
 			float final = Mathf.Max(zConfig.fix_min_reaper_speed, bladeforce + wheelturnspeed - resis);
             if (zUserData.Instance.IsAutoSpeedUpInEffect())
             {
-                final = Mathf.Min(8, final + 2);
+                final = Mathf.Min(zConfig.fix_max_reaper_speed, final + zConfig.fix_reaper_speed_up);
             }
             int scale = zUserData.Instance.GetBuff(BUFF_TYPE.ALL_REAPER_SPEEDUP).GetBuffScale();
-            final = Mathf.Min(8, final * scale);
+            final = Mathf.Min(zConfig.fix_max_reaper_speed, final * scale);
 			return multiplier * final * PlantAmount() / (169*Plant2Box());
 		}
 
@@ -1618,7 +1618,7 @@ public partial class zUserData
 		{
 			return;
 		}
-		for(int i = 0;i<2;++i)
+		for(int i = 0;i<zConfig.fix_transporter_count;++i)
 		{
 			TRANSPORTOR to = fd.transporters[i];
 			TRANSPORTOR.TRANSPORTER_STATE originState = to.cur_state;
@@ -1720,8 +1720,8 @@ public partial class zUserData
 		if(!bOffline)
 		{
 		 	int curFarmId = zGameLogic.Instance().GetCurFarmID();
-			// Farms are numbered 1 to 9, and this count is hard-coded in many loops.
-			for(int i = 0;i<9;++i)
+			// Farms are numbered 1 to 9.
+			for(int i = 0;i<zConfig.fix_farm_count;++i)
 			{
 				int farmId = i+1;
 				//
@@ -1732,7 +1732,7 @@ public partial class zUserData
 			if(now - m_NextUpdateInputBeginTime > 1)
             {
                 double expAdd = 0;
-                for (int i = 0; i < 9; ++i)
+                for (int i = 0; i < zConfig.fix_farm_count; ++i)
                 {
                     double expByUpdate = 0;
                     int farmId = i + 1;
@@ -1804,7 +1804,7 @@ public partial class zUserData
     {
         // Index 1 is the double-price bonus and index 3 the auto speed-up; these methods depend on
         // those slots holding those types.
-        zEncourage_DoublePrice doublePrice = mAllEncourages[1] as zEncourage_DoublePrice;
+        zEncourage_DoublePrice doublePrice = mAllEncourages[(int)zEncourageReward.ENCOURAGE_TYPE.DOUBLE_PRICE] as zEncourage_DoublePrice;
         if(doublePrice == null)
         {
             return false;
@@ -1819,7 +1819,7 @@ public partial class zUserData
 
     public bool IsDoublePriceEncourageInEffect()
     {
-        return mAllEncourages[1].IsInEffect();
+        return mAllEncourages[(int)zEncourageReward.ENCOURAGE_TYPE.DOUBLE_PRICE].IsInEffect();
     }
 
 	public bool IsEncourageInEffect(zEncourageReward.ENCOURAGE_TYPE nType)
@@ -1829,7 +1829,7 @@ public partial class zUserData
 
     public double GetDoublePriceEndTime()
     {
-        zEncourage_DoublePrice doublePrice = (zEncourage_DoublePrice)mAllEncourages[1];
+        zEncourage_DoublePrice doublePrice = (zEncourage_DoublePrice)mAllEncourages[(int)zEncourageReward.ENCOURAGE_TYPE.DOUBLE_PRICE];
         if (doublePrice.IsInEffect())
         {
             return doublePrice.GetEndTime();
@@ -1838,12 +1838,12 @@ public partial class zUserData
     }
     public bool IsAutoSpeedUpInEffect()
     {
-        zEncourage_AutoSpeedUp autoSpeedUp = (zEncourage_AutoSpeedUp)mAllEncourages[3];
+        zEncourage_AutoSpeedUp autoSpeedUp = (zEncourage_AutoSpeedUp)mAllEncourages[(int)zEncourageReward.ENCOURAGE_TYPE.AUTO_SPEED_UP];
         return autoSpeedUp.IsInEffect();
     }
     public double GetAutoSpeedUpEndTime()
     {
-        zEncourage_AutoSpeedUp autoSpeedUp = (zEncourage_AutoSpeedUp)mAllEncourages[3];
+        zEncourage_AutoSpeedUp autoSpeedUp = (zEncourage_AutoSpeedUp)mAllEncourages[(int)zEncourageReward.ENCOURAGE_TYPE.AUTO_SPEED_UP];
         if (autoSpeedUp.IsInEffect())
         {
             return autoSpeedUp.GetEndTime();
@@ -2131,7 +2131,7 @@ public partial class zUserData
 
 	public bool ShouldShowChallengeGuide(bool bGoon)
 	{
-		if(host_part_level[0] < 11)
+		if(host_part_level[0] < zConfig.challenge_unlock_min_lv)
 		{
 			return false;
 		}
@@ -2194,8 +2194,7 @@ public partial class zUserData
     }
     public bool IsHostReaperUIUnlock()
     {
-        // This compares the guide step with fix_max_encourage (10) as the unlock threshold.
-        return this.guide_step >= fix_max_encourage;
+        return this.guide_step >= 10;
     }
     public bool IsTaskUIUnlock()
     {
@@ -2249,8 +2248,7 @@ public partial class zUserData
 
         calc_acc_time = 0;
 
-        const int nMaxFarmCount = 9;
-        for (int i = 0; i < nMaxFarmCount; ++i)
+        for (int i = 0; i < zConfig.fix_farm_count; ++i)
         {
             int farmId = i + 1;
             FarmData fd = new FarmData(farmId);
@@ -2373,7 +2371,7 @@ public partial class zUserData
             saveData["double_price_scale"] = (double)double_price_scale;
 			saveData["camdist"] = (double)camera_dist;
 
-            for (int i = 0; i < 9; ++i)
+            for (int i = 0; i < zConfig.fix_farm_count; ++i)
             {
                 int farmId = i + 1;
                 FarmData fd = mFarmMap[farmId];
@@ -2485,7 +2483,7 @@ public partial class zUserData
             {
                 userID = GenUserID();
             }
-            for (int i = 0; i < 9; ++i)
+            for (int i = 0; i < zConfig.fix_farm_count; ++i)
             {
                
                 int farmId = i+1;
@@ -2572,7 +2570,7 @@ public partial class zUserData
             {
                 if(IsOfflineGainUnlocked())
                 {
-                    double cappedDeltaTime = Math.Min(2 * 60 * 60, deltaTime);
+                    double cappedDeltaTime = Math.Min(zConfig.fix_max_offline_time, deltaTime);
                     long moneyGain = (long)(Offline_GetCalcMoneyWithTime(cappedDeltaTime));
                     ui_mainmenu_hud.AddLoadedCallback(()=>{
                         string path = "ui/prefabs/ui_offline";
@@ -2734,7 +2732,7 @@ public partial class zUserData
 			}
         }
         // Offline production earns 20% of the live rate.
-        return fd.GenCoef()*0.2 * gainByPackageLv * genSpeed;
+        return fd.GenCoef()*zConfig.fix_offline_coef * gainByPackageLv * genSpeed;
     }
 
     public double Offline_GetFarmTransportGain(int farmId, double deltaTime)
@@ -2780,7 +2778,7 @@ public partial class zUserData
 			genSpeed += transCap/(transCap*loadtime + cd);
 		}
         
-        return 0.2*gainByPackageLv * genSpeed;
+        return zConfig.fix_offline_coef*gainByPackageLv * genSpeed;
     }
     
     public double Offline_GetFarmGain(int farmId, double seconds)
@@ -2793,7 +2791,7 @@ public partial class zUserData
     public double Offline_GetCalcMoneyWithTime(double seconds)
     {
         double total = 0;
-        for (int i = 0; i < 9; ++i)
+        for (int i = 0; i < zConfig.fix_farm_count; ++i)
         {
             int farmId = i + 1;
             if (GetFarmData(farmId).unlocked != 0)
@@ -2808,7 +2806,7 @@ public partial class zUserData
     #region extension
     void debug_test()
     {
-        for (int i = 0; i < 9; ++i)
+        for (int i = 0; i < zConfig.fix_farm_count; ++i)
         {
             int farmId = i + 1;
             for (int j = 0; j < 2; ++j)
@@ -2901,7 +2899,7 @@ public partial class zUserData
     public float Display_GetFarmTransportSpeed(int farmId)
     {
         float speed = 0;
-        for (int i = 0; i < 2; ++i)
+        for (int i = 0; i < zConfig.fix_transporter_count; ++i)
         {
             speed += Display_GetTransportSpeed(farmId, i);
         }
@@ -3068,7 +3066,7 @@ public partial class zUserData
     public int GetFarmMaxUnlocked()
     {
         int ret = 0;
-		for(int i = 0;i<9;++i)
+		for(int i = 0;i<zConfig.fix_farm_count;++i)
 		{
 			int farmId = i + 1;
 			if(zUserData.Instance.GetFarmData(farmId).unlocked > 0)
