@@ -83,8 +83,8 @@ public partial class zUserData
 			prgsTotal = GetProgressValue();
 			for (int i = 0; i < totalSteps; ++i)
 			{
-				int achiementID = steps[i];
-				JsonData oneCfg = REF_EXP_ACHIEVEMENT[achiementID.ToString()];
+				int achievementId = steps[i];
+				JsonData oneCfg = REF_EXP_ACHIEVEMENT[achievementId.ToString()];
 				int target = (int)oneCfg["target"];
 				if (GotReward == i)
 				{
@@ -142,16 +142,16 @@ public partial class zUserData
 			{
 			case ACHIEVMENT_TYPE.UNLOCK_FARM:
 				{
-					int decoratedForm = 0;
+					int unlockedFarms = 0;
 					for(int i = 0;i<zConfig.fix_farm_count;++i)
 					{
 						int farmId = i+1;
 						if(zUserData.Instance.GetFarmData(farmId).unlocked>0)
 						{
-							++decoratedForm;
+							++unlockedFarms;
 						}
 					}
-					return decoratedForm;
+					return unlockedFarms;
 				}
 			case ACHIEVMENT_TYPE.REAPER_BODY_LV:
 				{
@@ -219,17 +219,17 @@ public partial class zUserData
 			{
 				int stepId = int.Parse(key);
 				ACHIEVMENT_TYPE type = (ACHIEVMENT_TYPE)(int)(REF_EXP_ACHIEVEMENT[key]["index"]);
-				AchievementData achiementData = null;
+				AchievementData achievementData = null;
 				if(mAchievementMap.ContainsKey(type))
 				{
-					achiementData = mAchievementMap[type];
+					achievementData = mAchievementMap[type];
 				}
 				else
 				{
-					achiementData = new AchievementData(type);
-					mAchievementMap.Add(type, achiementData);
+					achievementData = new AchievementData(type);
+					mAchievementMap.Add(type, achievementData);
 				}
-				achiementData.steps.Add(stepId);
+				achievementData.steps.Add(stepId);
 			}
 		}
 	}
@@ -282,12 +282,12 @@ public partial class zUserData
 			return false;
 		}
 		// Throws KeyNotFoundException if no config row uses this type.
-		AchievementData achiementData = mAchievementMap[nType];
-		if(achiementData.mType == nType)
+		AchievementData achievementData = mAchievementMap[nType];
+		if(achievementData.mType == nType)
 		{
 			// type index match
 			int step, totalSteps, prgsTotal, maxTotal, maxCur, nStars, nAllStars;
-			achiementData.GetProgress(out step, out totalSteps, out prgsTotal, out maxTotal, out maxCur, out nStars, out nAllStars);
+			achievementData.GetProgress(out step, out totalSteps, out prgsTotal, out maxTotal, out maxCur, out nStars, out nAllStars);
 			if(step >= totalSteps)
 			{
 				// already done
@@ -299,8 +299,8 @@ public partial class zUserData
 				zUIMan.Instance().FlashTip(zData.GetString(801));
 				return false;
 			}
-			achiementData.GetCurReward(out coin, out diamond);
-			achiementData.GotReward = step + 1;
+			achievementData.GetCurReward(out coin, out diamond);
+			achievementData.GotReward = step + 1;
 			AddMoney(coin);
             zSDKManager.SendEvent(SDKDataEvents.gain_coin, new Dictionary<string, object>() { { "num", coin }, { "type", "achievement" } });
 			AddDiamond(diamond);
@@ -309,10 +309,10 @@ public partial class zUserData
 			CheckAchievementNotify(out bHasNotiDontcare);
 			zEventManager.Instance.RaiseEvent(zEventManager.achievement_reward_event, null);
             int totalCount = 0;
-			foreach(var achievemt in mAchievementMap.Values)
+			foreach(var achievement in mAchievementMap.Values)
 			{
 				int nAStep, nATotalSteps, nAPrgsTotal, nAMaxTotal, nAMaxCur, nANStars, nAAllStars;
-				achievemt.GetProgress(out nAStep, out nATotalSteps, out nAPrgsTotal, out nAMaxTotal, out nAMaxCur, out nANStars, out nAAllStars);
+				achievement.GetProgress(out nAStep, out nATotalSteps, out nAPrgsTotal, out nAMaxTotal, out nAMaxCur, out nANStars, out nAAllStars);
 				totalCount += nAStep;
 			}
 			zSDKManager.SendEvent(SDKDataEvents.cnt_achievement,new Dictionary<string, object>() { { "count", totalCount } });
