@@ -57,7 +57,7 @@ public class zEncourage_GainMoney : zEncourageReward
 
         // The coin reward equals the offline earnings for 20 * 60 = 1200 seconds, so it scales
         // with current income rather than being a fixed amount.
-        long reward = (long)zUserData.Instance.Offline_GetCalcMoneyWithTime(20 * 60);
+        long reward = (long)zUserData.Instance.Offline_GetCalcMoneyWithTime(zConfig.fix_encourage_coin_time);
         zUserData.Instance.AddMoney(reward);
         
         zSDKManager.SendEvent(SDKDataEvents.gain_coin, new System.Collections.Generic.Dictionary<string, object>(){
@@ -147,7 +147,7 @@ public class zEncourage_GainMoney : zEncourageReward
         }
 
         // Farm ids shown to the player are 1 to 9, hence farm_id + 1.
-        for (int farm_id = 0; farm_id < 9; ++farm_id)
+        for (int farm_id = 0; farm_id < zConfig.fix_farm_count; ++farm_id)
         {
             int view_farm_id = farm_id + 1;
 
@@ -193,7 +193,7 @@ public class zEncourage_GainMoney : zEncourageReward
             }
 
             // 货运的等级
-            for (int idx_transporter = 0; idx_transporter < 2; ++idx_transporter)
+            for (int idx_transporter = 0; idx_transporter < zConfig.fix_transporter_count; ++idx_transporter)
             {
                 var transporter = farm.transporters[idx_transporter];
                 // All three transporter costs are looked up with cap_lv, including the load and
@@ -272,13 +272,13 @@ public class zEncourage_DoublePrice:zEncourageReward
     }
 
     // 特殊接口, 不占用每日 cnt
-    public bool TakeEffectWithoutCost(double Duration)
+    public bool TakeEffectWithoutCost(double duration)
     {
         mLastTakeEffectTime = zTimeUtil.GetNowUtcTime();
         var nowTime = zTimeUtil.GetNowUtcTime();
         // Stacking rule: an expired end time restarts from now, an active one is extended.
         // Example: 3 minutes left plus 600 seconds gives 13 minutes.
-        mEffectEndTime = Math.Max(nowTime, mEffectEndTime) + Duration;
+        mEffectEndTime = Math.Max(nowTime, mEffectEndTime) + duration;
         zUIMan.Instance().FlashTip(zData.GetString(701));
 
         return true;
@@ -451,7 +451,7 @@ public class zEncourage_AutoSpeedUp : zEncourageReward
         // 已经自动判断了 < now 则为 now
         var nowTime = zTimeUtil.GetNowUtcTime();
         // Adds 120 seconds using the same stacking rule as double price.
-        mEffectEndTime = Math.Max(nowTime, mEffectEndTime) + 120;      // 暂定 2 mins
+        mEffectEndTime = Math.Max(nowTime, mEffectEndTime) + zConfig.fix_encourage_auto_speedup_effect_time;      // 暂定 2 mins
         zUIMan.Instance().FlashTip(string.Format(zData.GetString(702)));
 
         zSDKManager.SendEvent(SDKDataEvents.ad_speedup);
@@ -534,7 +534,7 @@ public class zEncourage_FillTrans : zEncourageReward
         long totalIncMoney = 0;
 
         int farm_id = zGameLogic.Instance().GetCurFarmID();
-        for (int farm_idx = 0; farm_idx < 9; ++farm_idx)
+        for (int farm_idx = 0; farm_idx < zConfig.fix_farm_count; ++farm_idx)
         {
             int view_farmid = farm_idx + 1;
 
@@ -622,9 +622,9 @@ public class zEncourage_FillTrans : zEncourageReward
 
         if (onlyCurrentFarmadded > 0)
         {
-            Dictionary<string, object> tmp = new Dictionary<string, object>();
-            tmp.Add("count", onlyCurrentFarmadded);
-            zEventManager.Instance.RaiseEvent(zEventManager.encourage_take_effect_fillTrans, tmp);
+            Dictionary<string, object> param = new Dictionary<string, object>();
+            param.Add("count", onlyCurrentFarmadded);
+            zEventManager.Instance.RaiseEvent(zEventManager.encourage_take_effect_fillTrans, param);
         }
         // 强制条件时可能会触发这个逻辑
         mForceConditionOKEndTime = 0;
@@ -645,16 +645,16 @@ public class zEncourage_FillTrans : zEncourageReward
 
     private bool isCurrentFarmNeedFillTrans()
     {
-        var farm1 = zGameLogic.Instance().GetFarm();
-        if (farm1 == null) return false;// no update for no Farm instance
+        var shownFarm = zGameLogic.Instance().GetFarm();
+        if (shownFarm == null) return false;// no update for no Farm instance
 
-        for (int idx = 0; idx < 9; ++idx)
+        for (int idx = 0; idx < zConfig.fix_farm_count; ++idx)
         {
             // Uses the shown farm on every pass, so the nine-pass loop gives the same result each
             // time; 10% of 500 means 50 or more boxes.
-            int sCurrentStorge = zUserData.Instance.GetFarmData(farm1.FarmID).GetBoxCnt();
-            int maxCap = 500;
-            if ((float)(sCurrentStorge) / maxCap >= 0.1f)
+            int boxCnt = zUserData.Instance.GetFarmData(shownFarm.FarmID).GetBoxCnt();
+            int maxCap = zConfig.fix_max_box_in_farm;
+            if ((float)boxCnt / maxCap >= 0.1f)
                 return true;
         }
 
@@ -664,7 +664,7 @@ public class zEncourage_FillTrans : zEncourageReward
     // zEncourage_FillTrans.IsConditionOK
     public override bool IsConditionOK()
     {
-        if (IsInForceCondtionOKTime())
+        if (IsInForceConditionOKTime())
         {   // 强制检测响应时间内, 不管条件如何都认为是有效的
             return true;
         }
@@ -715,14 +715,14 @@ public class zEncourage_RecallTrans : zEncourageReward
         base.TakeEffect();
 
         int farm_id = zGameLogic.Instance().GetCurFarmID();
-        for (int farm_idx = 0; farm_idx < 9; ++farm_idx)
+        for (int farm_idx = 0; farm_idx < zConfig.fix_farm_count; ++farm_idx)
         {
             int view_farmid = farm_idx + 1;
 
             var farm = zUserData.Instance.GetFarmData(view_farmid);
             if (farm.unlocked <= 0) continue;
 
-            for (int idx = 0; idx < 2; ++idx)
+            for (int idx = 0; idx < zConfig.fix_transporter_count; ++idx)
             {
                 var transporter = farm.transporters[idx];
                 if (transporter.cur_state == zUserData.TRANSPORTOR.TRANSPORTER_STATE.CD)
@@ -753,21 +753,21 @@ public class zEncourage_RecallTrans : zEncourageReward
     // 和 FillTrans 内部函数重复度很高
     private bool isCurrentFarmNeedRecall()
     {
-        var farm1 = zGameLogic.Instance().GetFarm();
-        if (farm1 == null) return false;// no update for no Farm instance
+        var shownFarm = zGameLogic.Instance().GetFarm();
+        if (shownFarm == null) return false;// no update for no Farm instance
 
-        for (int idx = 0; idx < 9; ++idx)
+        for (int idx = 0; idx < zConfig.fix_farm_count; ++idx)
         {
-            var farm2 = zUserData.Instance.GetFarmData(farm1.FarmID);
-            int sCurrentStorge = farm2.GetBoxCnt();
-            int maxCap = 500;
-            if ((float)(sCurrentStorge) / maxCap >= 0.1f)
+            var farmData = zUserData.Instance.GetFarmData(shownFarm.FarmID);
+            int boxCnt = farmData.GetBoxCnt();
+            int maxCap = zConfig.fix_max_box_in_farm;
+            if ((float)boxCnt / maxCap >= 0.1f)
             {
                 // Recall is only forced when the shown farm has 50 or more boxes waiting and at
                 // least one truck is away in cooldown.
-                for (int transindex = 0; transindex < farm2.transporters.Length; transindex++)
+                for (int transindex = 0; transindex < farmData.transporters.Length; transindex++)
                 {
-                    if (farm2.transporters[transindex].cur_state == zUserData.TRANSPORTOR.TRANSPORTER_STATE.CD)
+                    if (farmData.transporters[transindex].cur_state == zUserData.TRANSPORTOR.TRANSPORTER_STATE.CD)
                         return true;
                 }
             }
@@ -779,7 +779,7 @@ public class zEncourage_RecallTrans : zEncourageReward
     // zEncourage_RecallTrans.IsConditionOK
     public override bool IsConditionOK()
     {
-        if (IsInForceCondtionOKTime())
+        if (IsInForceConditionOKTime())
         {   // 强制检测响应时间内, 不管条件如何都认为是有效的
             return true;
         }

@@ -104,7 +104,7 @@ public abstract class zEncourageReward
         return zTimeUtil.GetNowUtcTime() <= cfg_CDDuration + mLastTakeEffectTime;
     }
 
-    protected bool IsInForceCondtionOKTime()
+    protected bool IsInForceConditionOKTime()
     {
         return zTimeUtil.GetNowUtcTime() < mForceConditionOKEndTime;
     }
