@@ -192,7 +192,7 @@ public class ui_reaper_main : ui_base, IPointerClickHandler, IDragHandler, IBegi
             ScrollRect t_scrollView = transform.Find("Widget/Levels/Scroll View").GetComponent<ScrollRect>();
             Transform t_root = t_scrollView.transform.Find("Viewport/Content");
 
-            zUtils.AlignSrollObj(t_scrollView, t_root.GetChild(t_cur_sel_idx).GetComponent<RectTransform>());
+            zUtils.AlignScrollObj(t_scrollView, t_root.GetChild(t_cur_sel_idx).GetComponent<RectTransform>());
         }
     }
 

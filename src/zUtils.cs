@@ -40,7 +40,7 @@ public static class zUtils
     /// </summary>
     public class UpdateSpliter
     {
-        float elaspedTime = 0;
+        float elapsedTime = 0;
         public float timeSpan = 0.1f;
         public UpdateSpliter(float timeSpan)
         {
@@ -48,13 +48,13 @@ public static class zUtils
         }
         public void Tick(Action cb)
         {
-            elaspedTime += Time.deltaTime;
-            if (elaspedTime > timeSpan)
+            elapsedTime += Time.deltaTime;
+            if (elapsedTime > timeSpan)
             {
                 // Resetting to zero instead of subtracting drops the overshoot, so with timeSpan
                 // 0.1 and 0.016s frames cb fires every seventh frame (about 0.112s), not every
                 // 0.1s.
-                elaspedTime = 0;
+                elapsedTime = 0;
                 cb();
             }
         }
@@ -83,26 +83,26 @@ public static class zUtils
     /// True only when the point is inside the viewport rectangle and its depth lies between the
     /// near and far clip planes.
     /// </summary>
-    public static bool IsAPointInACamera(Camera cam, Vector3 wordPos)
+    public static bool IsAPointInACamera(Camera cam, Vector3 worldPos)
     {
-        bool resultX = false;
-        Vector3 posViewport = cam.WorldToViewportPoint(wordPos);
+        bool inViewport = false;
+        Vector3 posViewport = cam.WorldToViewportPoint(worldPos);
         Debug.Log("posViewport:" + posViewport.ToString());
         Rect rect = new Rect(0, 0, 1, 1);
 
-        resultX = rect.Contains(posViewport);
-        Debug.Log("result1:" + resultX.ToString());
+        inViewport = rect.Contains(posViewport);
+        Debug.Log("result1:" + inViewport.ToString());
 
-        bool resultY = false;
+        bool inClipRange = false;
         // WorldToViewportPoint returns depth in world units from the camera in z, so it can be
         // compared with the clip distances directly.
         if (posViewport.z >= cam.nearClipPlane && posViewport.z <= cam.farClipPlane)
         {
-            resultY = true;
+            inClipRange = true;
         }
-        Debug.Log("result2:" + resultY.ToString());
+        Debug.Log("result2:" + inClipRange.ToString());
 
-        bool result = resultX && resultY;
+        bool result = inViewport && inClipRange;
         Debug.Log("result:" + result.ToString());
 
         return result;
@@ -248,7 +248,7 @@ public static class zUtils
         int g = Mathf.RoundToInt(color.g * 255);
         int b = Mathf.RoundToInt(color.b * 255);
         int a = Mathf.RoundToInt(color.a * 255);
-        return string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", r, g, b, a); ;
+        return string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", r, g, b, a);
     }
 
     /// <summary>
@@ -322,12 +322,12 @@ public static class zUtils
     {
         // Shifts from the pivot to the rect's geometric center; with pivot (0,1) and size 200x100
         // the offset is (100,-50).
-        Vector3 s = new Vector3(
+        Vector3 centerOffset = new Vector3(
             (0.5f - target.pivot.x) * target.rect.size.x,
             (0.5f - target.pivot.y) * target.rect.size.y,
             0f);
 
-        Vector3 localpos = target.localPosition + s;
+        Vector3 localpos = target.localPosition + centerOffset;
 
         return target.parent.TransformPoint(localpos);
     }
@@ -345,7 +345,7 @@ public static class zUtils
     /// </summary>
     public static bool HasLiuhai(out float y)
     {
-        bool valueBool = true;
+        bool hasNotch = true;
         string device_model = SystemInfo.deviceModel;
         if (device_model.Contains("iPhone"))
         {
@@ -354,39 +354,39 @@ public static class zUtils
             if(parts.Length == 2)
             {
                 // int.Parse throws if either part is not a plain number.
-                int a = int.Parse(parts[0]);
-                int b = int.Parse(parts[1]);
-                if(a < 10)
+                int major = int.Parse(parts[0]);
+                int minor = int.Parse(parts[1]);
+                if(major < 10)
                 {
-                    valueBool = false;
+                    hasNotch = false;
                 }
-                else if(a > 10)
+                else if(major > 10)
                 {
-                    valueBool = true;
+                    hasNotch = true;
                 }
                 else
                 {
-                    valueBool = (b == 3 || b == 6);
+                    hasNotch = (minor == 3 || minor == 6);
                 }
             }
-            y = valueBool ? 0 : 80;
+            y = hasNotch ? 0 : 80;
         }
         else
         {
             Rect rect = Screen.safeArea;
             if (rect.height < Screen.height)
             {
-                valueBool = true;
+                hasNotch = true;
             }
             else
             {
-                valueBool = false;
+                hasNotch = false;
             }
             y = 80 - (Screen.height - rect.yMax);
         }
-        return valueBool;
+        return hasNotch;
     }
-    public static void AlignSrollObj(ScrollRect scrollRect, RectTransform childObj)
+    public static void AlignScrollObj(ScrollRect scrollRect, RectTransform childObj)
     {
         CenterOnItem(scrollRect, childObj, 0.01f);
     }
@@ -454,16 +454,16 @@ public static class zUtils
     }
     public static BoxCollider AddClickCollider(Transform root, string tagName)
     {
-        var obj = new GameObject("HitRoot");
-        obj.transform.SetParent(root, false);
-        obj.transform.localPosition = Vector3.zero;
+        var hitRoot = new GameObject("HitRoot");
+        hitRoot.transform.SetParent(root, false);
+        hitRoot.transform.localPosition = Vector3.zero;
 
         // If the "CLICK_ENTRY" layer is missing NameToLayer returns -1, and assigning that layer
         // throws.
-        obj.layer = LayerMask.NameToLayer("CLICK_ENTRY");
-        obj.tag = tagName;
+        hitRoot.layer = LayerMask.NameToLayer("CLICK_ENTRY");
+        hitRoot.tag = tagName;
 
-        BoxCollider bc = obj.AddComponent<BoxCollider>();
+        BoxCollider bc = hitRoot.AddComponent<BoxCollider>();
         return bc;
     }
     #region Json Convert
