@@ -163,15 +163,15 @@ public class zEventManager
 	/// </summary>
 	public void AddEventHander(string event_name, zGameEventHandleFunction handleFunc)
 	{
-		bool flag = false;
-		zEventHandler value;
+		bool alreadyAdded = false;
+		zEventHandler handler;
 		if (!mAllHandlers.ContainsKey(event_name))
 		{
-			value = new zEventHandler();
-			value.name = event_name;
-			value.mHandleFuncs = new List<zGameEventHandleFunction>();
-			value.mHandleFuncs.Insert(0, handleFunc);
-			mAllHandlers.Add(event_name, value);
+			handler = new zEventHandler();
+			handler.name = event_name;
+			handler.mHandleFuncs = new List<zGameEventHandleFunction>();
+			handler.mHandleFuncs.Insert(0, handleFunc);
+			mAllHandlers.Add(event_name, handler);
 			return;
 		}
 		List<zGameEventHandleFunction> mHandleFuncs = mAllHandlers[event_name].mHandleFuncs;
@@ -181,11 +181,11 @@ public class zEventManager
 			// earlier one, so it is always added.
 			if (mHandleFuncs[i].Equals(handleFunc))
 			{
-				flag = true;
+				alreadyAdded = true;
 				break;
 			}
 		}
-		if (!flag)
+		if (!alreadyAdded)
 		{
 			mAllHandlers[event_name].mHandleFuncs.Insert(0, handleFunc);
 			return;
@@ -201,12 +201,12 @@ public class zEventManager
 	{
 		if (mAllHandlers.ContainsKey(event_name))
 		{
-			zEventHandler zEventHandler2 = mAllHandlers[event_name];
-			for (int num = zEventHandler2.mHandleFuncs.Count - 1; num >= 0; num--)
+			zEventHandler handler = mAllHandlers[event_name];
+			for (int i = handler.mHandleFuncs.Count - 1; i >= 0; i--)
 			{
-				if (zEventHandler2.mHandleFuncs[num].Equals(handleFunc))
+				if (handler.mHandleFuncs[i].Equals(handleFunc))
 				{
-					zEventHandler2.mHandleFuncs.RemoveAt(num);
+					handler.mHandleFuncs.RemoveAt(i);
 				}
 			}
 		}
@@ -225,20 +225,20 @@ public class zEventManager
 	{
 		if (mAllHandlers.ContainsKey(event_name))
 		{
-			zGameEvent zGameEvent2 = new zGameEvent();
-			zGameEvent2.content = param;
-			zEventHandler zEventHandler2 = mAllHandlers[event_name];
+			zGameEvent gameEvent = new zGameEvent();
+			gameEvent.content = param;
+			zEventHandler handler = mAllHandlers[event_name];
 			// Walking from the end lets a handler remove itself during dispatch without skipping
 			// others. A handler that adds a new one inserts at index 0, shifting indices, so the
 			// handler at the current index may run again.
-			for (int num = zEventHandler2.mHandleFuncs.Count - 1; num >= 0; num--)
+			for (int i = handler.mHandleFuncs.Count - 1; i >= 0; i--)
 			{
-				zEventHandler2.mHandleFuncs[num](zGameEvent2);
+				handler.mHandleFuncs[i](gameEvent);
 			}
 			// Clears the reference so handlers that kept the event object do not hold on to the
 			// dictionary.
-			zGameEvent2.content = null;
-			zGameEvent2 = null;
+			gameEvent.content = null;
+			gameEvent = null;
 		}
 	}
 }
