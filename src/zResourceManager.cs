@@ -31,7 +31,7 @@ public class zResourceManager : MonoBehaviour
     /// every callback arrives. Failed paths add null to the list, keeping its size equal to
     /// arr.Count.
     /// </summary>
-    public bool LoadSyncMuli(List<string> arr, MultiResourceLoadedCallback onLoadFinish)
+    public bool LoadSyncMulti(List<string> arr, MultiResourceLoadedCallback onLoadFinish)
     {
         int total = arr.Count;
         List<UnityEngine.Object> retList = new List<UnityEngine.Object>();
@@ -215,7 +215,7 @@ public class zResourceManager : MonoBehaviour
             }
             return true;
         }
-        UnityEngine.Object obj = (UnityEngine.Object)Resources.Load<T>(path);
+        UnityEngine.Object obj = Resources.Load<T>(path);
         if (obj == null)
         {
             Debug.LogError("can not find res with path:" + path);
