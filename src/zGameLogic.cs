@@ -71,21 +71,21 @@ public class zGameLogic//逻辑流程管理，界面，开始，流程切换之�
             zFollowCamera.Instance.SetTarget(null);
             //kill tweening
 
-            System.Collections.Generic.List<DG.Tweening.Tween> tl = DG.Tweening.DOTween.TweensById("scene",false);
-            if (tl != null)
+            System.Collections.Generic.List<DG.Tweening.Tween> tweens = DG.Tweening.DOTween.TweensById("scene",false);
+            if (tweens != null)
             {
-                Debug.Log(" --- kill tweening num " + tl.Count);
-                foreach (var v in tl)
+                Debug.Log(" --- kill tweening num " + tweens.Count);
+                foreach (var tween in tweens)
                 {
-                    if (v.target != null)
+                    if (tween.target != null)
                     {
-                        Debug.Log(" --- kill tweening " + v.ToString());
-                        v.Kill();
+                        Debug.Log(" --- kill tweening " + tween.ToString());
+                        tween.Kill();
                         Debug.Log(" --- kill tweening AFTER");
                     }
                     else
                     {
-                        v.Kill();
+                        tween.Kill();
                     }
                 }
             }
@@ -191,8 +191,7 @@ public class zGameLogic//逻辑流程管理，界面，开始，流程切换之�
         {
             return null;
         }
-        zFarmLand result = m_CurWorld.GetComponent<zFarmLand>();
-        return result;
+        return m_CurWorld.GetComponent<zFarmLand>();
     }
     public zHomeLand GetHome()
     {
@@ -200,8 +199,7 @@ public class zGameLogic//逻辑流程管理，界面，开始，流程切换之�
         {
             return null;
         }
-        zHomeLand result = m_CurWorld.GetComponent<zHomeLand>();
-        return result;
+        return m_CurWorld.GetComponent<zHomeLand>();
     }
     public void LoadScene(string scenePath)
     {
@@ -215,30 +213,29 @@ public class zGameLogic//逻辑流程管理，界面，开始，流程切换之�
         }
         zUIMan.Instance().ShowUIEx("ui/prefabs/ui_loading", (ui_base ui) =>
         {
-            ui_loading ui_loading = ui as ui_loading;
+            ui_loading loadingUI = ui as ui_loading;
             zResourceManager.Instance.LoadAsync(scenePath, (Object o) =>
             {
-                GameObject prefab = Object.Instantiate(o) as GameObject;
-                m_CurWorld = prefab;
-                ui_loading.LoadFinished();
-                ui_loading.AddFinishCallback(() =>
+                m_CurWorld = Object.Instantiate(o) as GameObject;
+                loadingUI.LoadFinished();
+                loadingUI.AddFinishCallback(() =>
                 {
                     string bgm = zUserData.Instance.GetSceneBGM(m_CurSceneParam);
                     zSoundManager.Am.PlayMusic("sound/"+bgm);
                     if(m_CurSceneParam == 0)
                     {
-                        zFollowCamera.Instance.SetCameraDist(-10f);
+                        zFollowCamera.Instance.SetCameraDist(zConfig.camera_z_dist_overview);
                     }
                     else
                     {
                         float dist = zUserData.Instance.camera_dist;
-                        if(dist > -10f)
+                        if(dist > zConfig.camera_z_dist_farm)
                         {
-                            zUserData.Instance.camera_dist = -10f;
+                            zUserData.Instance.camera_dist = zConfig.camera_z_dist_farm;
                         }                        
-                        dist = Mathf.Clamp(zUserData.Instance.camera_dist, -25f, -10f);
+                        dist = Mathf.Clamp(zUserData.Instance.camera_dist, zConfig.camera_z_far_in_farm, zConfig.camera_z_dist_farm);
                         zFollowCamera.Instance.SetCameraDist(dist);
-                        zFollowCamera.Instance.SetNearFar(-10f, -25f);
+                        zFollowCamera.Instance.SetNearFar(zConfig.camera_z_dist_farm, zConfig.camera_z_far_in_farm);
                     }
                     m_CurWorld.GetComponent<zSceneMap>().OnChangedMap();
 
