@@ -52,26 +52,26 @@ public class zSoundManager : MonoBehaviour {
         audioSource.spatialBlend = 1f;
         // Fully 3D with linear rolloff: full volume within 5 units, silent beyond 20.
         audioSource.rolloffMode = AudioRolloffMode.Linear;
-        audioSource.minDistance = 5f;
-        audioSource.maxDistance = 20f;
+        audioSource.minDistance = zConfig.sfx_min_dist;
+        audioSource.maxDistance = zConfig.sfx_max_dist;
 
         return true;
     }
 
     public void PlayMusic(string name)
     {
-        AudioSource MusicPlayer = Camera.main.gameObject.GetComponent<AudioSource>();
-        if (MusicPlayer)
+        AudioSource musicPlayer = Camera.main.gameObject.GetComponent<AudioSource>();
+        if (musicPlayer)
         {
-            if (MusicPlayer.isPlaying)
+            if (musicPlayer.isPlaying)
             {
-                MusicPlayer.Stop();
+                musicPlayer.Stop();
             }
             AudioClip clip = Resources.Load<AudioClip>(name);
-            MusicPlayer.clip = clip;
-            MusicPlayer.loop = true;
-            MusicPlayer.volume = zUserData.Instance.setting_bgm;
-            MusicPlayer.Play();
+            musicPlayer.clip = clip;
+            musicPlayer.loop = true;
+            musicPlayer.volume = zUserData.Instance.setting_bgm;
+            musicPlayer.Play();
         }
     }
 }
