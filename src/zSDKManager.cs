@@ -113,17 +113,17 @@ public class zSDKManager : MonoBehaviour
 
     void InitNativeSDKCallBack()
     {
-        GameObject obj = new GameObject("SDKNativeCallBack");
-        obj.AddComponent<SDKNativeCallBack>();
-        DontDestroyOnLoad(obj);
+        GameObject callbackObj = new GameObject("SDKNativeCallBack");
+        callbackObj.AddComponent<SDKNativeCallBack>();
+        DontDestroyOnLoad(callbackObj);
     }
 
     void InitThinkingSDK()
     {
         ThinkingAnalytics.ThinkingAnalyticsAPI.Identify(ThinkingAnalytics.ThinkingAnalyticsAPI.GetDeviceId(), "");
-        Dictionary<string, object> pd = new Dictionary<string, object>();
-        pd.Add("CHANNEL", zConfig.thinkingChannel);
-        ThinkingAnalytics.ThinkingAnalyticsAPI.SetSuperProperties(pd, "");
+        Dictionary<string, object> superProps = new Dictionary<string, object>();
+        superProps.Add("CHANNEL", zConfig.thinkingChannel);
+        ThinkingAnalytics.ThinkingAnalyticsAPI.SetSuperProperties(superProps, "");
         ThinkingAnalytics.ThinkingAnalyticsAPI.EnableAutoTrack(ThinkingAnalytics.AUTO_TRACK_EVENTS.ALL, "");
     }
 
@@ -226,7 +226,7 @@ public class zSDKManager : MonoBehaviour
         Debug.Log("---- DEBUG, SendEvent: -----" + eventName);
     }
 
-    public static void setTrackAdShow(bool sucess = true)
+    public static void setTrackAdShow(bool success = true)
     {
         foreach (KeyValuePair<string, string[]> pair in zConfig.trackingAdInfo)
         {
@@ -234,7 +234,7 @@ public class zSDKManager : MonoBehaviour
             for (int i = 0; i < pair.Value.Length; ++i)
             {
                 string ad_name = pair.Value[i].ToString();
-                Tracking.Instance.setTrackAdShow(ad_type, ad_name, sucess);
+                Tracking.Instance.setTrackAdShow(ad_type, ad_name, success);
             }
         }
     }
@@ -266,11 +266,11 @@ public class zSDKManager : MonoBehaviour
 
 
         string s_set_once_is_user_card = zUserData.Instance.m_bIsChannelTaskUser ? "card" : "none";
-        Dictionary<string, object> p = new Dictionary<string, object>();
-        p.Add("create_time", localTimeString);
-        p.Add("platform_id", s_set_once_os);
-        p.Add("channel_id", zConfig.thinkingChannel);
-        p.Add("promotion_channel", s_set_once_is_user_card);
-        ThinkingAnalytics.ThinkingAnalyticsAPI.UserSetOnce(p, "");
+        Dictionary<string, object> userProps = new Dictionary<string, object>();
+        userProps.Add("create_time", localTimeString);
+        userProps.Add("platform_id", s_set_once_os);
+        userProps.Add("channel_id", zConfig.thinkingChannel);
+        userProps.Add("promotion_channel", s_set_once_is_user_card);
+        ThinkingAnalytics.ThinkingAnalyticsAPI.UserSetOnce(userProps, "");
     }
 }
