@@ -37,9 +37,9 @@ public static class zTimeUtil
     /// Callers should wait for callback before calling GetNowUtcTime; until then the recorded time
     /// is zero.
     /// </summary>
-    public static void InitAsync(bool UseServerTime, System.Action callback)
+    public static void InitAsync(bool useServerTime, System.Action callback)
     {
-        if (UseServerTime)
+        if (useServerTime)
         {
             zNTPTimeRequest ntp = new zNTPTimeRequest();
             // The callback runs on the thread that called InitAsync, through the posted context.
