@@ -112,7 +112,7 @@ public class ui_taskinfo : ui_base {
 		_lastState = curTask.curState;
 
 		float process, totalProcess;
-		curTask.GetProcess(out process, out totalProcess);
+		curTask.GetProgress(out process, out totalProcess);
 		// Fill is the done fraction, e.g. 3 of 10 gives 0.3 and the text reads "3/10".
 		sliderFill.fillAmount = process / totalProcess;
 		sliderValue.text = process + "/" + totalProcess;

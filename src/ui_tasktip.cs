@@ -82,7 +82,7 @@ public class ui_tasktip : ui_base {
 		_lastState = curTask.curState;
 
 		float process, totalProcess;
-		curTask.GetProcess(out process, out totalProcess);
+		curTask.GetProgress(out process, out totalProcess);
 		sliderFill.fillAmount = process / totalProcess;
 		sliderValue.text = process + "/" + totalProcess;
 	}

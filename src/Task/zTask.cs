@@ -106,10 +106,10 @@ namespace Task
             return true;
         }
 
-        public void GetProcess(out float process, out float totalProcess)
+        public void GetProgress(out float progress, out float totalProgress)
         {
-            totalProcess = _target;
-            process = Mathf.Min(_measure.GetProgressValue(), _target);
+            totalProgress = _target;
+            progress = Mathf.Min(_measure.GetProgressValue(), _target);
         }
 
         public TASK_JUMP_MODE GetJumpMode()
