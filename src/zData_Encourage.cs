@@ -105,7 +105,7 @@ public class zEncourage_GainMoney : zEncourageReward
 
         // Stays true only if every upgrade below reports max level; any upgradable item, locked
         // farm or unbuilt reaper clears it.
-        bool is_all_can_be_lv_up = true;
+        bool is_all_max_lv = true;
         long have_money = zUserData.Instance.money;
 
         // 主角色的等级
@@ -115,7 +115,7 @@ public class zEncourage_GainMoney : zEncourageReward
         // used in that case.
         if (zUserData.Instance.GetExpAndCostToNext(host_lv, out var _, out need_money4next) == false)
         {   // 还能升级
-            is_all_can_be_lv_up = false;
+            is_all_max_lv = false;
             // If the player can already afford any upgrade, coins are not offered; the offer is
             // meant for when money is short.
             if (have_money >= need_money4next)
@@ -128,7 +128,7 @@ public class zEncourage_GainMoney : zEncourageReward
         int blade_lv = zUserData.Instance.host_part_level[1];
         if (zUserData.Instance.GetBladeNextCost(blade_lv, out var next_cost) == false)
         {   // 还能升级
-            is_all_can_be_lv_up = false;
+            is_all_max_lv = false;
             if (have_money >= next_cost)
             {   // 钱够用
                 return false;
@@ -139,7 +139,7 @@ public class zEncourage_GainMoney : zEncourageReward
         int wheel_lv = zUserData.Instance.host_part_level[2];
         if (zUserData.Instance.GetWheelNextCost(wheel_lv, out var next_cost_wheel) == false)
         {   // 还能升级
-            is_all_can_be_lv_up = false;
+            is_all_max_lv = false;
             if (have_money >= next_cost_wheel)
             {   // 钱够用
                 return false;
@@ -155,7 +155,7 @@ public class zEncourage_GainMoney : zEncourageReward
             var farm = zUserData.Instance.GetFarmData(view_farm_id);
             if (farm.unlocked == 0)
             {   // 没解锁
-                is_all_can_be_lv_up = false;
+                is_all_max_lv = false;
                 continue;
             }
 
@@ -169,7 +169,7 @@ public class zEncourage_GainMoney : zEncourageReward
                 {
                     if (zUserData.Instance.GetAutoReaperSpeedEx(view_farm_id, farm.autos[idx_auto_reaper].lv, out var _, out var need_cost) == false)
                     {   // 可以继续升下一级
-                        is_all_can_be_lv_up = false;
+                        is_all_max_lv = false;
                         if (have_money >= need_cost)
                         {   // 钱够用
                             return false;
@@ -178,14 +178,14 @@ public class zEncourage_GainMoney : zEncourageReward
                 }
                 else
                 {
-                    is_all_can_be_lv_up = false;
+                    is_all_max_lv = false;
                 }
             }
 
             // 校准器的等级
             if (zUserData.Instance.GetPackagePriceAndLvUpCost(view_farm_id, out var lv_up_cost, out var _) == false)
             {
-                is_all_can_be_lv_up = false;
+                is_all_max_lv = false;
                 if (have_money >= lv_up_cost)
                 {   // 钱够用
                     return false;
@@ -200,7 +200,7 @@ public class zEncourage_GainMoney : zEncourageReward
                 // cooldown upgrades.
                 if (zUserData.Instance.GetTransporterLevelUpCost_Cap(transporter.cap_lv, view_farm_id, out var cost_once) == false)
                 {
-                    is_all_can_be_lv_up = false;
+                    is_all_max_lv = false;
                     if (have_money >= cost_once)
                     {   // 钱够用
                         return false;
@@ -208,7 +208,7 @@ public class zEncourage_GainMoney : zEncourageReward
                 }
                 if (zUserData.Instance.GetTransporterLevelUpCost_Load(transporter.cap_lv, view_farm_id, out cost_once) == false)
                 {
-                    is_all_can_be_lv_up = false;
+                    is_all_max_lv = false;
                     if (have_money >= cost_once)
                     {   // 钱够用
                         return false;
@@ -216,7 +216,7 @@ public class zEncourage_GainMoney : zEncourageReward
                 }
                 if (zUserData.Instance.GetTransporterLevelUpCost_CD(transporter.cap_lv, view_farm_id, out cost_once) == false)
                 {
-                    is_all_can_be_lv_up = false;
+                    is_all_max_lv = false;
                     if (have_money >= cost_once)
                     {   // 钱够用
                         return false;
@@ -226,7 +226,7 @@ public class zEncourage_GainMoney : zEncourageReward
         }
 
         // Everything maxed leaves nothing to buy, so coins are not offered.
-        if(is_all_can_be_lv_up == true)
+        if(is_all_max_lv == true)
         {   // 当全部升到最大等级
             return false;
         }
