@@ -90,10 +90,10 @@ public class zData
             var res = o as TextAsset;
             mSoundRaw = JsonMapper.ToObject(res.text);
 
-            var enum_farm_life_voice = mSoundRaw["EXP_FARM_VOICE"];
-            foreach (var key in enum_farm_life_voice.Keys)
+            var farm_voice_table = mSoundRaw["EXP_FARM_VOICE"];
+            foreach (var key in farm_voice_table.Keys)
             {
-                var jd = enum_farm_life_voice[key];
+                var jd = farm_voice_table[key];
                 var si = new SoundInfo();
                 si.ReadJson(jd);
 
