@@ -68,7 +68,7 @@ public partial class zUserData
 		ClearChnTask();
 	}
 
-	public string GetChnTaskSchema()
+	public string GetChnTaskScheme()
 	{
 		return m_returnScheme;
 	}
