@@ -174,9 +174,9 @@ public class zResourceManager : MonoBehaviour
             }
             return true;
         }
-        UnityEngine.Object obj = Resources.Load(path);
+        UnityEngine.Object asset = Resources.Load(path);
         // Missing assets are not cached, so each retry hits Resources again.
-        if (obj == null)
+        if (asset == null)
         {
             Debug.LogError("can not find res with path:" + path);
             if (onLoadFinish != null)
@@ -187,7 +187,7 @@ public class zResourceManager : MonoBehaviour
         }
         Cache c = new Cache();
         c.count = 1;
-        c.obj = obj;
+        c.obj = asset;
         mCache[path] = c;
         if (onLoadFinish != null)
         {
@@ -215,8 +215,8 @@ public class zResourceManager : MonoBehaviour
             }
             return true;
         }
-        UnityEngine.Object obj = Resources.Load<T>(path);
-        if (obj == null)
+        UnityEngine.Object asset = Resources.Load<T>(path);
+        if (asset == null)
         {
             Debug.LogError("can not find res with path:" + path);
             if (onLoadFinish != null)
@@ -227,7 +227,7 @@ public class zResourceManager : MonoBehaviour
         }
         Cache c = new Cache();
         c.count = 1;
-        c.obj = obj;
+        c.obj = asset;
         mCache[path] = c;
         if (onLoadFinish != null)
         {
