@@ -31,7 +31,7 @@ public class zResourceManager : MonoBehaviour
     /// every callback arrives. Failed paths add null to the list, keeping its size equal to
     /// arr.Count.
     /// </summary>
-    public bool LoadSyncMuli(List<string> arr, MultiResourceLoadedCallback onLoadFinish)
+    public bool LoadSyncMulti(List<string> arr, MultiResourceLoadedCallback onLoadFinish)
     {
         int total = arr.Count;
         List<UnityEngine.Object> retList = new List<UnityEngine.Object>();
@@ -174,9 +174,9 @@ public class zResourceManager : MonoBehaviour
             }
             return true;
         }
-        UnityEngine.Object obj = Resources.Load(path);
+        UnityEngine.Object asset = Resources.Load(path);
         // Missing assets are not cached, so each retry hits Resources again.
-        if (obj == null)
+        if (asset == null)
         {
             Debug.LogError("can not find res with path:" + path);
             if (onLoadFinish != null)
@@ -187,7 +187,7 @@ public class zResourceManager : MonoBehaviour
         }
         Cache c = new Cache();
         c.count = 1;
-        c.obj = obj;
+        c.obj = asset;
         mCache[path] = c;
         if (onLoadFinish != null)
         {
@@ -215,8 +215,8 @@ public class zResourceManager : MonoBehaviour
             }
             return true;
         }
-        UnityEngine.Object obj = (UnityEngine.Object)Resources.Load<T>(path);
-        if (obj == null)
+        UnityEngine.Object asset = Resources.Load<T>(path);
+        if (asset == null)
         {
             Debug.LogError("can not find res with path:" + path);
             if (onLoadFinish != null)
@@ -227,7 +227,7 @@ public class zResourceManager : MonoBehaviour
         }
         Cache c = new Cache();
         c.count = 1;
-        c.obj = obj;
+        c.obj = asset;
         mCache[path] = c;
         if (onLoadFinish != null)
         {

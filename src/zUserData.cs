@@ -40,7 +40,7 @@ public partial class zUserData
 	public int setting_notify = 1;
 
 	public float double_price_scale = 1.0f;
-	public zEncourageReward[] mAllEncourages = new zEncourageReward[6];
+	public zEncourageReward[] mAllEncourages = new zEncourageReward[(int)zEncourageReward.ENCOURAGE_TYPE.ENCOURAGE_MAX];
 
 	Dictionary<byte, int>[] cacheSkinUnlock = new Dictionary<byte, int>[(int)SKIN_TYPE.MAX_TYPES];
 	Dictionary<int, byte>[] cacheLevelToUnlock = new Dictionary<int, byte>[(int)SKIN_TYPE.MAX_TYPES];
@@ -55,13 +55,13 @@ public partial class zUserData
 	/// are only granted by daily login. Level-up rows are read as keys "1".."Count", so a gap in
 	/// the keys throws.
 	/// </summary>
-	private void __BuildOneLvUp(string EXP_TABLE_NAME, SKIN_TYPE st)
+	private void __BuildOneLvUp(string tableName, SKIN_TYPE st)
 	{
 		Dictionary<byte, int> oneUnlock = new Dictionary<byte, int>();
 		Dictionary<int, byte> oneLvToUnlock = new Dictionary<int, byte>();
 		List<byte> skinSeq = new List<byte>();
 		//
-		JsonData cfgData = zData.GetDataTable(EXP_TABLE_NAME);
+		JsonData cfgData = zData.GetDataTable(tableName);
 		int count = cfgData.Count;
 		for(int j = 1;j<=count;++j)
 		{
@@ -163,7 +163,7 @@ public partial class zUserData
 		JsonData number = tableData[autoLv.ToString()]["speed" + farmId];
 		if(number.IsDouble)
 		{
-			speed = (float)(double)((double)number);
+			speed = (float)(double)number;
 		}
 		else
 		{
@@ -259,7 +259,7 @@ public partial class zUserData
 		JsonData number = zData.GetData("EXP_TRANSPORT_LOAD_TIME", fd.transporters[transId].load_lv.ToString(), key);
 		if(number.IsDouble)
 		{
-			loadTime = (float)(double)((double)number);
+			loadTime = (float)(double)number;
 		}
 		else
 		{
@@ -315,7 +315,7 @@ public partial class zUserData
 		float transT = 0;
 		if(number.IsDouble)
 		{
-			transT = (float)(double)((double)number);
+			transT = (float)(double)number;
 		}
 		else if(number.IsInt)
 		{
@@ -530,7 +530,7 @@ public partial class zUserData
 		DecMoney(cost);
         zSDKManager.SendEvent(SDKDataEvents.cost_coin, new Dictionary<string, object>() { { "num", cost }, { "type", "levelup" } });
         host_part_level[(int)st]++;
-		string itemName = string.Format(zData.GetString(60), zData.GetString((int)(51+(int)st)));
+		string itemName = string.Format(zData.GetString(60), zData.GetString(51+(int)st));
 		zUIMan.Instance().FlashTip(itemName);
 		byte id = GetUnlockResOfLevel(st, host_part_level[(int)st]);
 		if(id > 0)
@@ -546,9 +546,9 @@ public partial class zUserData
             CheckAchievementNotify(out bHasNotiDontcare);
 			// Reaching body level 11 starts the challenge guide; this is the same threshold used
 			// by IsChallengeUnlocked.
-			if(host_part_level[0] == 11 && !zConfig.debug_skip_guide)
+			if(host_part_level[0] == zConfig.challenge_unlock_min_lv && !zConfig.debug_skip_guide)
 			{
-				zUIGuideMan.Instance.StartGuide(1001);
+				zUIGuideMan.Instance.StartGuide(zConfig.fix_challenge_guide_begin);
 			}
 		}
 		return true;
@@ -758,7 +758,7 @@ public partial class zUserData
 	{
 		int needLv = 0;
 		bool conditionLv = IsFarmUnlocked_ConditionLv(farmId, out needLv);
-		bool condDirect = IsFarmUnlocked_CondtionPrev(farmId);
+		bool condDirect = IsFarmUnlocked_ConditionPrev(farmId);
 		if(!conditionLv || !condDirect)
 		{
 			zUIMan.Instance().FlashTip(zData.GetString(58));
@@ -870,10 +870,10 @@ public partial class zUserData
 		fd.loading_box_cnt--;
 		to.box_loaded_cnt++;
         fd.sold_box_online++;
-        long perPrice = 0;
+        long lvUpCost = 0;
         long price = 0;
 		// The first out value is the level-up cost, which is not used here; only the price is.
-		GetPackagePriceAndLvUpCost(farmId, out perPrice, out price);
+		GetPackagePriceAndLvUpCost(farmId, out lvUpCost, out price);
 		if(IsDoublePriceEncourageInEffect())
 		{
 			price *= 2;
@@ -947,11 +947,11 @@ public partial class zUserData
 		}
 		for(int i = 0;i<results.Length;++i)
 		{
-			bool curBounsFetching = IsEncourageInEffect((zEncourageReward.ENCOURAGE_TYPE)i);
-			if(zEncourageReward.m_InEffectStates[i]!=curBounsFetching)
+			bool curInEffect = IsEncourageInEffect((zEncourageReward.ENCOURAGE_TYPE)i);
+			if(zEncourageReward.m_InEffectStates[i]!=curInEffect)
 			{
 				bChange = true;
-				zEncourageReward.m_InEffectStates[i] = curBounsFetching;
+				zEncourageReward.m_InEffectStates[i] = curInEffect;
 			}
 		}
 		if(bChange)
@@ -1098,7 +1098,7 @@ public partial class zUserData
 
     private bool m_isFirstTimeOnline = true;
 	//--------------------------------------------
-    bool [] results = new bool[6];
+    bool [] results = new bool[(int)zEncourageReward.ENCOURAGE_TYPE.ENCOURAGE_MAX];
 	public class DeduceData
 	{
 		public double curStageElapsedTime;
@@ -1196,7 +1196,7 @@ public partial class zUserData
 			state_begin_timestamp = nowTime;
 			// Fetching a box always takes 3.5 s; the sold-box event fires halfway, 1.75 s before
 			// the end.
-			state_end_timestamp = nowTime + 3.5;
+			state_end_timestamp = nowTime + zConfig.fix_worker_carry_box_to_truck;
 		}
 		
 		public double state_begin_timestamp;
@@ -1283,8 +1283,8 @@ public partial class zUserData
 				autos[i] = new AUTO_REAPER();
 			}
 			// Every farm always has exactly 2 transporters; the save, load and tick loops
-			// hard-code that 2.
-			transporters = new TRANSPORTOR[2];
+			// count on that.
+			transporters = new TRANSPORTOR[zConfig.fix_transporter_count];
 			for(int i = 0;i<transporters.Length;++i)
 			{
 				transporters[i] = new TRANSPORTOR(farmId, i);
@@ -1339,7 +1339,7 @@ public partial class zUserData
 				autos[i].SaveT(jdAuto);
 				jdFarm["auto"+i] = jdAuto;
 			}
-			for(int i = 0;i<2;++i)
+			for(int i = 0;i<zConfig.fix_transporter_count;++i)
 			{
 				JsonData jdTrans = new JsonData();
 				transporters[i].SaveT(jdTrans);
@@ -1371,7 +1371,7 @@ public partial class zUserData
 					autos[i].LoadT(jdAuto);
 				}
 			}
-			for(int i = 0;i<2;++i)
+			for(int i = 0;i<zConfig.fix_transporter_count;++i)
 			{
 				JsonData jdTrans = jdFarm["trans"+i];
 				transporters[i].LoadT(jdTrans, farmId, i);
@@ -1401,10 +1401,10 @@ public partial class zUserData
 			zUserData.Instance.GetAutoReaperSpeedEx(farmId, ar.lv, out force, out cost);
             if (zUserData.Instance.IsAutoSpeedUpInEffect())
             {
-                force = Mathf.Min(8, force + 2);
+                force = Mathf.Min(zConfig.fix_max_reaper_speed, force + zConfig.fix_reaper_speed_up);
             }
 			int scale = zUserData.Instance.GetBuff(BUFF_TYPE.ALL_REAPER_SPEEDUP).GetBuffScale();
-			force = Mathf.Min(8, force * scale);
+			force = Mathf.Min(zConfig.fix_max_reaper_speed, force * scale);
 			// Speed is capped at 8 before scaling. With force 8, PlantAmount 4900 and Plant2Box
 			// 100, the result is 8*0.8*4900/16900 ≈ 1.86 boxes per second.
 			return multiplier * force * 0.8f * PlantAmount() / (169*Plant2Box());
@@ -1445,10 +1445,10 @@ public partial class zUserData
 			float final = Mathf.Max(zConfig.fix_min_reaper_speed, bladeforce + wheelturnspeed - resis);
             if (zUserData.Instance.IsAutoSpeedUpInEffect())
             {
-                final = Mathf.Min(8, final + 2);
+                final = Mathf.Min(zConfig.fix_max_reaper_speed, final + zConfig.fix_reaper_speed_up);
             }
             int scale = zUserData.Instance.GetBuff(BUFF_TYPE.ALL_REAPER_SPEEDUP).GetBuffScale();
-            final = Mathf.Min(8, final * scale);
+            final = Mathf.Min(zConfig.fix_max_reaper_speed, final * scale);
 			return multiplier * final * PlantAmount() / (169*Plant2Box());
 		}
 
@@ -1486,7 +1486,7 @@ public partial class zUserData
 				}
 				else
 				{
-					oneT = string.Format("\n   运{0}: 状态:{1} -> 结束:{2}", i + 1, zData.GetString(50001+(int)trans.cur_state), (float)(((int)((trans.state_end_timestamp - now)*100))/100.0f));
+					oneT = string.Format("\n   运{0}: 状态:{1} -> 结束:{2}", i + 1, zData.GetString(50001+(int)trans.cur_state), ((int)((trans.state_end_timestamp - now)*100))/100.0f);
 				}
 				debugInfo += oneT;
 			}
@@ -1501,13 +1501,13 @@ public partial class zUserData
         CHALLENGE_STATE challenge_sta, double deltaTime, out double expAddFromHost)
     {
 		expAddFromHost = 0;
-		float hostCoinGain = fd.GenBoxSpeedHostEx(coef) * (float)deltaTime;
+		float hostBoxGain = fd.GenBoxSpeedHostEx(coef) * (float)deltaTime;
 		// Bag counts are taken before and after adding plants, so only bags newly crossed this
 		// tick are shown on the farm and counted for the challenge.
 		int nPackOldHost = (int)(fd.cur_storage/plant2Bag);
 		
 		// Gains are truncated to whole plants each tick, so fractions of a plant are lost.
-		long newPlantHost = (long)(hostCoinGain * plant2Box);
+		long newPlantHost = (long)(hostBoxGain * plant2Box);
 		fd.cur_storage += newPlantHost;
 		
 		int nPackNowHost = (int)(fd.cur_storage/plant2Bag);
@@ -1533,11 +1533,10 @@ public partial class zUserData
             Instance.CheckAchievementNotify(out bHasDontKnow);
         }
 		
-		// Index 1 is the blade and index 2 the wheel; the local name bodyLv actually holds the
-		// blade level.
-		int bodyLv = Instance.host_part_level[1];
+		// Index 1 is the blade and index 2 the wheel.
+		int bladeLv = Instance.host_part_level[1];
 		int wheelLv = Instance.host_part_level[2];
-		expAddFromHost = Instance.GetHostReaperPerSecond(bodyLv, wheelLv) * deltaTime;
+		expAddFromHost = Instance.GetHostReaperPerSecond(bladeLv, wheelLv) * deltaTime;
     }
 
 	void _TickFarmInput(FarmData fd, double nowTime, bool isCurFarm, out double addExpInThisFarm)
@@ -1578,10 +1577,10 @@ public partial class zUserData
 				if(ar.lv>0 && ar.rest == 0)
 				{
 					//
-					float oneAutoCoin = fd.GenBoxSpeedAutoEx(i, coef) * (float)deltaTime;
+					float autoBoxGain = fd.GenBoxSpeedAutoEx(i, coef) * (float)deltaTime;
 					int nPackOld = (int)(fd.cur_storage/plant2Bag);
 					
-					long newPlant = (long)(oneAutoCoin * plant2Box);
+					long newPlant = (long)(autoBoxGain * plant2Box);
 					fd.cur_storage += newPlant;
 					
 					int nPackNow = (int)(fd.cur_storage/plant2Bag);
@@ -1619,7 +1618,7 @@ public partial class zUserData
 		{
 			return;
 		}
-		for(int i = 0;i<2;++i)
+		for(int i = 0;i<zConfig.fix_transporter_count;++i)
 		{
 			TRANSPORTOR to = fd.transporters[i];
 			TRANSPORTOR.TRANSPORTER_STATE originState = to.cur_state;
@@ -1721,8 +1720,8 @@ public partial class zUserData
 		if(!bOffline)
 		{
 		 	int curFarmId = zGameLogic.Instance().GetCurFarmID();
-			// Farms are numbered 1 to 9, and this count is hard-coded in many loops.
-			for(int i = 0;i<9;++i)
+			// Farms are numbered 1 to 9.
+			for(int i = 0;i<zConfig.fix_farm_count;++i)
 			{
 				int farmId = i+1;
 				//
@@ -1733,7 +1732,7 @@ public partial class zUserData
 			if(now - m_NextUpdateInputBeginTime > 1)
             {
                 double expAdd = 0;
-                for (int i = 0; i < 9; ++i)
+                for (int i = 0; i < zConfig.fix_farm_count; ++i)
                 {
                     double expByUpdate = 0;
                     int farmId = i + 1;
@@ -1769,13 +1768,13 @@ public partial class zUserData
 			{
 				// Day change is checked every 10 s using local-time day-of-year. A year change
 				// from Dec 31 to Jan 1 also counts, since the day numbers differ.
-				System.DateTime date_pre = zTimeUtil.s_dt_1970_utc + TimeSpan.FromSeconds(now);
+				System.DateTime date_now = zTimeUtil.s_dt_1970_utc + TimeSpan.FromSeconds(now);
 				System.DateTime date_last = zTimeUtil.s_dt_1970_utc + TimeSpan.FromSeconds(last_tick_day_time_time);
 				
-				System.DateTime date_pre_local = TimeZone.CurrentTimeZone.ToLocalTime(date_pre); 
+				System.DateTime date_now_local = TimeZone.CurrentTimeZone.ToLocalTime(date_now); 
 				System.DateTime date_last_local = TimeZone.CurrentTimeZone.ToLocalTime(date_last);
 				
-				if(date_pre_local.DayOfYear != date_last_local.DayOfYear)
+				if(date_now_local.DayOfYear != date_last_local.DayOfYear)
 				{
 					Instance.RefreshEncourageCrossDay();
 				}
@@ -1794,8 +1793,7 @@ public partial class zUserData
         if (!IsEncourageUnlocked())
             return false;
 
-		bool conditionlIsOk = mAllEncourages[(int)encourageType].IsConditionOK();
-        return conditionlIsOk;
+        return mAllEncourages[(int)encourageType].IsConditionOK();
     }
 
 	public bool EncourageTakeEffect(zEncourageReward.ENCOURAGE_TYPE encourageType)
@@ -1806,7 +1804,7 @@ public partial class zUserData
     {
         // Index 1 is the double-price bonus and index 3 the auto speed-up; these methods depend on
         // those slots holding those types.
-        zEncourage_DoublePrice doublePrice = mAllEncourages[1] as zEncourage_DoublePrice;
+        zEncourage_DoublePrice doublePrice = mAllEncourages[(int)zEncourageReward.ENCOURAGE_TYPE.DOUBLE_PRICE] as zEncourage_DoublePrice;
         if(doublePrice == null)
         {
             return false;
@@ -1821,7 +1819,7 @@ public partial class zUserData
 
     public bool IsDoublePriceEncourageInEffect()
     {
-        return mAllEncourages[1].IsInEffect();
+        return mAllEncourages[(int)zEncourageReward.ENCOURAGE_TYPE.DOUBLE_PRICE].IsInEffect();
     }
 
 	public bool IsEncourageInEffect(zEncourageReward.ENCOURAGE_TYPE nType)
@@ -1831,7 +1829,7 @@ public partial class zUserData
 
     public double GetDoublePriceEndTime()
     {
-        zEncourage_DoublePrice doublePrice = (zEncourage_DoublePrice)mAllEncourages[1];
+        zEncourage_DoublePrice doublePrice = (zEncourage_DoublePrice)mAllEncourages[(int)zEncourageReward.ENCOURAGE_TYPE.DOUBLE_PRICE];
         if (doublePrice.IsInEffect())
         {
             return doublePrice.GetEndTime();
@@ -1840,12 +1838,12 @@ public partial class zUserData
     }
     public bool IsAutoSpeedUpInEffect()
     {
-        zEncourage_AutoSpeedUp autoSpeedUp = (zEncourage_AutoSpeedUp)mAllEncourages[3];
+        zEncourage_AutoSpeedUp autoSpeedUp = (zEncourage_AutoSpeedUp)mAllEncourages[(int)zEncourageReward.ENCOURAGE_TYPE.AUTO_SPEED_UP];
         return autoSpeedUp.IsInEffect();
     }
     public double GetAutoSpeedUpEndTime()
     {
-        zEncourage_AutoSpeedUp autoSpeedUp = (zEncourage_AutoSpeedUp)mAllEncourages[3];
+        zEncourage_AutoSpeedUp autoSpeedUp = (zEncourage_AutoSpeedUp)mAllEncourages[(int)zEncourageReward.ENCOURAGE_TYPE.AUTO_SPEED_UP];
         if (autoSpeedUp.IsInEffect())
         {
             return autoSpeedUp.GetEndTime();
@@ -2133,7 +2131,7 @@ public partial class zUserData
 
 	public bool ShouldShowChallengeGuide(bool bGoon)
 	{
-		if(host_part_level[0] < 11)
+		if(host_part_level[0] < zConfig.challenge_unlock_min_lv)
 		{
 			return false;
 		}
@@ -2196,8 +2194,7 @@ public partial class zUserData
     }
     public bool IsHostReaperUIUnlock()
     {
-        // This compares the guide step with fix_max_encourage (10) as the unlock threshold.
-        return this.guide_step >= fix_max_encourage;
+        return this.guide_step >= 10;
     }
     public bool IsTaskUIUnlock()
     {
@@ -2251,8 +2248,7 @@ public partial class zUserData
 
         calc_acc_time = 0;
 
-        const int nMaxFarmCount = 9;
-        for (int i = 0; i < nMaxFarmCount; ++i)
+        for (int i = 0; i < zConfig.fix_farm_count; ++i)
         {
             int farmId = i + 1;
             FarmData fd = new FarmData(farmId);
@@ -2292,11 +2288,11 @@ public partial class zUserData
 
 
         Debug.Log("performing UserData.Load");
-        string path1 = zConfig.user_save_file();
+        string savePath = zConfig.user_save_file();
         this._lazyInitGuideData();
 		_PrepareAchievementCfg();
         // try to load
-        if (!File.Exists(path1))
+        if (!File.Exists(savePath))
         {
             // A new game is saved at once so the file exists next time.
             LoadDefaultData();
@@ -2365,17 +2361,17 @@ public partial class zUserData
             }
             saveData["shake"] = setting_shake;
             saveData["notify"] = setting_notify;
-            saveData["mode_acc"] = (double)manual_auto_acc;
-            saveData["init_tm"] = (double)first_login_time;
+            saveData["mode_acc"] = manual_auto_acc;
+            saveData["init_tm"] = first_login_time;
 			// The current session's login time is saved, so on the next load it becomes
 			// last_login_time.
-			saveData["last_login"] = (double)this_login_time;
-			saveData["daily_cnt"] = (int)daily_reward_count;
-			saveData["daily_time"] = (double)last_daily_reward_get_time;
+			saveData["last_login"] = this_login_time;
+			saveData["daily_cnt"] = daily_reward_count;
+			saveData["daily_time"] = last_daily_reward_get_time;
             saveData["double_price_scale"] = (double)double_price_scale;
 			saveData["camdist"] = (double)camera_dist;
 
-            for (int i = 0; i < 9; ++i)
+            for (int i = 0; i < zConfig.fix_farm_count; ++i)
             {
                 int farmId = i + 1;
                 FarmData fd = mFarmMap[farmId];
@@ -2487,7 +2483,7 @@ public partial class zUserData
             {
                 userID = GenUserID();
             }
-            for (int i = 0; i < 9; ++i)
+            for (int i = 0; i < zConfig.fix_farm_count; ++i)
             {
                
                 int farmId = i+1;
@@ -2574,7 +2570,7 @@ public partial class zUserData
             {
                 if(IsOfflineGainUnlocked())
                 {
-                    double cappedDeltaTime = Math.Min(2 * 60 * 60, deltaTime);
+                    double cappedDeltaTime = Math.Min(zConfig.fix_max_offline_time, deltaTime);
                     long moneyGain = (long)(Offline_GetCalcMoneyWithTime(cappedDeltaTime));
                     ui_mainmenu_hud.AddLoadedCallback(()=>{
                         string path = "ui/prefabs/ui_offline";
@@ -2636,13 +2632,13 @@ public partial class zUserData
                 Debug.Log("already handled this content");
             }
         }
-        string content2 = UnityEngine.Application.persistentDataPath + "/on_open_url_content";
-        if (File.Exists(content2))
+        string openUrlPath = UnityEngine.Application.persistentDataPath + "/on_open_url_content";
+        if (File.Exists(openUrlPath))
         {
-            string strContent = System.IO.File.ReadAllText(content2);
+            string strContent = System.IO.File.ReadAllText(openUrlPath);
             bool bRecv = _tryHandleChnTextInner(strContent, false);
             // The open-url file is deleted after it is read, so each one is handled once.
-            System.IO.File.Delete(content2);
+            System.IO.File.Delete(openUrlPath);
             if (bRecv)
             {
                 return true;
@@ -2736,7 +2732,7 @@ public partial class zUserData
 			}
         }
         // Offline production earns 20% of the live rate.
-        return fd.GenCoef()*0.2 * gainByPackageLv * genSpeed;
+        return fd.GenCoef()*zConfig.fix_offline_coef * gainByPackageLv * genSpeed;
     }
 
     public double Offline_GetFarmTransportGain(int farmId, double deltaTime)
@@ -2782,26 +2778,25 @@ public partial class zUserData
 			genSpeed += transCap/(transCap*loadtime + cd);
 		}
         
-        return 0.2*gainByPackageLv * genSpeed;
+        return zConfig.fix_offline_coef*gainByPackageLv * genSpeed;
     }
     
     public double Offline_GetFarmGain(int farmId, double seconds)
     {
-        double a = Offline_GetFarmCoinGain(farmId, seconds);
-        double b = Offline_GetFarmTransportGain(farmId, seconds);
+        double coinGain = Offline_GetFarmCoinGain(farmId, seconds);
+        double transportGain = Offline_GetFarmTransportGain(farmId, seconds);
         // A farm earns at the slower of its production and its transport.
-        return Math.Min(a, b);
+        return Math.Min(coinGain, transportGain);
     }
     public double Offline_GetCalcMoneyWithTime(double seconds)
     {
         double total = 0;
-        for (int i = 0; i < 9; ++i)
+        for (int i = 0; i < zConfig.fix_farm_count; ++i)
         {
             int farmId = i + 1;
             if (GetFarmData(farmId).unlocked != 0)
             {
-                double one = Offline_GetFarmGain(farmId, seconds);
-                total += one;
+                total += Offline_GetFarmGain(farmId, seconds);
             }
         }
         return total;
@@ -2811,7 +2806,7 @@ public partial class zUserData
     #region extension
     void debug_test()
     {
-        for (int i = 0; i < 9; ++i)
+        for (int i = 0; i < zConfig.fix_farm_count; ++i)
         {
             int farmId = i + 1;
             for (int j = 0; j < 2; ++j)
@@ -2821,7 +2816,7 @@ public partial class zUserData
                 JsonData number = zData.GetData("EXP_TRANSPORT_LOAD_TIME", "3", key);
                 if (number.IsDouble)
                 {
-                    Debug.Log("double" + (float)(double)((double)number));
+                    Debug.Log("double" + (float)(double)number);
                 }
                 else
                 {
@@ -2847,7 +2842,7 @@ public partial class zUserData
         JsonData data = zData.GetData("EXP_FARM_PLANT", farmId.ToString(), "resis");
         if(data.IsDouble)
         {
-            return (float)(double)(double)data;
+            return (float)(double)data;
         }
         return (int)data;
     }
@@ -2856,7 +2851,7 @@ public partial class zUserData
         JsonData data = zData.GetData("EXP_FARM_PLANT", farmId.ToString(), "rebirth");
         if (data.IsDouble)
         {
-            return (float)(double)(double)data;
+            return (float)(double)data;
         }
         return (int)data;
     }
@@ -2904,7 +2899,7 @@ public partial class zUserData
     public float Display_GetFarmTransportSpeed(int farmId)
     {
         float speed = 0;
-        for (int i = 0; i < 2; ++i)
+        for (int i = 0; i < zConfig.fix_transporter_count; ++i)
         {
             speed += Display_GetTransportSpeed(farmId, i);
         }
@@ -3059,7 +3054,7 @@ public partial class zUserData
     }
 
 
-    public bool IsFarmUnlocked_CondtionPrev(int farmId)
+    public bool IsFarmUnlocked_ConditionPrev(int farmId)
     {
         return true;
     }
@@ -3071,7 +3066,7 @@ public partial class zUserData
     public int GetFarmMaxUnlocked()
     {
         int ret = 0;
-		for(int i = 0;i<9;++i)
+		for(int i = 0;i<zConfig.fix_farm_count;++i)
 		{
 			int farmId = i + 1;
 			if(zUserData.Instance.GetFarmData(farmId).unlocked > 0)
@@ -3127,8 +3122,7 @@ public partial class zUserData
 			return 0;
 		}
         // Cost is one diamond per started minute. For example, 61 s left costs (61+59)/60 = 2.
-        long ret = (((long)(recallTime - now))+59)/60;
-        return ret;
+        return ((long)(recallTime - now)+59)/60;
     }
     public int GetTransporterLoadedCount(int farmId, int transId)
     {
