@@ -31,30 +31,30 @@ public class zHomeReaper : zAutoReaper
 
 	private void OnDrawGizmosSelected()
 	{
-		float y = base.transform.position.y + 0.1f;
-		Vector3 vector = new Vector3(minWorld.x, y, minWorld.z);
-		Vector3 vector2 = new Vector3(minWorld.x, y, maxWorld.z);
-		Vector3 vector3 = new Vector3(maxWorld.x, y, maxWorld.z);
-		Vector3 vector4 = new Vector3(vector3.x, vector3.y, vector.z);
-		Debug.DrawLine(vector, vector2, Color.yellow);
-		Debug.DrawLine(vector, vector4, Color.yellow);
-		Debug.DrawLine(vector3, vector2, Color.yellow);
-		Debug.DrawLine(vector3, vector4, Color.yellow);
-		float num = Mathf.Abs(maxWorld.x - minWorld.x);
+		float y = transform.position.y + 0.1f;
+		Vector3 bottomLeft = new Vector3(minWorld.x, y, minWorld.z);
+		Vector3 topLeft = new Vector3(minWorld.x, y, maxWorld.z);
+		Vector3 topRight = new Vector3(maxWorld.x, y, maxWorld.z);
+		Vector3 bottomRight = new Vector3(topRight.x, topRight.y, bottomLeft.z);
+		Debug.DrawLine(bottomLeft, topLeft, Color.yellow);
+		Debug.DrawLine(bottomLeft, bottomRight, Color.yellow);
+		Debug.DrawLine(topRight, topLeft, Color.yellow);
+		Debug.DrawLine(topRight, bottomRight, Color.yellow);
+		float totalWidth = Mathf.Abs(maxWorld.x - minWorld.x);
 		float bodyWidth = GetBodyWidth();
-		Vector3 vector5 = new Vector3(minWorld.x + bodyWidth, y, minWorld.z);
-		Vector3 vector6 = new Vector3(minWorld.x + bodyWidth, y, maxWorld.z);
-		Debug.DrawLine(vector5, vector6, Color.white);
-		Vector3 vector7 = new Vector3(maxWorld.x - bodyWidth, y, minWorld.z);
-		vector6 = new Vector3(maxWorld.x - bodyWidth, y, maxWorld.z);
-		Debug.DrawLine(vector7, vector6, Color.white);
-		float num2 = bodyWidth * 2f;
-		int num3 = Mathf.CeilToInt((num - num2) / num2);
-		for (int i = 1; i < num3 + 1; i++)
+		Vector3 laneStart = new Vector3(minWorld.x + bodyWidth, y, minWorld.z);
+		Vector3 laneEnd = new Vector3(minWorld.x + bodyWidth, y, maxWorld.z);
+		Debug.DrawLine(laneStart, laneEnd, Color.white);
+		Vector3 rightStart = new Vector3(maxWorld.x - bodyWidth, y, minWorld.z);
+		laneEnd = new Vector3(maxWorld.x - bodyWidth, y, maxWorld.z);
+		Debug.DrawLine(rightStart, laneEnd, Color.white);
+		float span = bodyWidth * 2f;
+		int laneCount = Mathf.CeilToInt((totalWidth - span) / span);
+		for (int i = 1; i < laneCount + 1; i++)
 		{
-			vector5 = new Vector3(minWorld.x + bodyWidth + (float)i * mTurnDist, y, minWorld.z);
-			vector6 = new Vector3(minWorld.x + bodyWidth + (float)i * mTurnDist, y, maxWorld.z);
-			Debug.DrawLine(vector5, vector6, Color.white);
+			laneStart = new Vector3(minWorld.x + bodyWidth + i * mTurnDist, y, minWorld.z);
+			laneEnd = new Vector3(minWorld.x + bodyWidth + i * mTurnDist, y, maxWorld.z);
+			Debug.DrawLine(laneStart, laneEnd, Color.white);
 		}
 	}
 }
