@@ -95,8 +95,8 @@ public class zAutoReaper : zReaperBase
             return;
         }
         var _space_width = _farm_width - _bladeWidth;
-        int _num_this_scene = Mathf.CeilToInt(_space_width / _bladeWidth);
-        mTurnDist = _space_width / _num_this_scene;
+        int _lane_count = Mathf.CeilToInt(_space_width / _bladeWidth);
+        mTurnDist = _space_width / _lane_count;
     }
 
     /// <summary>
@@ -206,13 +206,13 @@ public class zAutoReaper : zReaperBase
                 // it reaches this, so the reaper starts on a lane line near the middle. If
                 // mTurnDist is 0 and the start lies short of this half-width, the loop never ends.
                 float _zone_width = (_zone.maxWorld.x - _zone.minWorld.x) / 2;
-                float _tmp_x = _blade_width;
-                while (_tmp_x < _zone_width)
+                float _start_x = _blade_width;
+                while (_start_x < _zone_width)
                 {
-                    _tmp_x += mTurnDist;
+                    _start_x += mTurnDist;
                 }
                 transform.position = new Vector3(
-                    _zone.minWorld.x + _tmp_x,
+                    _zone.minWorld.x + _start_x,
                     _zone.minWorld.y,
                     _zone.minWorld.z + _blade_width
                     );
@@ -273,7 +273,7 @@ public class zAutoReaper : zReaperBase
             float maxZ = maxWorld.z - _blade_width * 0.3f;
             if (nextPos.z < minZ || nextPos.z > maxZ)
             {
-                // need clap z
+                // need clamp z
                 if (nextPos.z < minZ)
                 {
                     nextPos.z = minZ;
@@ -366,12 +366,12 @@ public class zAutoReaper : zReaperBase
             // 看看在哪个区域
             for (int i = 0; i < mAttachedFarm.autoReaperWorldZones.Count; i++)
             {
-                Vector3 tmp1 = mAttachedFarm.autoReaperWorldZones[i].minWorld;
-                Vector3 tmp2 = mAttachedFarm.autoReaperWorldZones[i].maxWorld;
-                if (curPos.x >= tmp1.x && curPos.x <= tmp2.x && curPos.z >= tmp1.z && curPos.z <= tmp2.z)
+                Vector3 zoneMin = mAttachedFarm.autoReaperWorldZones[i].minWorld;
+                Vector3 zoneMax = mAttachedFarm.autoReaperWorldZones[i].maxWorld;
+                if (curPos.x >= zoneMin.x && curPos.x <= zoneMax.x && curPos.z >= zoneMin.z && curPos.z <= zoneMax.z)
                 {
-                    _debug_minWorld = tmp1;
-                    _debug_maxWorld = tmp2;
+                    _debug_minWorld = zoneMin;
+                    _debug_maxWorld = zoneMax;
                     break;
                 }
             }
@@ -389,13 +389,13 @@ public class zAutoReaper : zReaperBase
         float fTotalX = Mathf.Abs(_debug_maxWorld.x - _debug_minWorld.x);
         float _blade_width = GetBodyWidth();
         fHigh = 0;
-        Vector3 tmp1_1 = new Vector3(_debug_minWorld.x + _blade_width, fHigh, _debug_minWorld.z);
-        Vector3 tmp2_1 = new Vector3(_debug_minWorld.x + _blade_width, fHigh, _debug_maxWorld.z);
-        Debug.DrawLine(tmp1_1, tmp2_1, Color.white);
+        Vector3 leftStart = new Vector3(_debug_minWorld.x + _blade_width, fHigh, _debug_minWorld.z);
+        Vector3 lineEnd = new Vector3(_debug_minWorld.x + _blade_width, fHigh, _debug_maxWorld.z);
+        Debug.DrawLine(leftStart, lineEnd, Color.white);
 
-        Vector3 tmp1_2 = new Vector3(_debug_maxWorld.x - _blade_width, fHigh, _debug_minWorld.z);
-        tmp2_1 = new Vector3(_debug_maxWorld.x - _blade_width, fHigh, _debug_maxWorld.z);
-        Debug.DrawLine(tmp1_2, tmp2_1, Color.white);
+        Vector3 rightStart = new Vector3(_debug_maxWorld.x - _blade_width, fHigh, _debug_minWorld.z);
+        lineEnd = new Vector3(_debug_maxWorld.x - _blade_width, fHigh, _debug_maxWorld.z);
+        Debug.DrawLine(rightStart, lineEnd, Color.white);
 
         float span = _blade_width * 2;
         // Lane count matches CalcIdealTurnDist's (space / blade width) rounding, so the drawn
@@ -403,9 +403,9 @@ public class zAutoReaper : zReaperBase
         int total_count = Mathf.CeilToInt((fTotalX - span) / span);
         for (int i = 1; i < total_count+1; i++)
         {
-            Vector3 tmpStart = new Vector3(_debug_minWorld.x + _blade_width + i * mTurnDist, fHigh, _debug_minWorld.z);
-            tmp2_1 = new Vector3(_debug_minWorld.x + _blade_width + i * mTurnDist, fHigh, _debug_maxWorld.z);
-            Debug.DrawLine(tmpStart, tmp2_1, Color.white);
+            Vector3 laneStart = new Vector3(_debug_minWorld.x + _blade_width + i * mTurnDist, fHigh, _debug_minWorld.z);
+            lineEnd = new Vector3(_debug_minWorld.x + _blade_width + i * mTurnDist, fHigh, _debug_maxWorld.z);
+            Debug.DrawLine(laneStart, lineEnd, Color.white);
         }
     }
 
