@@ -1323,7 +1323,7 @@ public class zFarmLand : zSceneMap
                     {
                         if (mReapers[j].IsBladeEngineStart())       // 发动机启动才开始切
                         {
-                            if (mReapers[j].HitPlantByPostion(ref _data.m_Position, out tHitTime))
+                            if (mReapers[j].HitPlantByPosition(ref _data.m_Position, out tHitTime))
                             {
                                 hitReaper = mReapers[j];
                                 found = true;

@@ -268,7 +268,7 @@ public class zHomeLand : zSceneMap {
                                     float hit_dist;
                                     // A plant only gets cut while NORMAL, so a mower passing over
                                     // it again during regrowth does not restart it.
-                                    if( reaper.HitPlantByPostion( ref origin, out hit_dist ) )
+                                    if( reaper.HitPlantByPosition( ref origin, out hit_dist ) )
                                     {
                                         state.Cut();
                                     }

@@ -132,17 +132,17 @@ public class zReaperBase : MonoBehaviour
         }
         // The slowed speed never falls below the configured floor; the auto boost and buff come
         // after, so they multiply the floored value.
-        float t = Mathf.Max(zConfig.fix_min_reaper_speed, m_MoveSpeedBase + slowSpeedDelta);
+        float speed = Mathf.Max(zConfig.fix_min_reaper_speed, m_MoveSpeedBase + slowSpeedDelta);
         if (zUserData.Instance.IsAutoSpeedUpInEffect())
         {
-            t += 2f;
+            speed += 2f;
         }
         // 加成
-        int BUFF_SCALE = zUserData.Instance.GetBuff(zUserData.BUFF_TYPE.ALL_REAPER_SPEEDUP).GetBuffScale();
+        int buffScale = zUserData.Instance.GetBuff(zUserData.BUFF_TYPE.ALL_REAPER_SPEEDUP).GetBuffScale();
         // The buff scale is an integer, so a scale of 1 leaves the speed unchanged. Example: base
         // 5, slow 1, boost 2 gives 6; scale 2 gives 12, capped to 8.
-        t *= BUFF_SCALE;
-        return Mathf.Min(8f, t);
+        speed *= buffScale;
+        return Mathf.Min(8f, speed);
     }
 
     /// <summary>
@@ -206,7 +206,7 @@ public class zReaperBase : MonoBehaviour
     /// space. On a hit, horizonRatio runs 0 at the local min x edge to 1 at the max x edge;
     /// otherwise it stays -1.
     /// </summary>
-    public bool HitPlantByPostion(ref Vector3 position, out float horizonRatio)
+    public bool HitPlantByPosition(ref Vector3 position, out float horizonRatio)
     {
         horizonRatio = -1;
         if (mBC)
@@ -316,16 +316,16 @@ public class zReaperBase : MonoBehaviour
             float bodyWidth = GetBodyWidth();
             // plantRect is in the farm's local XY plane; its y maps to world z after the
             // transform, which is why collisionZ compares with minpos.y and maxpos.y.
-            Vector3 minpos = mAttachedFarm.gameObject.transform.TransformPoint((Vector2)mAttachedFarm.plantRect.min);
-            Vector3 maxpos = mAttachedFarm.gameObject.transform.TransformPoint((Vector2)mAttachedFarm.plantRect.max);
-            bool coollisionX = next_pos.x <= minpos.x + bodyWidth || next_pos.x >= maxpos.x - bodyWidth;
+            Vector3 minpos = mAttachedFarm.gameObject.transform.TransformPoint(mAttachedFarm.plantRect.min);
+            Vector3 maxpos = mAttachedFarm.gameObject.transform.TransformPoint(mAttachedFarm.plantRect.max);
+            bool collisionX = next_pos.x <= minpos.x + bodyWidth || next_pos.x >= maxpos.x - bodyWidth;
             bool collisionZ = next_pos.z <= minpos.y + bodyWidth || next_pos.z >= maxpos.y - bodyWidth;
-            if (coollisionX || collisionZ)
+            if (collisionX || collisionZ)
             {
                 if (workingMode == zUserData.REAPER_WORK_STATE.Working_Auto)
                 {
                     Vector3 dir = new Vector3(moveDir.x, 0, moveDir.z);
-                    if (coollisionX)
+                    if (collisionX)
                     {
                         dir.x = -dir.x;
                     }
@@ -337,7 +337,7 @@ public class zReaperBase : MonoBehaviour
                 }
                 else
                 {
-                    if (coollisionX)
+                    if (collisionX)
                     {
                         moveDir.x = 0;
                     }
@@ -411,8 +411,8 @@ public class zReaperBase : MonoBehaviour
 
         if (mFxSpeedUp != null)
         {
-            int BUFF_SCALE = zUserData.Instance.GetBuff(zUserData.BUFF_TYPE.ALL_REAPER_SPEEDUP).GetBuffScale();
-            mFxSpeedUp.SetActive(zUserData.Instance.IsAutoSpeedUpInEffect() || BUFF_SCALE>1);
+            int buffScale = zUserData.Instance.GetBuff(zUserData.BUFF_TYPE.ALL_REAPER_SPEEDUP).GetBuffScale();
+            mFxSpeedUp.SetActive(zUserData.Instance.IsAutoSpeedUpInEffect() || buffScale>1);
         }
     }
 
@@ -655,10 +655,10 @@ public class zReaperBase : MonoBehaviour
         {
             for (int i = 0; i < m_modelParts.Length; i++)
             {
-                var go = m_modelParts[i];
-                if (go != null && go.go != null)
+                var part = m_modelParts[i];
+                if (part != null && part.go != null)
                 {
-                    go.CleanUp();
+                    part.CleanUp();
                 }
             }
         }
