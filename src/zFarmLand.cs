@@ -68,7 +68,7 @@ public class zFarmLand : zSceneMap
     
     float m_SlowValue;
     // 木工
-    private zWorker[] mWorkers = new zWorker[2];
+    private zWorker[] mWorkers = new zWorker[zConfig.fix_transporter_count];
 
     bool m_forbidBuffDouble = false;
 
@@ -105,9 +105,9 @@ public class zFarmLand : zSceneMap
     MaterialPropertyBlock mpb;
 
     // 草地分组数量
-    private const int gride_num_w = 6;
-    private const int gride_num_h = 6;
-    Bounds[] mGrideBounds;
+    private const int grid_num_w = 6;
+    private const int grid_num_h = 6;
+    Bounds[] mGridBounds;
     private const float s_lean_influence_dist_sq = 100f;
 
     #region 收割全部数据
@@ -193,7 +193,7 @@ public class zFarmLand : zSceneMap
         mReapers.Clear();
         mAutoReapers.Clear();
     }
-    public List<zReaperBase> GetReapters()
+    public List<zReaperBase> GetReapers()
     {
         return mReapers;
     }
@@ -214,29 +214,29 @@ public class zFarmLand : zSceneMap
         float gap_width = range_width / m_col_counts;      // 横向每个格子间需要加入到x值的间距
         float gap_height = range_height / m_row_counts;    // 纵向每个格子间需要加入到z值的间距
 
-        mPlantRoot = base.transform.Find("Plants");
+        mPlantRoot = transform.Find("Plants");
         if (mPlantRoot == null)
         {
             GameObject _rootObj = new GameObject("Plants");
-            _rootObj.transform.SetParent(base.transform, false);
+            _rootObj.transform.SetParent(transform, false);
             mPlantRoot = _rootObj.transform;
         }
         // 草地分组开始
         //============================
 
-        float _groupWidth = (RTPos.x - LBPos.x) / gride_num_w;
-        float _groupHeight = (RTPos.z - LBPos.z) / gride_num_h;
+        float _groupWidth = (RTPos.x - LBPos.x) / grid_num_w;
+        float _groupHeight = (RTPos.z - LBPos.z) / grid_num_h;
     
         if (bUsingCulling)
         {
-            mGrideBounds = new Bounds[gride_num_w * gride_num_h];
-            for (int i = 0; i < gride_num_h; i++)
+            mGridBounds = new Bounds[grid_num_w * grid_num_h];
+            for (int i = 0; i < grid_num_h; i++)
             {
-                for (int j = 0; j < gride_num_w; j++)
+                for (int j = 0; j < grid_num_w; j++)
                 {
                     float x = LBPos.x + 0.5f * _groupWidth + j * _groupWidth;
                     float z = LBPos.z + 0.5f * _groupHeight + i * _groupHeight;
-                    mGrideBounds[i * gride_num_w + j] = new Bounds(new Vector3(x, 0, z),
+                    mGridBounds[i * grid_num_w + j] = new Bounds(new Vector3(x, 0, z),
                                                                             new Vector3(_groupWidth, 1, _groupHeight));
                 }
             }
@@ -267,7 +267,7 @@ public class zFarmLand : zSceneMap
                 //============
                 int _locat_x = (int)((x - LBPos.x) / _groupWidth);
                 int _locat_z = (int)((z - LBPos.z) / _groupHeight);
-                _data.belong_gride = _locat_z * gride_num_w + _locat_x;
+                _data.belong_grid = _locat_z * grid_num_w + _locat_x;
                 //=============
 
                 var pos = new Vector3(x, 0, z);
@@ -313,7 +313,7 @@ public class zFarmLand : zSceneMap
                 // Extra scene transporters are left untouched.
                 if (i < transportors.Count)
                 {
-                    mTransporters[i].UpdateWithUserData(m_FarmID, i, base.transform);
+                    mTransporters[i].UpdateWithUserData(m_FarmID, i, transform);
                     // This prevents a worker from being created twice on repeated calls. It relies
                     // on the LoadSync callback having already stored the previous worker.
                     if (mWorkers[i] == null)
@@ -517,10 +517,10 @@ public class zFarmLand : zSceneMap
         }
 
         autoReaperZones.Clear();
-        float gridWith = plantRect.width / gridCount;
+        float gridWidth = plantRect.width / gridCount;
         for (int i = 0; i < gridCount; i++)
         {
-            autoReaperZones.Add(new Rect(plantRect.x + i * gridWith, plantRect.y, gridWith, plantRect.height));
+            autoReaperZones.Add(new Rect(plantRect.x + i * gridWidth, plantRect.y, gridWidth, plantRect.height));
         }
 
         autoReaperWorldZones.Clear();
@@ -574,7 +574,7 @@ public class zFarmLand : zSceneMap
         for (int i = 0; i < 3; ++i)     // 3种buff
         {
             GameObject buffobj = new GameObject("buff"+(i+1));
-            buffobj.transform.SetParent(base.transform,false);
+            buffobj.transform.SetParent(transform,false);
             buffobj.transform.localPosition=Vector3.zero;
             zBuffObj _script = buffobj.AddComponent<zBuffObj>();
             mBuffObjs.Add(_script);
@@ -591,7 +591,7 @@ public class zFarmLand : zSceneMap
         {
             OnAllRebirth();
         }
-        zUtils.AddClickCollider(base.transform, "BoxClick").center = (packZoneMin + packZoneMax) / 2;
+        zUtils.AddClickCollider(transform, "BoxClick").center = (packZoneMin + packZoneMax) / 2;
         
         zEventManager.Instance.RaiseEvent(zEventManager.farm_ready, null);
     }
@@ -600,8 +600,8 @@ public class zFarmLand : zSceneMap
     zSceneFactory mFactoryLogic;
     void Start()
     {
-        Animator fa = transform.GetComponentInChildren<Animator>();
-        mFactoryLogic = fa.gameObject.AddComponent<zSceneFactory>();
+        Animator factoryAnimator = transform.GetComponentInChildren<Animator>();
+        mFactoryLogic = factoryAnimator.gameObject.AddComponent<zSceneFactory>();
         m_FarmID = zGameLogic.Instance().GetCurFarmID();       // 当前进入的农场ID
         // Farms from 5 upward get wider camera limits and a farther camera.
         if(m_FarmID >= 5)
@@ -609,11 +609,11 @@ public class zFarmLand : zSceneMap
             //5号以上地块较大，相机需要移动到更远位置
             range_hori.Set(-14f, 8f);
             range_vert.Set(-8f, 16f);
-            zFollowCamera.Instance.SetNearFar(-10f, -40f);
+            zFollowCamera.Instance.SetNearFar(zConfig.camera_z_dist_farm, zConfig.camera_z_far_in_farm_large);
         }
         else
         {
-            zFollowCamera.Instance.SetNearFar(-10f, -25f);
+            zFollowCamera.Instance.SetNearFar(zConfig.camera_z_dist_farm, zConfig.camera_z_far_in_farm);
         }
         m_SlowValue = zUserData.Instance.GetPlantResis(m_FarmID);
         int plantAmount = zUserData.Instance.GetFarmPlantAmount( m_FarmID);     // 这个囤积地块拥有的养分数量
@@ -773,7 +773,7 @@ public class zFarmLand : zSceneMap
             int cnt = (int)e.content["count"];
             if (cnt > 0)
             {
-                int fail_sell_cnt = 0;
+                int removed_cnt = 0;
                 // Fill-transport removes up to cnt READY boxes, scanning from the top slot down,
                 // so the highest boxes go first.
                 for (int i = max_layers * numOneLayer - 1; i >= 0; i--)
@@ -781,9 +781,9 @@ public class zFarmLand : zSceneMap
 					zSceneBoxDisplayData _box = mAllBoxSlots [i];
 					if (_box != null && _box.State == zSceneBoxDisplayData.SCENEBOX_STATE.READY) {
 						AddToDeadListByIndex (i);
-						++fail_sell_cnt;
+						++removed_cnt;
 					}
-                    if (fail_sell_cnt == cnt)
+                    if (removed_cnt == cnt)
                         break;
                 }
 
@@ -823,12 +823,12 @@ public class zFarmLand : zSceneMap
         if (m_Fx_Cangkujinggao == null)
         {
             GameObject _thisFarm = gameObject.GetComponent<zNestedPrefab>().GetInstanced();
-            Transform mStaticRoot = _thisFarm.transform.Find("static1");
-            if (mStaticRoot != null)
+            Transform staticRoot = _thisFarm.transform.Find("static1");
+            if (staticRoot != null)
             {
                 zResourceManager.Instance.LoadSync(zConfig.path_fx_cangkujinggao, delegate (UnityEngine.Object o)
                 {
-                    m_Fx_Cangkujinggao = UnityEngine.Object.Instantiate(o, mStaticRoot, false) as GameObject;
+                    m_Fx_Cangkujinggao = UnityEngine.Object.Instantiate(o, staticRoot, false) as GameObject;
                     m_Fx_Cangkujinggao.SetActive(false);
                 });
             }
@@ -1060,9 +1060,8 @@ public class zFarmLand : zSceneMap
         Transform joint0 = mFactoryLogic.transform.Find("joint0");
         Vector3 posBegin = joint0.position + Vector3.down * 0.75f;
         Vector3 posMiddle = joint0.position + Vector3.up * 0.25f;   // 曝气镜的位置
-        Vector3 posEnd = (packZoneMin + packZoneMax) / 2; ;         // box_mgr.position.xyz
-        float distRatio = 1f;
-        zUIPateMan.Instance.AddFactoryGenBagStuffImage(genPos, posBegin, posMiddle, posEnd, distRatio);
+        Vector3 posEnd = (packZoneMin + packZoneMax) / 2;           // box_mgr.position.xyz
+        zUIPateMan.Instance.AddFactoryGenBagStuffImage(genPos, posBegin, posMiddle, posEnd, zConfig.fix_factory_routine_time);
         zUIPateMan.Instance.AddFactoryCircleProgress("Factory_Progress", joint0, Vector3.up * 0.75f);
     }
     void StartBoxRoutine(Vector3 genPos)
@@ -1070,10 +1069,9 @@ public class zFarmLand : zSceneMap
         Transform joint0 = mFactoryLogic.transform.Find("joint0");
         Vector3 posBegin = joint0.position + Vector3.down * 0.75f;
         Vector3 posMiddle = joint0.position + Vector3.up * 0.25f;   // 曝气镜的位置
-        Vector3 posEnd = (packZoneMin + packZoneMax) / 2; ;         // box_mgr.position.xyz
-        float distRatio = 1f;
+        Vector3 posEnd = (packZoneMin + packZoneMax) / 2;           // box_mgr.position.xyz
 
-        zUIPateMan.Instance.AddFactoryGenBoxStuffImage(genPos, posBegin, posMiddle, posEnd, distRatio);
+        zUIPateMan.Instance.AddFactoryGenBoxStuffImage(genPos, posBegin, posMiddle, posEnd, zConfig.fix_factory_routine_time);
 
         if (mFactoryLogic != null)
         {
@@ -1198,7 +1196,7 @@ public class zFarmLand : zSceneMap
         }
         #region 绘制箱子工厂植物!!涉及到批量巨大多次渲染!!!!!
         float scaleBox = packageTemplObj.transform.localScale.x;    //箱子放大倍数
-        int tmp = 0;
+        int visited = 0;
         int allCnt = mAllBoxSlots.Length;
         for (int i = allCnt - 1; i >= 0; i--)
         {
@@ -1213,16 +1211,16 @@ public class zFarmLand : zSceneMap
                 && data.State != zSceneBoxDisplayData.SCENEBOX_STATE.OUT_OF_PACKAGE
                 )
             {
-                Quaternion temp = Quaternion.Euler(data.euler);
-                m_TempMatrix[iBatch].SetTRS(data.pos, temp, Vector3.one * scaleBox * data.scale);
+                Quaternion rotation = Quaternion.Euler(data.euler);
+                m_TempMatrix[iBatch].SetTRS(data.pos, rotation, Vector3.one * scaleBox * data.scale);
                 iBatch++;
             }
 
-            tmp++;
+            visited++;
 
             // A batch is flushed when it reaches 1023 matrices or after the last slot, so a final
-            // partial batch is always drawn. tmp counts slots visited, including skipped ones.
-            if (iBatch == MAX_INDEX_IN_BATCH || tmp == allCnt)
+            // partial batch is always drawn. visited counts every slot, skipped ones included.
+            if (iBatch == MAX_INDEX_IN_BATCH || visited == allCnt)
             {
                 // The instanced draw takes at most 1023 matrices per call, which is why
                 // MAX_INDEX_IN_BATCH has that value.
@@ -1285,14 +1283,14 @@ public class zFarmLand : zSceneMap
         zUserData.FarmData fd = zUserData.Instance.GetFarmData(m_FarmID);
 
         GetBoxCnt( fd);
-        int boxCnt = GetBagCnt( fd);
+        int bagCnt = GetBagCnt( fd);
         // During reap-all, the counts come from the stored farm data instead of the local tally.
         // This is because reap-all adds the whole plant amount to user data in one step. The fake
         // reapers are also moved here each frame.
         if(IsReapingAll())
         {
             fd.GetBoxCnt();
-            boxCnt = fd.GetBagCnt();
+            bagCnt = fd.GetBagCnt();
             TickFakeReaper();
         }
         int cntInRebirth = 0;
@@ -1363,9 +1361,9 @@ public class zFarmLand : zSceneMap
                     int _new_count = GetBagCnt (fd);
                     // A change in the bag count within the current box means a new bag was
                     // completed. It also changes when a box completes and the count wraps to 0.
-                    if (_new_count != boxCnt)       // 触发生成箱子
+                    if (_new_count != bagCnt)       // 触发生成箱子
                     {
-                        boxCnt = _new_count;
+                        bagCnt = _new_count;
                         mFactoryLogic.AddPlant();
                         if(hitReaper)
                         {
@@ -1473,9 +1471,9 @@ public class zFarmLand : zSceneMap
                 m_InvisibleGrid.Clear();
                 Plane[] planes = GeometryUtility.CalculateFrustumPlanes(Camera.main);
                 int gridIndex = 0;
-                // The grid index follows the order of mGrideBounds, row by row, and matches
-                // belong_gride as computed when the plants were generated.
-                foreach (Bounds grid in mGrideBounds)
+                // The grid index follows the order of mGridBounds, row by row, and matches
+                // belong_grid as computed when the plants were generated.
+                foreach (Bounds grid in mGridBounds)
                 {
                     if (!GeometryUtility.TestPlanesAABB(planes, grid))
                     {
@@ -1487,7 +1485,7 @@ public class zFarmLand : zSceneMap
                 }
             }
 
-            int tmp = 0;
+            int visited = 0;
          
             Vector3 cameraBack = -Camera.main.transform.forward;
             for (int i = 0; i < _len; i++)
@@ -1495,33 +1493,33 @@ public class zFarmLand : zSceneMap
                 
                 zPlantData _data = mListPlantData[i];
 
-                if (_data.State != zPlantData.PLANT_STATE.DEAD && CheckCulling (_data.belong_gride))
+                if (_data.State != zPlantData.PLANT_STATE.DEAD && CheckCulling (_data.belong_grid))
                 {
-                    Quaternion temp;
+                    Quaternion rotation;
                     if (IsBillboard)
                     {
                         Vector3 _euler = _data.m_EulerAngles;
-                       temp = Quaternion.LookRotation( cameraBack, Vector3.up) * Quaternion.Euler( _euler);
+                       rotation = Quaternion.LookRotation( cameraBack, Vector3.up) * Quaternion.Euler( _euler);
                     }
                     else
                     {
-                        temp = Quaternion.Euler(_data.m_EulerAngles);
+                        rotation = Quaternion.Euler(_data.m_EulerAngles);
                     }
                     if(_data.IsLean())
                     {
-                        temp = _data.GetLeanQuaternion();
+                        rotation = _data.GetLeanQuaternion();
                     }
                     
-                    m_TempMatrix[iBatch].SetTRS(_data.m_Position, temp, Vector3.one * _data.m_Scale);
+                    m_TempMatrix[iBatch].SetTRS(_data.m_Position, rotation, Vector3.one * _data.m_Scale);
                     iBatch++;
                 }
 
-                tmp++;
+                visited++;
 
                 // This works the same as the box batching: a flush at 1023 instances or at the
-                // last plant. Culled or dead plants still advance tmp, so the last batch is still
+                // last plant. Culled or dead plants still advance visited, so the last batch is still
                 // drawn.
-                if (iBatch == MAX_INDEX_IN_BATCH || tmp == _len)
+                if (iBatch == MAX_INDEX_IN_BATCH || visited == _len)
                 {
                     Graphics.DrawMeshInstanced(plantMesh, 0, plantMat, m_TempMatrix, iBatch, null,
                      UnityEngine.Rendering.ShadowCastingMode.On, false);
@@ -1567,10 +1565,10 @@ public class zFarmLand : zSceneMap
         }
 
         #region 视锥体剔除draw！
-        if (bUsingCulling && Camera.main != null && mGrideBounds != null)
+        if (bUsingCulling && Camera.main != null && mGridBounds != null)
         {
             Plane[] planes = GeometryUtility.CalculateFrustumPlanes(Camera.main);
-            foreach (Bounds grid in mGrideBounds)
+            foreach (Bounds grid in mGridBounds)
             {
                 if (GeometryUtility.TestPlanesAABB(planes, grid))
                 {
@@ -1662,7 +1660,7 @@ public class zFarmLand : zSceneMap
             int step = zUserData.Instance.challenge_guide_step;
             if (step == 0)
             {
-                step = 1001;
+                step = zConfig.fix_challenge_guide_begin;
             }
             zUIGuideMan.Instance.StartGuide(step);
         }
@@ -1751,7 +1749,7 @@ public class zFarmLand : zSceneMap
         m_fakeElapsed = 0;
         // Setting a positive duration turns IsReapingAll on. UpdatePlants then drives
         // TickFakeReaper until 3 seconds have passed.
-        m_fakeDuration = 3f;
+        m_fakeDuration = zConfig.fix_reap_all_duration;
         //主
         {
             zFakeReaper _hostReaper = new GameObject("FakeHostReaper").AddComponent<zFakeReaper>();
@@ -1762,7 +1760,7 @@ public class zFarmLand : zSceneMap
            
             _hostReaper.PosStart = zConfig.fix_reap_all_pos_s_center;
             // The fake reapers travel 21 units along fix_reap_all_dir.
-            _hostReaper.PosEnd = _hostReaper.PosStart + zConfig.fix_reap_all_dir * 21f;
+            _hostReaper.PosEnd = _hostReaper.PosStart + zConfig.fix_reap_all_dir * zConfig.fix_reap_all_dist;
             _hostReaper.transform.forward = zConfig.fix_reap_all_dir;
             mFakeReapers.Add(_hostReaper);
             _hostReaper.SetFarm(this);
@@ -1793,13 +1791,13 @@ public class zFarmLand : zSceneMap
                 // Four fake reapers sit on each half. The top half starts at top, and the bottom
                 // half starts one gap past center, so the center point is not doubled. Together
                 // with the host at center, that gives 9 evenly spaced fake reapers.
-                Vector3 _gap = (_end - _begin)/(float) cntReaper;
+                Vector3 _gap = (_end - _begin)/cntReaper;
                 for (int i = 0; i < cntReaper; i++)
                 {
-                    Vector3 _this = _begin + _gap * (float)(i + _beginGap);
+                    Vector3 _this = _begin + _gap * (i + _beginGap);
                     zFakeReaper _autoReaper = new GameObject("FakeAutoReaper").AddComponent<zFakeReaper>();
                     _autoReaper.PosStart = _this;
-                    _autoReaper.PosEnd = _this + zConfig.fix_reap_all_dir * 21f;
+                    _autoReaper.PosEnd = _this + zConfig.fix_reap_all_dir * zConfig.fix_reap_all_dist;
                     _autoReaper.transform.forward = zConfig.fix_reap_all_dir;
                     _autoReaper.SetModel(zUserData.Instance.GetAutoReaperPath(0)
                     , "", "", () => { });
@@ -1809,8 +1807,8 @@ public class zFarmLand : zSceneMap
             }
         }
 
-        int cnt1 = mBuffObjs.Count;
-        for (int i = 0; i < cnt1; ++i)
+        int buffCount = mBuffObjs.Count;
+        for (int i = 0; i < buffCount; ++i)
         {
             zBuffObj _bufobj = mBuffObjs[i];
             if (_bufobj.IsActivated)
@@ -1943,18 +1941,18 @@ public class zFarmLand : zSceneMap
         // The format is version, length, one byte per plant (0 for dying or dead, 1 otherwise),
         // then auto-reaper poses, then buff visibility and position. TryLoadPlantLayout must read
         // the fields in exactly this order.
-        byte[] temp = new byte[size];
+        byte[] plantStates = new byte[size];
         for (int i = 0; i < size; i++)
         {
             zPlantData sd = mListPlantData[i];
             if (sd.State == zPlantData.PLANT_STATE.DYING
                 || sd.State == zPlantData.PLANT_STATE.DEAD)
             {
-                temp[i] = 0;
+                plantStates[i] = 0;
             }
             else
             {
-                temp[i] = 1;
+                plantStates[i] = 1;
             }
         }
 
@@ -1963,8 +1961,8 @@ public class zFarmLand : zSceneMap
         BinaryWriter bw = new BinaryWriter(fs);
         bw.Write(version);
         //写入长度与数据
-        bw.Write(temp.Length);
-        bw.Write(temp);
+        bw.Write(plantStates.Length);
+        bw.Write(plantStates);
 
         bw.Write(mAutoReapers.Count);
         foreach(var item in mAutoReapers.Values)
@@ -2006,7 +2004,7 @@ public class zFarmLand : zSceneMap
         //开始读取
         int version = br.ReadInt32();
         int lenin = br.ReadInt32();
-        byte[] temp = br.ReadBytes(lenin);
+        byte[] plantStates = br.ReadBytes(lenin);
         // Older files are read up to their own version. Version 1 has only the plant bytes, and
         // version 2 adds the reaper poses. Reaper entries whose index no longer exists are read
         // and skipped.
@@ -2058,14 +2056,14 @@ public class zFarmLand : zSceneMap
         }
         br.Close();
         fs.Close();
-        //对temp【进行解析显示】
-        int len = Math.Min(temp.Length, nItems);	// minimum
-        UnityEngine.Debug.Log("size:" + temp.Length +  "  " + nItems);
+        //对plantStates【进行解析显示】
+        int len = Math.Min(plantStates.Length, nItems);	// minimum
+        UnityEngine.Debug.Log("size:" + plantStates.Length +  "  " + nItems);
         float now_time = Time.realtimeSinceStartup;
         for (int i = 0; i < len; i++)
         {
             zPlantData _data = mListPlantData[i];
-            if (temp[i] == 0)
+            if (plantStates[i] == 0)
             {
                 //已经死亡
                 _data.SetState(zPlantData.PLANT_STATE.DEAD, now_time, _data.GetDeadDuration());

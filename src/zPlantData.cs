@@ -28,7 +28,7 @@ public class zPlantData
 
     private Vector3 m_LeanVec;
     private bool m_isLean;
-    public int belong_gride = -1;
+    public int belong_grid = -1;
 
     public void SetLean( Vector3 leanVec )
     {
