@@ -209,10 +209,10 @@ public class zHomeLand : zSceneMap {
             bool bUnlocked = zUserData.Instance.IsFarmUnlocked( mFarmId );
             int lv;
             zUserData.Instance.IsFarmUnlocked_ConditionLv( mFarmId, out lv );
-            int l = zUserData.Instance.host_part_level[ 0 ];
+            int host_lv = zUserData.Instance.host_part_level[ 0 ];
             // The unlock effect shows only for a locked farm whose required level the first host
             // part level already meets.
-            mTrans.Find( "Fx" ).gameObject.SetActive( bUnlocked == false && l >= lv );
+            mTrans.Find( "Fx" ).gameObject.SetActive( bUnlocked == false && host_lv >= lv );
 
             if( bUnlocked == false )
             {
@@ -226,12 +226,12 @@ public class zHomeLand : zSceneMap {
             float yp_start = -0.5f * _field_h;
             // Spacing divides by 7 so the 8 points span the full width: with 1.6, each step is
             // about 0.229 and points run from -0.8 to +0.8.
-            float column_width = _field_w / ( 8 - 1 );
-            float raw_height = _field_h / ( 8 - 1 );
+            float column_width = _field_w / ( plant_cols - 1 );
+            float row_height = _field_h / ( plant_rows - 1 );
 
             Vector3 origin = new Vector3();
             // Every grass quad faces back toward the camera, like a billboard.
-            Vector3 bv = -Camera.main.transform.forward;
+            Vector3 cameraBack = -Camera.main.transform.forward;
 
             bool bUnlocked = zUserData.Instance.IsFarmUnlocked( mFarmId );
             mTrans.Find( "farm_paizi" ).gameObject.SetActive( bUnlocked == false );
@@ -257,7 +257,7 @@ public class zHomeLand : zSceneMap {
                         if( state.state != STATE.ENUM.DEAD )
                         {
                             origin.x = xp_start + j * column_width;
-                            origin.z = yp_start + i * raw_height;
+                            origin.z = yp_start + i * row_height;
                             origin.y = 0;
                             origin += field_center;
 
@@ -287,7 +287,7 @@ public class zHomeLand : zSceneMap {
                                 inv_scale = 1f - ( state.elapsed / state.duration );
                             }
 
-                            Quaternion rotation = Quaternion.LookRotation( bv, Vector3.up );
+                            Quaternion rotation = Quaternion.LookRotation( cameraBack, Vector3.up );
                             Vector3 pos = origin;
                             Vector3 scale = Vector3.one * inv_scale;
                             mMatrixForOneKindPlans[ ct ].SetTRS( pos, rotation, scale );
@@ -408,8 +408,8 @@ public class zHomeLand : zSceneMap {
         // null until then, so this is retried each frame.
         if( gameObject.GetComponent<zNestedPrefab>().GetInstanced() != null )
         {
-            mFieldsTransforms = new Transform[ 9 ];
-            mPrefabsRender = new GameObject[ 9 ];
+            mFieldsTransforms = new Transform[ zConfig.fix_farm_count ];
+            mPrefabsRender = new GameObject[ zConfig.fix_farm_count ];
             mMatrixForOneKindPlans = new Matrix4x4[ all_plants ];
 
             BoxCollider[] list_boxs = GetComponentsInChildren<BoxCollider>();
@@ -425,18 +425,18 @@ public class zHomeLand : zSceneMap {
                     _field_h = bc.bounds.size.z * 0.8f;
 
                     // single plant
-                    int mFarmId = Convert.ToInt32( bc.gameObject.name.Replace( "Farm", "" ) );
-                    mFieldsTransforms[ mFarmId - 1 ] = bc.transform;
+                    int farmId = Convert.ToInt32( bc.gameObject.name.Replace( "Farm", "" ) );
+                    mFieldsTransforms[ farmId - 1 ] = bc.transform;
 
-                    zResourceManager.Instance.LoadSync( zConfig.path_scene_plants[ mFarmId - 1 ], ( o ) =>
+                    zResourceManager.Instance.LoadSync( zConfig.path_scene_plants[ farmId - 1 ], ( o ) =>
                     {
                         GameObject prefab = o as GameObject;
-                        mPrefabsRender[ mFarmId - 1 ] = prefab;
+                        mPrefabsRender[ farmId - 1 ] = prefab;
 
-                        FieldBlock fb = new FieldBlock( bc.transform, mFarmId, prefab );
+                        FieldBlock fb = new FieldBlock( bc.transform, farmId, prefab );
                         // Adding a duplicate farm id to the dictionary throws, so collider names
                         // must be unique.
-                        mFarmBlocks.Add( mFarmId, fb );
+                        mFarmBlocks.Add( farmId, fb );
                         fb.RefreshUnlock();
                     } );
                 }
@@ -523,12 +523,12 @@ public class zHomeLand : zSceneMap {
                 }
                 else if( path.StartsWith( "Farm" ) )
                 {
-                    string num = rh.collider.gameObject.name.Replace( "Farm", "" );
-                    int farmId = Convert.ToInt32( num );
+                    string idText = rh.collider.gameObject.name.Replace( "Farm", "" );
+                    int farmId = Convert.ToInt32( idText );
 
                     if( zUserData.Instance.IsFarmUnlocked( farmId ) )
                     {
-                        zGameLogic.Instance().ChangeGameStage( zGameLogic.GAME_WORLD_STATE.FARM_REAPING, Convert.ToInt32( num ) );
+                        zGameLogic.Instance().ChangeGameStage( zGameLogic.GAME_WORLD_STATE.FARM_REAPING, Convert.ToInt32( idText ) );
                         // Field updates are skipped this frame because the stage is changing.
                         _bCheckDone = true;
                     }
@@ -598,7 +598,7 @@ public class zHomeLand : zSceneMap {
 
                              // The model is only reparented when the scene has a HostReaperClick
                              // child; otherwise it stays where SetModel left it.
-                             if( ( bool ) click_parent )
+                             if( click_parent )
                              {
                                  go_reaper_model.transform.SetParent( click_parent );
                                  go_reaper_model.transform.localPosition = Vector3.zero;
@@ -635,7 +635,7 @@ public class zHomeLand : zSceneMap {
             // start step!!!
             if( start_step == 0 )
             {
-                start_step = 1001;
+                start_step = zConfig.fix_challenge_guide_begin;
             }
             zUIGuideMan.Instance.StartGuide( start_step );
         }
