@@ -34,7 +34,7 @@ public class zTransporterData
 	int ID = -1;
 
     Sequence mCurrentSeq;
-    Sequence mShinningSeq;
+    Sequence mShiningSeq;
 
 	/// <summary>
 	/// The share of each trip's progress spent on the stop to turning-point leg. The remaining 0.8
@@ -52,8 +52,7 @@ public class zTransporterData
     {
         if (mStartEngineSound != null)
         {
-            float volume = zUserData.Instance.setting_sfx;
-            mStartEngineSound.volume = volume;
+            mStartEngineSound.volume = zUserData.Instance.setting_sfx;
         }
     }
     public void PlayGainFx(bool bCoin)
@@ -178,19 +177,19 @@ public class zTransporterData
 
         // If cdTime is 18 s or less, the middle branch can divide by zero or a negative number,
         // though the leaving check is reached first.
-        if (nowTime - leaving_time <= 9)
+        if (nowTime - leaving_time <= zConfig.fix_transport_move_duration)
 		{
-            ratio = (float)(nowTime - leaving_time) / 9f;
+            ratio = (float)(nowTime - leaving_time) / zConfig.fix_transport_move_duration;
 			return TRANSPORTER_CD_PHASE.PHASE_LEAVING;
 		}
-		else if (nextReadyTime - nowTime <= 9)
+		else if (nextReadyTime - nowTime <= zConfig.fix_transport_move_duration)
 		{
-            ratio = 1.0f - (float)(nextReadyTime - nowTime) / 9f;
+            ratio = 1.0f - (float)(nextReadyTime - nowTime) / zConfig.fix_transport_move_duration;
 			return TRANSPORTER_CD_PHASE.PHASE_RETURN;
 		}
 		else
 		{
-            ratio = (float)(nowTime - leaving_time - 9) / (cdTime - 9 - 9);
+            ratio = (float)(nowTime - leaving_time - zConfig.fix_transport_move_duration) / (cdTime - zConfig.fix_transport_move_duration - zConfig.fix_transport_move_duration);
 			return TRANSPORTER_CD_PHASE.PHASE_DISAPPEAR;
 		}
 	}
@@ -225,19 +224,18 @@ public class zTransporterData
 			break;
 
 		case zUserData.TRANSPORTOR.TRANSPORTER_STATE.CD:
-			if(true)
 			{
 				double beg = 0, end = 0;
 				zUserData.Instance.GetTransporterCDBeginEndTime( curFarmID, ID, out beg, out end );
 				float fTotalCD = (float)(end - beg);
 
 				float ratio;
-				TRANSPORTER_CD_PHASE nowTime = GetCDPhase( end, fTotalCD, out ratio );
+				TRANSPORTER_CD_PHASE cdPhase = GetCDPhase( end, fTotalCD, out ratio );
 
 				// The engine sound plays once, on the first tick of the leaving phase.
-				if(nowTime == TRANSPORTER_CD_PHASE.PHASE_LEAVING)
+				if(cdPhase == TRANSPORTER_CD_PHASE.PHASE_LEAVING)
 				{
-					if(nowTime != mLastUpdateCDPhase)
+					if(cdPhase != mLastUpdateCDPhase)
 					{
 						//play sound
 						mStartEngineSound.Play();
@@ -258,7 +256,7 @@ public class zTransporterData
 						mRealTransporterPrefab.transform.forward = Vector3.RotateTowards(mRealTransporterPrefab.transform.forward, dir_ToEntrance, TurnSpeedDelta(), 0.0f);
 					}
 				}
-				else if(nowTime == TRANSPORTER_CD_PHASE.PHASE_RETURN)
+				else if(cdPhase == TRANSPORTER_CD_PHASE.PHASE_RETURN)
 				{
 					// The return mirrors leaving: 80% entrance to turning point, then 20% into the
 					// stop.
@@ -282,7 +280,7 @@ public class zTransporterData
 					mRealTransporterPrefab.transform.position = entrancePosInScene;
 				}
 
-				mLastUpdateCDPhase = nowTime;
+				mLastUpdateCDPhase = cdPhase;
 			}
 			break;
 		}
@@ -362,10 +360,10 @@ public class zTransporterData
             mCurrentSeq = null;
         }
 
-        if (mShinningSeq != null)
+        if (mShiningSeq != null)
 		{
-            mShinningSeq.Kill();
-            mShinningSeq = null;
+            mShiningSeq.Kill();
+            mShiningSeq = null;
 		}
 
         if (null != mRealTransporterPrefab)
