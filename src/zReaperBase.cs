@@ -135,14 +135,14 @@ public class zReaperBase : MonoBehaviour
         float speed = Mathf.Max(zConfig.fix_min_reaper_speed, m_MoveSpeedBase + slowSpeedDelta);
         if (zUserData.Instance.IsAutoSpeedUpInEffect())
         {
-            speed += 2f;
+            speed += zConfig.fix_reaper_speed_up;
         }
         // 加成
         int buffScale = zUserData.Instance.GetBuff(zUserData.BUFF_TYPE.ALL_REAPER_SPEEDUP).GetBuffScale();
         // The buff scale is an integer, so a scale of 1 leaves the speed unchanged. Example: base
         // 5, slow 1, boost 2 gives 6; scale 2 gives 12, capped to 8.
         speed *= buffScale;
-        return Mathf.Min(8f, speed);
+        return Mathf.Min(zConfig.fix_max_reaper_speed, speed);
     }
 
     /// <summary>
@@ -183,8 +183,8 @@ public class zReaperBase : MonoBehaviour
             mAudioSourceList[i] = gameObject.AddComponent<AudioSource>();
             mAudioSourceList[i].spatialBlend = 1.0f;
             mAudioSourceList[i].rolloffMode = AudioRolloffMode.Linear;
-            mAudioSourceList[i].minDistance = 5.0f;
-            mAudioSourceList[i].maxDistance = 20.0f;
+            mAudioSourceList[i].minDistance = zConfig.sfx_min_dist;
+            mAudioSourceList[i].maxDistance = zConfig.sfx_max_dist;
         }
 
         mMoveSound = gameObject.AddComponent<AudioSource>();
@@ -728,7 +728,7 @@ public class zReaperBase : MonoBehaviour
                 source.loop = false;
                 source.volume = (float)soundInfo.volume / 100 * zUserData.Instance.setting_sfx;
                 source.Play();
-                nextSFXCD = 0.1f;
+                nextSFXCD = zConfig.fix_reaper_cut_sfx_cd;
             }
         }
     }
