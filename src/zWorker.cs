@@ -103,17 +103,17 @@ public class zWorker : MonoBehaviour
 		_animator.SetBool("holding", bCarry);
         _animator.SetFloat("speed", bWalk ? moveSpeed : 0);
 
-        string _scene = "Idle";
+        string _stateName = "Idle";
 		if(bCarry && bWalk)
 		{
-			_scene = "CarryWalk";
+			_stateName = "CarryWalk";
 		}
 		else if(!bCarry && bWalk)
 		{
-			_scene = "NormalWalk";
+			_stateName = "NormalWalk";
 		}
 
-		PlayActionGoToState(_animator, _scene, layer, 0.1f);
+		PlayActionGoToState(_animator, _stateName, layer, 0.1f);
 
         if (mBoxObj != null)
         {
@@ -162,16 +162,16 @@ public class zWorker : MonoBehaviour
 
 	void UpdateWorkerBehaviourWithTransportState()
 	{
-        zUserData.TRANSPORTOR mTransData = zUserData.Instance.GetTransporterOfFarm(mFarmId, ID);
+        zUserData.TRANSPORTOR transData = zUserData.Instance.GetTransporterOfFarm(mFarmId, ID);
         double nowTime = zTimeUtil.GetNowUtcTime();
         
-        var _transState = mTransData.cur_state;
+        var _transState = transData.cur_state;
         switch (_transState)
         {
             case zUserData.TRANSPORTOR.TRANSPORTER_STATE.CAN_LOAD:
                 // On-enter values are captured only on the first frame of a new state, so movement
                 // lerps from where the worker stood.
-                if(mLastHandled != mTransData.cur_state)
+                if(mLastHandled != transData.cur_state)
                 {
                     //on-enter condition
                     mStartPos = this.transform.position;
@@ -192,7 +192,7 @@ public class zWorker : MonoBehaviour
                 break;
 		case zUserData.TRANSPORTOR.TRANSPORTER_STATE.FETCHING_BOX:
             {
-                if (mLastHandled != mTransData.cur_state)
+                if (mLastHandled != transData.cur_state)
                 {
                     //on-enter condition
                     mStartPos = this.transform.position;
@@ -204,7 +204,7 @@ public class zWorker : MonoBehaviour
                 const double fTotalTime = total_time;
                 // The cycle start is worked back from the state end. For example, an end of 100 s
                 // gives a start of 96.5 s.
-                double localStartTime = mTransData.state_end_timestamp - fTotalTime;
+                double localStartTime = transData.state_end_timestamp - fTotalTime;
                 double localRelateTime = nowTime - localStartTime;
                 if (localRelateTime < time_walk_to_box)    //range of walk_to_box
                 {
@@ -214,7 +214,7 @@ public class zWorker : MonoBehaviour
                         SetNextIdle(false);
                     }
 
-                    float ratio1 = (float)localRelateTime / (float)time_walk_to_box;
+                    float ratio1 = (float)localRelateTime / time_walk_to_box;
                     this.transform.position = Vector3.Lerp(mStartPos, mEndPos, ratio1);
                     this.transform.forward = Vector3.RotateTowards(this.transform.forward, Vector3.right, TurnSpeedDelta() * 10, 0);
 
@@ -260,7 +260,7 @@ public class zWorker : MonoBehaviour
             }
 		case zUserData.TRANSPORTOR.TRANSPORTER_STATE.PUT_BOX_IN_TRUCK:
             {
-                if (mLastHandled != mTransData.cur_state)
+                if (mLastHandled != transData.cur_state)
                 {
                     //on-enter condition
                     mStartPos = mFarm.GetWorkerTargetPos(ID, zFarmLand.Work_Step.READY);
@@ -272,7 +272,7 @@ public class zWorker : MonoBehaviour
                 this.transform.forward = Vector3.left;
 
                 double _loadTime = zUserData.Instance.GetTransporterLoadTime(mFarmId, ID);
-                double localStartTime = mTransData.state_end_timestamp - _loadTime;
+                double localStartTime = transData.state_end_timestamp - _loadTime;
                 double localRelateTime = nowTime - localStartTime;
 
                 // The progress ring is only updated while loading is within the load time. Past it
@@ -300,7 +300,7 @@ public class zWorker : MonoBehaviour
                 break;
             }
 		case zUserData.TRANSPORTOR.TRANSPORTER_STATE.CD:
-                if (mLastHandled != mTransData.cur_state)
+                if (mLastHandled != transData.cur_state)
                 {
                     //on-enter condition
                     mStartPos = this.transform.position;
@@ -308,7 +308,7 @@ public class zWorker : MonoBehaviour
                 }
 
                 // Unlike fetching, CD timing counts from the state's begin time.
-                var phase_beg_time = mTransData.state_begin_timestamp;
+                var phase_beg_time = transData.state_begin_timestamp;
                 double relativeTime = nowTime - phase_beg_time;
 
                 //Update
@@ -344,7 +344,7 @@ public class zWorker : MonoBehaviour
 
 		// The loading ring is removed when the worker leaves the load state, because this class
 		// only sets it during that state.
-		if(mLastHandled != mTransData.cur_state)
+		if(mLastHandled != transData.cur_state)
 		{
             if(mLastHandled == zUserData.TRANSPORTOR.TRANSPORTER_STATE.PUT_BOX_IN_TRUCK)
             { 
@@ -352,7 +352,7 @@ public class zWorker : MonoBehaviour
             }
 		}
 
-		mLastHandled = mTransData.cur_state;
+		mLastHandled = transData.cur_state;
 	}
 
 	// Update is called once per frame
@@ -381,8 +381,8 @@ public class zWorker : MonoBehaviour
         // longer waiting to be loaded.
         if (!zUserData.Instance.IsGuideFinished() && zUIGuideMan.Instance.FollowTarget == "camera_to_worker")
         {
-            var mData = zUserData.Instance.GetTransporterOfFarm(mFarmId, ID);
-            if (mData.cur_state != zUserData.TRANSPORTOR.TRANSPORTER_STATE.CAN_LOAD)
+            var transData = zUserData.Instance.GetTransporterOfFarm(mFarmId, ID);
+            if (transData.cur_state != zUserData.TRANSPORTOR.TRANSPORTER_STATE.CAN_LOAD)
             {
                 Vector3 pos = transform.position + Vector3.up;
                 zFollowCamera.Instance.FastSetPos(pos);
