@@ -50,10 +50,10 @@ public class zSceneFactory : MonoBehaviour
 
         if( cbTR != null )
         {
-            TrailRenderer[] pss = root.GetComponentsInChildren<TrailRenderer>();
-            foreach( TrailRenderer ps in pss )
+            TrailRenderer[] trs = root.GetComponentsInChildren<TrailRenderer>();
+            foreach( TrailRenderer tr in trs )
             {
-                cbTR( ps );
+                cbTR( tr );
             }
         }
     }
@@ -99,13 +99,13 @@ public class zSceneFactory : MonoBehaviour
 
         if( mAnimator )
         {
-            int b = mAnimator.GetInteger( "stage" );
+            int prevStage = mAnimator.GetInteger( "stage" );
             mAnimator.SetInteger( "stage", stage );
             PlayActionGoToState( mAnimator, play_anim_name, 0, 0.1f );
 
             // Effects change only when the stage changes, so repeat calls within a stage do not
             // restart the particles.
-            if( b != stage )
+            if( prevStage != stage )
             {
                 if( stage == 1 )
                 {
