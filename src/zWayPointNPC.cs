@@ -101,16 +101,16 @@ public class zWayPointNPC : MonoBehaviour
         strIdle = animIdle;
         mCurTargetWayPoint = pt;
 
-        if (IsLandCreaturee())
+        if (IsLandCreature())
         {
             if (bRandomInitPos && mCurTargetWayPoint != null)
             {
                 // The random start needs at least one connected waypoint. The NPC is placed a
                 // random fraction along the edge to one of them.
-                int rd = UnityEngine.Random.Range(0, mCurTargetWayPoint.connectWayPoint.Length);
-                Vector3 rdConn = mCurTargetWayPoint.connectWayPoint[rd].transform.position;
-                float f = UnityEngine.Random.Range(0f, 1f);
-                transform.position = Vector3.Lerp(pt.transform.position, rdConn, f);
+                int connIdx = UnityEngine.Random.Range(0, mCurTargetWayPoint.connectWayPoint.Length);
+                Vector3 rdConn = mCurTargetWayPoint.connectWayPoint[connIdx].transform.position;
+                float t = UnityEngine.Random.Range(0f, 1f);
+                transform.position = Vector3.Lerp(pt.transform.position, rdConn, t);
                 if (Random.Range(0f, 1f) > 0.5f)
                 {
                     GotoStateIdle();
@@ -204,18 +204,18 @@ public class zWayPointNPC : MonoBehaviour
                     {
                         // Animals pick any sibling under the same parent instead of following
                         // connections, so every child there must carry a zWayPoint.
-                        int a = UnityEngine.Random.Range(0, mCurTargetWayPoint.transform.parent.childCount);
-                        mCurTargetWayPoint = mCurTargetWayPoint.transform.parent.GetChild(a).GetComponent<zWayPoint>();
+                        int next = UnityEngine.Random.Range(0, mCurTargetWayPoint.transform.parent.childCount);
+                        mCurTargetWayPoint = mCurTargetWayPoint.transform.parent.GetChild(next).GetComponent<zWayPoint>();
                     }
                     else
                     {
                         //选择下一个目标点
-                        int a = Mathf.Min(mCurTargetWayPoint.connectWayPoint.Length - 1, UnityEngine.Random.Range(0, mCurTargetWayPoint.connectWayPoint.Length*100) / 100);
+                        int next = Mathf.Min(mCurTargetWayPoint.connectWayPoint.Length - 1, UnityEngine.Random.Range(0, mCurTargetWayPoint.connectWayPoint.Length*100) / 100);
                         // The index is Range(0, n*100)/100, capped at n-1. With no connections it
                         // is -1, and the current target is kept.
-                        if (a >= 0 && a < mCurTargetWayPoint.connectWayPoint.Length)
+                        if (next >= 0 && next < mCurTargetWayPoint.connectWayPoint.Length)
                         {
-                            mCurTargetWayPoint = mCurTargetWayPoint.connectWayPoint[a];
+                            mCurTargetWayPoint = mCurTargetWayPoint.connectWayPoint[next];
                         }
                     }
                 }
@@ -223,7 +223,7 @@ public class zWayPointNPC : MonoBehaviour
         }
     }
 
-    bool IsLandCreaturee()
+    bool IsLandCreature()
     {
         return mNpcType == NPC_TYPE.HUMAN || mNpcType == NPC_TYPE.ANIMAL;
     }
@@ -270,7 +270,7 @@ public class zWayPointNPC : MonoBehaviour
                 {
                     // Walking land creatures stop mid-edge to idle once the walk duration has
                     // passed.
-                    if (IsLandCreaturee() && mInStateDuration > mStateDuration)
+                    if (IsLandCreature() && mInStateDuration > mStateDuration)
                     {
                         GotoStateIdle();
                     }
