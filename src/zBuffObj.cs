@@ -4,7 +4,7 @@ public class zBuffObj : MonoBehaviour
 {
     private double _lastActivateTime;
     private float radius = 1.0f;
-    private float Raduis_Sq = 1.0f;
+    private float Radius_Sq = 1.0f;
     private bool bActived = true;
     public bool isDirty=>_isDirty;
     private bool _isDirty=false;
@@ -13,7 +13,7 @@ public class zBuffObj : MonoBehaviour
     void Start()
     {
         // Squared once so TestDist can compare squared distances without a square root.
-        Raduis_Sq = radius * radius;
+        Radius_Sq = radius * radius;
     }
 
 
@@ -45,7 +45,7 @@ public class zBuffObj : MonoBehaviour
         {
             return false;
         }
-        return (transform.position - test.position).sqrMagnitude < Raduis_Sq;
+        return (transform.position - test.position).sqrMagnitude < Radius_Sq;
     }
 
     public void SetDirty(bool isDirty)
