@@ -299,11 +299,11 @@ public class zTouchManager : MonoBehaviour
                 Vector3 pos0 = new Vector3(Input.touches[0].position.x, Input.touches[0].position.y, 0);
                 // 鼠标或者touch此时所在的屏幕位置
                 Vector3 pos1 = new Vector3(Input.touches[1].position.x, Input.touches[1].position.y, 0);
-                var touchStart0 = Input.touches[0].phase;
-                var touchStart1 = Input.touches[1].phase;
+                var phase0 = Input.touches[0].phase;
+                var phase1 = Input.touches[1].phase;
                 // Zoom starts only when a second finger lands off UI, and the state becomes ZOOM
                 // after ClearTouch.
-                if ((touchStart1 == TouchPhase.Began || touchStart0 == TouchPhase.Began) && !IsOnGUI())
+                if ((phase1 == TouchPhase.Began || phase0 == TouchPhase.Began) && !IsOnGUI())
                 {
                     ClearTouch();
                     mNowState = TouchState.ZOOM;
@@ -311,16 +311,16 @@ public class zTouchManager : MonoBehaviour
                     m_lastZoomDistance = m_beginZoomDistance;
                     m_zoomDelta = 0;
                 }
-                else if (touchStart0 == TouchPhase.Ended
-                    || touchStart1 == TouchPhase.Ended)
+                else if (phase0 == TouchPhase.Ended
+                    || phase1 == TouchPhase.Ended)
                 {
                     ClearTouch();
                 }
                 else if (mNowState == TouchState.ZOOM
-                    && (touchStart0 == TouchPhase.Moved
-                    || touchStart1 == TouchPhase.Moved
-                    || touchStart0 == TouchPhase.Stationary
-                    || touchStart1 == TouchPhase.Stationary
+                    && (phase0 == TouchPhase.Moved
+                    || phase1 == TouchPhase.Moved
+                    || phase0 == TouchPhase.Stationary
+                    || phase1 == TouchPhase.Stationary
                     ))
                 {
                     float distance = (pos0 - pos1).magnitude;
