@@ -50,7 +50,7 @@ public class plant_factory_pate : zPate{
 		this.bGenBox = bGenBox;
 
 		// Roof sits 0.75 world units left of the factory exit.
-		ptWorldRoof = ptWorldFactoryOut + Vector3.left* (0.75f/1.0f);
+		ptWorldRoof = ptWorldFactoryOut + Vector3.left* 0.75f;
 
 		target = null;
 		mRawImage = GetComponentInChildren<RawImage>();
@@ -166,9 +166,9 @@ public class plant_factory_pate : zPate{
 				// The first fifth of the jump scales and fades the image in; the position rises
 				// one unit up and back down over the whole step.
 				if (ratio < 0.2f) {
-					float r2 = ratio / 0.2f;
-					mRawImage.transform.localScale = Vector3.one * r2;
-					_tempSetColor.a = r2;
+					float fadeIn = ratio / 0.2f;
+					mRawImage.transform.localScale = Vector3.one * fadeIn;
+					_tempSetColor.a = fadeIn;
 				}else{
 					mRawImage.transform.localScale = Vector3.one;
 					_tempSetColor.a = 1f;					

@@ -45,9 +45,7 @@ public class zPlantData
     public Quaternion GetLeanQuaternion()
     {
         Vector3 leanVec = m_LeanVec + Vector3.up;
-        var leanRotation = Quaternion.FromToRotation( Vector3.up, leanVec );
-
-        return leanRotation;
+        return Quaternion.FromToRotation( Vector3.up, leanVec );
     }
 
     public float m_Scale = 1f;
