@@ -571,7 +571,7 @@ public class zFarmLand : zSceneMap
         UpdateBoxWithUserData();                    // 更新外箱
 
         mBuffObjs.Clear();
-        for (int i = 0; i < 3; ++i)     // 3种buff
+        for (int i = 0; i < (int)zUserData.BUFF_TYPE.MAX_BUFF; ++i)     // 3种buff
         {
             GameObject buffobj = new GameObject("buff"+(i+1));
             buffobj.transform.SetParent(transform,false);
@@ -1302,7 +1302,7 @@ public class zFarmLand : zSceneMap
             // cut test 宁可判断次数多了麻烦，也不能在草地不动时，没发生每次收割机移动的时候去检测碰撞
             if (_data.IsReadyToBeCut())
             {
-                float tHitTime = -1;
+                float hitRatio = -1;
                 zReaperBase hitReaper = null;
                 bool found = false;
                 // During reap-all no real reaper collision is tested. A plant is cut when it falls
@@ -1321,7 +1321,7 @@ public class zFarmLand : zSceneMap
                     {
                         if (mReapers[j].IsBladeEngineStart())       // 发动机启动才开始切
                         {
-                            if (mReapers[j].HitPlantByPosition(ref _data.m_Position, out tHitTime))
+                            if (mReapers[j].HitPlantByPosition(ref _data.m_Position, out hitRatio))
                             {
                                 hitReaper = mReapers[j];
                                 found = true;
@@ -1354,7 +1354,7 @@ public class zFarmLand : zSceneMap
                         {
                             hitReaper.SetSlow(m_SlowValue, 0.5f);
                         }
-                        hitReaper.TryPlayHitPlantFx(tHitTime);      // 打击地面的刀光粒子
+                        hitReaper.TryPlayHitPlantFx(hitRatio);      // 打击地面的刀光粒子
                     }
                     AddPlantToFarm(1);      // 更新箱子数量
                     GetBoxCnt( fd);

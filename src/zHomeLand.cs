@@ -265,10 +265,10 @@ public class zHomeLand : zSceneMap {
                             {
                                 foreach( var reaper in mReapers )
                                 {
-                                    float hit_dist;
+                                    float hit_ratio;
                                     // A plant only gets cut while NORMAL, so a mower passing over
                                     // it again during regrowth does not restart it.
-                                    if( reaper.HitPlantByPosition( ref origin, out hit_dist ) )
+                                    if( reaper.HitPlantByPosition( ref origin, out hit_ratio ) )
                                     {
                                         state.Cut();
                                     }
