@@ -426,20 +426,20 @@ public class zReaperBase : MonoBehaviour
         {
             return;
         }
-        int shaking_index = 1;
+        int fx_index = 1;
         if (hori_ratio < 0.4f)
         {
-            shaking_index = 0;
+            fx_index = 0;
         }
         else if (hori_ratio < 0.6f)
         {
-            shaking_index = 1;
+            fx_index = 1;
         }
         else
         {
-            shaking_index = 2;
+            fx_index = 2;
         }
-        m_ParticleGroup[shaking_index].remainFxTime = 0.2f;
+        m_ParticleGroup[fx_index].remainFxTime = 0.2f;
         TryPlayCutSFX();
     }
 
