@@ -133,8 +133,8 @@ public class zTouchManager : MonoBehaviour
         int count = allCanvas.Length;
         for (int i = 0; i < count; i++)
         {
-            Canvas one = allCanvas[i];
-            if (IsPointerOverUIObject(one, checkPt))
+            Canvas canvas = allCanvas[i];
+            if (IsPointerOverUIObject(canvas, checkPt))
             {
                 return true;
             }
@@ -166,15 +166,15 @@ public class zTouchManager : MonoBehaviour
         // Any touch over UI blocks, not only the one that is starting.
         if (Input.touches != null)
         {
-            foreach (var one in Input.touches)
+            foreach (var touch in Input.touches)
             {
                 if (zUIGuideMan.Instance != null
-              && IsPointerOverUIObject(zUIGuideMan.Instance.GetCanvas(), one.position))
+              && IsPointerOverUIObject(zUIGuideMan.Instance.GetCanvas(), touch.position))
                 {
                     return true;
                 }
 
-                if (checkUIManAllCanvas(one.position))
+                if (checkUIManAllCanvas(touch.position))
                 {
                     return true;
                 }
