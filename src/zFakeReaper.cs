@@ -40,11 +40,11 @@ public class zFakeReaper : zReaperBase
         if (_in_farm_range)
         {
             // hold the particles show a lot
-            foreach (ParticleGroup _g in m_ParticleGroup)
+            foreach (ParticleGroup pg in m_ParticleGroup)
             {
                 // Refreshed every frame inside the farm, so the cut effects never run out while it
                 // is shown.
-                _g.remainFxTime = 0.2f;
+                pg.remainFxTime = 0.2f;
             }
             TryPlayCutSFX();
         }
