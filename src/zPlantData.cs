@@ -28,7 +28,7 @@ public class zPlantData
 
     private Vector3 m_LeanVec;
     private bool m_isLean;
-    public int belong_gride = -1;
+    public int belong_grid = -1;
 
     public void SetLean( Vector3 leanVec )
     {
@@ -45,9 +45,7 @@ public class zPlantData
     public Quaternion GetLeanQuaternion()
     {
         Vector3 leanVec = m_LeanVec + Vector3.up;
-        var leanRotation = Quaternion.FromToRotation( Vector3.up, leanVec );
-
-        return leanRotation;
+        return Quaternion.FromToRotation( Vector3.up, leanVec );
     }
 
     public float m_Scale = 1f;

@@ -132,17 +132,17 @@ public class zReaperBase : MonoBehaviour
         }
         // The slowed speed never falls below the configured floor; the auto boost and buff come
         // after, so they multiply the floored value.
-        float t = Mathf.Max(zConfig.fix_min_reaper_speed, m_MoveSpeedBase + slowSpeedDelta);
+        float speed = Mathf.Max(zConfig.fix_min_reaper_speed, m_MoveSpeedBase + slowSpeedDelta);
         if (zUserData.Instance.IsAutoSpeedUpInEffect())
         {
-            t += 2f;
+            speed += zConfig.fix_reaper_speed_up;
         }
         // 加成
-        int BUFF_SCALE = zUserData.Instance.GetBuff(zUserData.BUFF_TYPE.ALL_REAPER_SPEEDUP).GetBuffScale();
+        int buffScale = zUserData.Instance.GetBuff(zUserData.BUFF_TYPE.ALL_REAPER_SPEEDUP).GetBuffScale();
         // The buff scale is an integer, so a scale of 1 leaves the speed unchanged. Example: base
         // 5, slow 1, boost 2 gives 6; scale 2 gives 12, capped to 8.
-        t *= BUFF_SCALE;
-        return Mathf.Min(8f, t);
+        speed *= buffScale;
+        return Mathf.Min(zConfig.fix_max_reaper_speed, speed);
     }
 
     /// <summary>
@@ -183,8 +183,8 @@ public class zReaperBase : MonoBehaviour
             mAudioSourceList[i] = gameObject.AddComponent<AudioSource>();
             mAudioSourceList[i].spatialBlend = 1.0f;
             mAudioSourceList[i].rolloffMode = AudioRolloffMode.Linear;
-            mAudioSourceList[i].minDistance = 5.0f;
-            mAudioSourceList[i].maxDistance = 20.0f;
+            mAudioSourceList[i].minDistance = zConfig.sfx_min_dist;
+            mAudioSourceList[i].maxDistance = zConfig.sfx_max_dist;
         }
 
         mMoveSound = gameObject.AddComponent<AudioSource>();
@@ -206,7 +206,7 @@ public class zReaperBase : MonoBehaviour
     /// space. On a hit, horizonRatio runs 0 at the local min x edge to 1 at the max x edge;
     /// otherwise it stays -1.
     /// </summary>
-    public bool HitPlantByPostion(ref Vector3 position, out float horizonRatio)
+    public bool HitPlantByPosition(ref Vector3 position, out float horizonRatio)
     {
         horizonRatio = -1;
         if (mBC)
@@ -316,16 +316,16 @@ public class zReaperBase : MonoBehaviour
             float bodyWidth = GetBodyWidth();
             // plantRect is in the farm's local XY plane; its y maps to world z after the
             // transform, which is why collisionZ compares with minpos.y and maxpos.y.
-            Vector3 minpos = mAttachedFarm.gameObject.transform.TransformPoint((Vector2)mAttachedFarm.plantRect.min);
-            Vector3 maxpos = mAttachedFarm.gameObject.transform.TransformPoint((Vector2)mAttachedFarm.plantRect.max);
-            bool coollisionX = next_pos.x <= minpos.x + bodyWidth || next_pos.x >= maxpos.x - bodyWidth;
+            Vector3 minpos = mAttachedFarm.gameObject.transform.TransformPoint(mAttachedFarm.plantRect.min);
+            Vector3 maxpos = mAttachedFarm.gameObject.transform.TransformPoint(mAttachedFarm.plantRect.max);
+            bool collisionX = next_pos.x <= minpos.x + bodyWidth || next_pos.x >= maxpos.x - bodyWidth;
             bool collisionZ = next_pos.z <= minpos.y + bodyWidth || next_pos.z >= maxpos.y - bodyWidth;
-            if (coollisionX || collisionZ)
+            if (collisionX || collisionZ)
             {
                 if (workingMode == zUserData.REAPER_WORK_STATE.Working_Auto)
                 {
                     Vector3 dir = new Vector3(moveDir.x, 0, moveDir.z);
-                    if (coollisionX)
+                    if (collisionX)
                     {
                         dir.x = -dir.x;
                     }
@@ -337,7 +337,7 @@ public class zReaperBase : MonoBehaviour
                 }
                 else
                 {
-                    if (coollisionX)
+                    if (collisionX)
                     {
                         moveDir.x = 0;
                     }
@@ -411,8 +411,8 @@ public class zReaperBase : MonoBehaviour
 
         if (mFxSpeedUp != null)
         {
-            int BUFF_SCALE = zUserData.Instance.GetBuff(zUserData.BUFF_TYPE.ALL_REAPER_SPEEDUP).GetBuffScale();
-            mFxSpeedUp.SetActive(zUserData.Instance.IsAutoSpeedUpInEffect() || BUFF_SCALE>1);
+            int buffScale = zUserData.Instance.GetBuff(zUserData.BUFF_TYPE.ALL_REAPER_SPEEDUP).GetBuffScale();
+            mFxSpeedUp.SetActive(zUserData.Instance.IsAutoSpeedUpInEffect() || buffScale>1);
         }
     }
 
@@ -426,20 +426,20 @@ public class zReaperBase : MonoBehaviour
         {
             return;
         }
-        int shaking_index = 1;
+        int fx_index = 1;
         if (hori_ratio < 0.4f)
         {
-            shaking_index = 0;
+            fx_index = 0;
         }
         else if (hori_ratio < 0.6f)
         {
-            shaking_index = 1;
+            fx_index = 1;
         }
         else
         {
-            shaking_index = 2;
+            fx_index = 2;
         }
-        m_ParticleGroup[shaking_index].remainFxTime = 0.2f;
+        m_ParticleGroup[fx_index].remainFxTime = 0.2f;
         TryPlayCutSFX();
     }
 
@@ -655,10 +655,10 @@ public class zReaperBase : MonoBehaviour
         {
             for (int i = 0; i < m_modelParts.Length; i++)
             {
-                var go = m_modelParts[i];
-                if (go != null && go.go != null)
+                var part = m_modelParts[i];
+                if (part != null && part.go != null)
                 {
-                    go.CleanUp();
+                    part.CleanUp();
                 }
             }
         }
@@ -728,7 +728,7 @@ public class zReaperBase : MonoBehaviour
                 source.loop = false;
                 source.volume = (float)soundInfo.volume / 100 * zUserData.Instance.setting_sfx;
                 source.Play();
-                nextSFXCD = 0.1f;
+                nextSFXCD = zConfig.fix_reaper_cut_sfx_cd;
             }
         }
     }

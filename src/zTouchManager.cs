@@ -133,8 +133,8 @@ public class zTouchManager : MonoBehaviour
         int count = allCanvas.Length;
         for (int i = 0; i < count; i++)
         {
-            Canvas one = allCanvas[i];
-            if (IsPointerOverUIObject(one, checkPt))
+            Canvas canvas = allCanvas[i];
+            if (IsPointerOverUIObject(canvas, checkPt))
             {
                 return true;
             }
@@ -166,15 +166,15 @@ public class zTouchManager : MonoBehaviour
         // Any touch over UI blocks, not only the one that is starting.
         if (Input.touches != null)
         {
-            foreach (var one in Input.touches)
+            foreach (var touch in Input.touches)
             {
                 if (zUIGuideMan.Instance != null
-              && IsPointerOverUIObject(zUIGuideMan.Instance.GetCanvas(), one.position))
+              && IsPointerOverUIObject(zUIGuideMan.Instance.GetCanvas(), touch.position))
                 {
                     return true;
                 }
 
-                if (checkUIManAllCanvas(one.position))
+                if (checkUIManAllCanvas(touch.position))
                 {
                     return true;
                 }
@@ -299,11 +299,11 @@ public class zTouchManager : MonoBehaviour
                 Vector3 pos0 = new Vector3(Input.touches[0].position.x, Input.touches[0].position.y, 0);
                 // 鼠标或者touch此时所在的屏幕位置
                 Vector3 pos1 = new Vector3(Input.touches[1].position.x, Input.touches[1].position.y, 0);
-                var touchStart0 = Input.touches[0].phase;
-                var touchStart1 = Input.touches[1].phase;
+                var phase0 = Input.touches[0].phase;
+                var phase1 = Input.touches[1].phase;
                 // Zoom starts only when a second finger lands off UI, and the state becomes ZOOM
                 // after ClearTouch.
-                if ((touchStart1 == TouchPhase.Began || touchStart0 == TouchPhase.Began) && !IsOnGUI())
+                if ((phase1 == TouchPhase.Began || phase0 == TouchPhase.Began) && !IsOnGUI())
                 {
                     ClearTouch();
                     mNowState = TouchState.ZOOM;
@@ -311,16 +311,16 @@ public class zTouchManager : MonoBehaviour
                     m_lastZoomDistance = m_beginZoomDistance;
                     m_zoomDelta = 0;
                 }
-                else if (touchStart0 == TouchPhase.Ended
-                    || touchStart1 == TouchPhase.Ended)
+                else if (phase0 == TouchPhase.Ended
+                    || phase1 == TouchPhase.Ended)
                 {
                     ClearTouch();
                 }
                 else if (mNowState == TouchState.ZOOM
-                    && (touchStart0 == TouchPhase.Moved
-                    || touchStart1 == TouchPhase.Moved
-                    || touchStart0 == TouchPhase.Stationary
-                    || touchStart1 == TouchPhase.Stationary
+                    && (phase0 == TouchPhase.Moved
+                    || phase1 == TouchPhase.Moved
+                    || phase0 == TouchPhase.Stationary
+                    || phase1 == TouchPhase.Stationary
                     ))
                 {
                     float distance = (pos0 - pos1).magnitude;
