@@ -372,7 +372,7 @@ public class ui_achievement : ui_base
                         itemRoot.Find("Slider").GetComponent<Slider>().value = (float)nCurCount / (float)nCurRewTotal;
                     }
 
-                    zUIMan.Instance().SetButtonIntactable(btnReward, nCurCount >= nCurRewTotal);
+                    zUIMan.Instance().SetButtonInteractable(btnReward, nCurCount >= nCurRewTotal);
 
                     achiData.GetCurReward(out var nCurCoin, out var nCurDiamond);
                 }

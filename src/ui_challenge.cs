@@ -113,7 +113,7 @@ public class ui_challenge : ui_base
         transform.Find("Widget/Btn_Processing")
             .GetComponent<Button>()
             .onClick.AddListener(() => { });
-        zUIMan.Instance().SetButtonIntactable(transform.Find("Widget/Btn_Processing").GetComponent<Button>(), false);
+        zUIMan.Instance().SetButtonInteractable(transform.Find("Widget/Btn_Processing").GetComponent<Button>(), false);
 
         // Repeats every second with no end (-1); it must be stopped in OnDestroyed or it keeps
         // running for a destroyed panel.

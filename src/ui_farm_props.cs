@@ -191,7 +191,7 @@ public class ui_farm_props : ui_base
             Component obj_lvup = ui_root.Find("Btn_LevelUp");
             obj_lvup.gameObject.SetActive(!bFull);
             Button btn_lvup = obj_lvup.gameObject.GetComponent<Button>();
-            zUIMan.Instance().SetButtonIntactable(btn_lvup, zUserData.Instance.money >= costMoney);
+            zUIMan.Instance().SetButtonInteractable(btn_lvup, zUserData.Instance.money >= costMoney);
 
             RectTransform SpriteArrow = ui_root.Find("Arrow") as RectTransform;
             // MAX_BUFF means this row has no buff to show. A visible buy button means the row is
@@ -271,7 +271,7 @@ public class ui_farm_props : ui_base
             {
                 ui_root.Find("Arrow").gameObject.SetActive(false);
 
-                zUIMan.Instance().SetButtonIntactable(tf_buy.gameObject.GetComponent<Button>(), buyBtnInteractable);
+                zUIMan.Instance().SetButtonInteractable(tf_buy.gameObject.GetComponent<Button>(), buyBtnInteractable);
             }
         }
 
@@ -409,7 +409,7 @@ public class ui_farm_props : ui_base
                 buyRedPack.gameObject.SetActive(true);
 
                 bool canget = zUserData.Instance.CheckEncourage(zEncourageReward.ENCOURAGE_TYPE.DOUBLE_PRICE);
-                zUIMan.Instance().SetButtonIntactable(buyRedPack.GetComponent<Button>(), canget);
+                zUIMan.Instance().SetButtonInteractable(buyRedPack.GetComponent<Button>(), canget);
             }
             else
                 buyRedPack.gameObject.SetActive(false);

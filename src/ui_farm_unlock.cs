@@ -61,6 +61,6 @@ public class ui_farm_unlock : ui_base {
         Button btnUnlock = transform.Find("Widget/Btn_Unlock").GetComponent<Button>();
         // The previous-farm condition has no indicator of its own; it only affects whether the
         // button can be pressed.
-        zUIMan.Instance().SetButtonIntactable(btnUnlock, (isLevelOk && isCondtionPrevOk));
+        zUIMan.Instance().SetButtonInteractable(btnUnlock, (isLevelOk && isCondtionPrevOk));
     }
 }

@@ -803,7 +803,7 @@ public class ui_mainmenu_hud : ui_base
 		// Level up becomes possible once total exp reaches the next bound, never at max level.
 		bool bShowLevelupBtn = zUserData.Instance.host_exp >= next_level_exp && !isMax;
 
-		zUIMan.Instance().SetButtonIntactable(Btn_HostLevelUp, bShowLevelupBtn);
+		zUIMan.Instance().SetButtonInteractable(Btn_HostLevelUp, bShowLevelupBtn);
         // The level-up effect is always hidden. Only the shake tells that the button is ready.
         SFX_Btn_HostLevelUp.gameObject.SetActive(false);
         Btn_HostLevelUp.GetComponent<encourage_button_shake>().enabled = bShowLevelupBtn;

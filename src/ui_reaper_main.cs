@@ -601,7 +601,7 @@ public class ui_reaper_main : ui_base, IPointerClickHandler, IDragHandler, IBegi
 
             transform.Find("Widget/LevelInfo/Btn_LevelUp/RawImg_Icon").gameObject.SetActive(mCurSelType != zUserData.SKIN_TYPE.BODY );
 
-            zUIMan.Instance().SetButtonIntactable(t_btn_levelup, t_enable);
+            zUIMan.Instance().SetButtonInteractable(t_btn_levelup, t_enable);
             if (mCurSelType != zUserData.SKIN_TYPE.BODY)
             {
                 transform.Find("Widget/LevelInfo/Btn_LevelUp/Text").GetComponent<Text>().text = zUtils.FormatMoney(t_upgrade_cost);

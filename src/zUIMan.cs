@@ -30,7 +30,7 @@ public class zUIMan : MonoBehaviour
     {
         public string path;
         public Action callback;
-        public bool bPoped;
+        public bool bPopped;
     }
 
     Material mGrayMat;
@@ -87,7 +87,7 @@ public class zUIMan : MonoBehaviour
     /// opaque for 1.5 s, then fades linearly to zero by fix_flashTipLifeTime; at 1.75 s alpha is 1
     /// - 0.25/0.5 = 0.5.
     /// </summary>
-    void _TickFlatTip()
+    void _TickFlashTip()
     {
         float dt = Time.deltaTime;
         int n = m_WaitingFlashTip.Count;
@@ -129,7 +129,7 @@ public class zUIMan : MonoBehaviour
 
     void Update()
     {
-        _TickFlatTip();
+        _TickFlashTip();
         TickTipsStaticFunctions();
     }
 
@@ -198,7 +198,7 @@ public class zUIMan : MonoBehaviour
     }
 
     /// <summary>
-    /// bPoped guards against running the head callback twice when this is reached more than once
+    /// bPopped guards against running the head callback twice when this is reached more than once
     /// before the head closes.
     /// </summary>
     void PopUIWaitQueue()
@@ -206,9 +206,9 @@ public class zUIMan : MonoBehaviour
         if (m_uiPopQueue.Count > 0)
         {
             var qd = m_uiPopQueue[0];
-            if (!qd.bPoped)
+            if (!qd.bPopped)
             {
-                qd.bPoped = true;
+                qd.bPopped = true;
                 qd.callback();
             }
         }
@@ -370,15 +370,15 @@ public class zUIMan : MonoBehaviour
         RectTransform rcFlashTip2 = info2.ui_flashtip.GetComponent<RectTransform>();
         float dist = rcFlashTip2.anchoredPosition.y - rcFlashTip1.anchoredPosition.y;
 
-        float mindEltaY = rcFlashTip1.sizeDelta.y + 5.0f;
-        if (dist >= mindEltaY) return;
+        float minDeltaY = rcFlashTip1.sizeDelta.y + 5.0f;
+        if (dist >= minDeltaY) return;
 
         // Assumes all older tips still exist; only the newest two are null-checked above.
         for (int i = 0; i < m_WaitingFlashTip.Count - 1; ++i)
         {
             var info = m_WaitingFlashTip[i];
             RectTransform rcFlashTip = info.ui_flashtip.GetComponent<RectTransform>();
-            rcFlashTip.anchoredPosition += Vector2.up * mindEltaY;
+            rcFlashTip.anchoredPosition += Vector2.up * minDeltaY;
         }
     }
 
@@ -408,7 +408,7 @@ public class zUIMan : MonoBehaviour
     {
     }
 
-    public void SetButtonIntactable(Button btn, bool bInter)
+    public void SetButtonInteractable(Button btn, bool bInter)
     {
         zUtils.SetGraphicMaterial(btn.transform, bInter ? null : mGrayMat, true);
     }
@@ -570,18 +570,18 @@ public class zUIMan : MonoBehaviour
     public static void CommonBodyLevelUpRoutine()
     {
         int bodyLv = zUserData.Instance.host_part_level[0];
-        long temp1;
-        long temp2;
+        long curLevelExp;
+        long nextLevelExp;
 
-        // When GetExpToNext returns true the player is at the level cap; otherwise temp2 is the
+        // When GetExpToNext returns true the player is at the level cap; otherwise nextLevelExp is the
         // experience needed for the next level.
-        if (zUserData.Instance.GetExpToNext(bodyLv, out temp1, out temp2))
+        if (zUserData.Instance.GetExpToNext(bodyLv, out curLevelExp, out nextLevelExp))
         {
             zUIMan.Instance().FlashTip(zData.GetString(7));
         }
         else
         {
-            if (zUserData.Instance.host_exp < temp2)
+            if (zUserData.Instance.host_exp < nextLevelExp)
             {
                 zUIMan.Instance().FlashTip(zData.GetString(10));
             }
