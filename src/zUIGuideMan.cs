@@ -411,7 +411,7 @@ public class zUIGuideMan : MonoBehaviour, ICanvasRaycastFilter, IPointerClickHan
 
                     // The control's world position is converted to a screen point with the UI
                     // camera, then into the worker's local space with the guide canvas camera.
-                    zTimer.OnTimeStart On = () =>
+                    zTimer.OnTimeStart focusTarget = () =>
                     {
                         var ui = zUIMan.Instance().FindControl(opParam);
                         if (null == ui)
@@ -428,11 +428,11 @@ public class zUIGuideMan : MonoBehaviour, ICanvasRaycastFilter, IPointerClickHan
 
                     if(delay > 0)
                     {
-                        zTimer.Instance.RunDelayTask(delay, On);
+                        zTimer.Instance.RunDelayTask(delay, focusTarget);
                     }
                     else
                     {
-                        On();
+                        focusTarget();
                     }
                 }
             }
@@ -519,7 +519,7 @@ public class zUIGuideMan : MonoBehaviour, ICanvasRaycastFilter, IPointerClickHan
 
     public bool HasGuide(int id)
     {
-        JsonData guideGata = zUserData.Instance.GetGuideData();
+        JsonData guideData = zUserData.Instance.GetGuideData();
 
         //zero means start
         if (id == 0)
@@ -527,7 +527,7 @@ public class zUIGuideMan : MonoBehaviour, ICanvasRaycastFilter, IPointerClickHan
             id = 1;
         }
 
-        return guideGata.ContainsKey(id.ToString());
+        return guideData.ContainsKey(id.ToString());
     }
 
     public bool IsGuiding()
@@ -544,7 +544,7 @@ public class zUIGuideMan : MonoBehaviour, ICanvasRaycastFilter, IPointerClickHan
             this.enabled = true;
         }       
 
-        JsonData guideGata = zUserData.Instance.GetGuideData();
+        JsonData guideData = zUserData.Instance.GetGuideData();
 
         //zero means start
         if (id == 0)
@@ -559,9 +559,9 @@ public class zUIGuideMan : MonoBehaviour, ICanvasRaycastFilter, IPointerClickHan
             return;
         }
 
-        if (guideGata.ContainsKey(id.ToString()))
+        if (guideData.ContainsKey(id.ToString()))
         {
-            mCurrentGuide = guideGata[id.ToString()];
+            mCurrentGuide = guideData[id.ToString()];
             // The step is recorded before it is entered, so progress is saved even if entering
             // fails.
             zUserData.Instance.RecordGuideData(id);
@@ -620,10 +620,10 @@ public class zUIGuideMan : MonoBehaviour, ICanvasRaycastFilter, IPointerClickHan
                 if (checkType == "can_levelup")
                 {
                     int host_level = zUserData.Instance.host_part_level[0];
-                    long maxHp, nextLeveExp;
-                    zUserData.Instance.GetExpToNext(host_level, out maxHp, out nextLeveExp);
+                    long curLevelExp, nextLevelExp;
+                    zUserData.Instance.GetExpToNext(host_level, out curLevelExp, out nextLevelExp);
 
-                    if (zUserData.Instance.host_exp >= nextLeveExp)
+                    if (zUserData.Instance.host_exp >= nextLevelExp)
                     {
                         this.TryNext();
                     }
@@ -644,7 +644,7 @@ public class zUIGuideMan : MonoBehaviour, ICanvasRaycastFilter, IPointerClickHan
                     // Sums the sold_box_online counts of farm ids 1 to 9 and advances as soon as
                     // the total reaches the target. For example, with a target of 5 and farms
                     // selling 2 and 3, it advances at farm 2.
-                    for (int i = 0; i < 9; i++)
+                    for (int i = 0; i < zConfig.fix_farm_count; i++)
                     {
                         int farmId = i+1;
                         var farm = zUserData.Instance.GetFarmData(farmId);
@@ -758,9 +758,9 @@ public class zUIGuideMan : MonoBehaviour, ICanvasRaycastFilter, IPointerClickHan
         // screen point is converted directly into the worker rect.
         if (mGuideWorkUI.gameObject.activeSelf)
         {
-            Vector2 _target = RectTransformUtility.WorldToScreenPoint(Camera.main, worldPos);
+            Vector2 screenPos = RectTransformUtility.WorldToScreenPoint(Camera.main, worldPos);
             Vector2 pos;
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(this.mGuideWorkUI.GetComponent<RectTransform>(), _target, null, out pos);
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(this.mGuideWorkUI.GetComponent<RectTransform>(), screenPos, null, out pos);
             mGuideWorkUI.circle_center = new Vector4(pos.x,pos.y,0,0);
         }
     }
