@@ -16,11 +16,11 @@ public class ui_guide_worker : MonoBehaviour {
 
     public Vector4 circle_center = Vector4.zero;
     /// <summary>
-    /// Radius used for hit testing in IsClickValid; the drawn radius is display_circle_radis.
+    /// Radius used for hit testing in IsClickValid; the drawn radius is display_circle_radius.
     /// </summary>
-    public float circle_radis = 150f;      //圆半径
+    public float circle_radius = 150f;      //圆半径
 
-    public float display_circle_radis = 150;   //突变过程中的半径
+    public float display_circle_radius = 150;   //突变过程中的半径
 
     private float highLightElapsed = 0;
     /// <summary>
@@ -28,7 +28,7 @@ public class ui_guide_worker : MonoBehaviour {
     /// </summary>
     private float highLightDuration = -1;       //高亮持续时间
 
-    private bool mDefaultBlockCLick = true;  //是否默认是屏蔽点击
+    private bool mDefaultBlockClick = true;  //是否默认是屏蔽点击
 
     ArrayType mArrayType = ArrayType.Arrow_Finger;
     RectTransform mPointer;
@@ -71,17 +71,17 @@ public class ui_guide_worker : MonoBehaviour {
             float p = highLightElapsed / highLightDuration;
 
             float finalBGAlpha = 0.5f;
-            float finalRadis = 130f;
+            float finalRadius = 130f;
 
             if (p < 0.15f) {            //高亮
                 float t = p / 0.15f;
                 // Shrinks from 2048 to 130; at p = 0.075, t = 0.5 and the radius is 130*0.5 +
                 // 2048*0.5 = 1089.
-                display_circle_radis = finalRadis * t + 2048 * (1 - t);
+                display_circle_radius = finalRadius * t + 2048 * (1 - t);
             } else if (p < 0.7f) {      //非常高亮
-                display_circle_radis = finalRadis;
+                display_circle_radius = finalRadius;
             } else {                    //渐变至正常
-                display_circle_radis = finalRadis;
+                display_circle_radius = finalRadius;
 
                 float t = (p - 0.7f) / 0.3f;
                 // Background alpha fades from 0.5 to 0 over the last 30 percent; at p = 0.85 it is
@@ -100,7 +100,7 @@ public class ui_guide_worker : MonoBehaviour {
             }
         }
         // Clip
-        m_ClipMat.SetFloat("_Silder", display_circle_radis);
+        m_ClipMat.SetFloat("_Silder", display_circle_radius);
         m_ClipMat.SetVector("_Center", circle_center);
 
         mPointer.anchoredPosition = new Vector2(circle_center.x, circle_center.y);
@@ -144,7 +144,7 @@ public class ui_guide_worker : MonoBehaviour {
     }
 
     public void SetDefaultBlock(bool bDefaultBlock) {
-        this.mDefaultBlockCLick = bDefaultBlock;
+        this.mDefaultBlockClick = bDefaultBlock;
     }
 
     public void SetHeight(float y) {
@@ -173,7 +173,7 @@ public class ui_guide_worker : MonoBehaviour {
     /// outside the circle.
     /// </summary>
     public bool IsClickValid(Vector2 sp, Camera cam) {
-        if (!mDefaultBlockCLick) return false;
+        if (!mDefaultBlockClick) return false;
         if (mEnableZoom) return true;
 
         Vector2 touch_pos;
@@ -182,8 +182,7 @@ public class ui_guide_worker : MonoBehaviour {
         Vector2 center_pos = new Vector2(circle_center.x, circle_center.y);
 
         float dist = (touch_pos - center_pos).magnitude;
-        bool ok = (dist >= circle_radis);
-        return ok;
+        return dist >= circle_radius;
     }
 
     public void PlayHighlight() {
@@ -222,10 +221,10 @@ public class ui_guide_worker : MonoBehaviour {
             } else if (phase1 == TouchPhase.Ended || phase2 == TouchPhase.Ended) {
                 ClearZoomTouch();
             } else if (m_isZooming && ((phase1 == TouchPhase.Moved) || (phase1 == TouchPhase.Stationary) || (phase2 == TouchPhase.Moved) || (phase2 == TouchPhase.Stationary))) {
-                float dir = (pos0 - pos1).magnitude;
+                float dist = (pos0 - pos1).magnitude;
                 // The delta is per frame in pixels; positive means the fingers moved apart.
-                m_zoomDelta = dir - m_lastZoomDistance;
-                m_lastZoomDistance = dir;
+                m_zoomDelta = dist - m_lastZoomDistance;
+                m_lastZoomDistance = dist;
             }
         } else {
             // Any count other than two touches stops zooming but keeps the last delta until the

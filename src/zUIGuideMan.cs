@@ -317,7 +317,7 @@ public class zUIGuideMan : MonoBehaviour, ICanvasRaycastFilter, IPointerClickHan
             this.m_bHasCheck = true;
         }
 
-        this.mGuideWorkUI.circle_radis = 80;
+        this.mGuideWorkUI.circle_radius = 80;
 
         this.nextTrigger = nextData;
         return bHostOp;
