@@ -9,9 +9,9 @@ public class ui_mainmenu_hud : ui_base
 	, IPointerDownHandler, IPointerUpHandler
 {
 	private Button Btn_Honor;
-	private Button Btn_Challange1;
-	private Button Btn_Challange2;
-	private Button Btn_Challange3;
+	private Button Btn_Challenge1;
+	private Button Btn_Challenge2;
+	private Button Btn_Challenge3;
 	private Button Btn_Home;
 	private Button Btn_Setting;
 	private Button Btn_HostLevelUp;
@@ -133,7 +133,7 @@ public class ui_mainmenu_hud : ui_base
 				// The speed-up is taken to last 120 s, so its start is recovered as end minus 120.
 				// Example: with 30 s left the fill is 1 - 90/120 = 0.25. A boost of another length
 				// would show a wrong fill.
-				double duration = 120;
+				double duration = zConfig.fix_encourage_auto_speedup_effect_time;
 				double beginTime = m_SpeedUpEndTime - duration;
 				Image img = m_TransReaperSpeedUp.Find("Img_ReaperSpeedUp/Progress").GetComponent<Image>();
 				img.fillAmount = 1f - (float)((nowTime - beginTime) / duration);
@@ -195,16 +195,16 @@ public class ui_mainmenu_hud : ui_base
         // to the activated group in BeginTime order, so their sibling order follows the sort.
         mActiveBuffData.Clear();
         // all buns disabled
-        for (int nType = 0; nType < 3; nType++)
+        for (int nType = 0; nType < (int)zUserData.BUFF_TYPE.MAX_BUFF; nType++)
         {
             int btnIndex = nType + 1;
             zUserData.BUFF_TYPE eType = (zUserData.BUFF_TYPE)nType;
-            zUserData.Buff b = zUserData.Instance.GetBuff(eType);
+            zUserData.Buff buff = zUserData.Instance.GetBuff(eType);
             // A buff counts as active only while its scale is above 1. A scale of exactly 1 is
             // treated as no buff.
-            if(b.GetBuffScale() > 1)
+            if(buff.GetBuffScale() > 1)
             {
-                mActiveBuffData.Add(b);
+                mActiveBuffData.Add(buff);
             }
             Transform tBtn = GroupBuffActivated.Find("Btn_Buff" + btnIndex);
             if (tBtn != null)
@@ -215,20 +215,20 @@ public class ui_mainmenu_hud : ui_base
         if (activeCount > 0)
         {
             double curTime = zTimeUtil.GetNowUtcTime();
-            for (int nType = 0; nType < activeCount; nType++)
+            for (int i = 0; i < activeCount; i++)
             {
-                zUserData.Buff currBuff = mActiveBuffData[nType];
+                zUserData.Buff currBuff = mActiveBuffData[i];
                 int btnIndex = (int)currBuff.BuffType + 1;
                 // This assumes the button sits in the disabled group, which the loop above
                 // guarantees for all three types. Find returns null for a BuffType outside 0..2,
                 // and SetParent then throws.
                 Transform tBtn = GroupBuffDisabled.Find("Btn_Buff" + btnIndex);
                 tBtn.SetParent(GroupBuffActivated);
-                double strTime = currBuff.EndTime - curTime;
+                double leftTime = currBuff.EndTime - curTime;
                 // An expired buff still shows 0 rather than a negative time until its scale drops
                 // to 1.
-                if (strTime < 0) strTime = 0;
-                tBtn.Find("RawImg_BgTime/Text").GetComponent<Text>().text = zUtils.FormatTimeShort(strTime);
+                if (leftTime < 0) leftTime = 0;
+                tBtn.Find("RawImg_BgTime/Text").GetComponent<Text>().text = zUtils.FormatTimeShort(leftTime);
             }
         }
     }
@@ -268,14 +268,13 @@ public class ui_mainmenu_hud : ui_base
 	{
 		// DOUBLE_PRICE builds its own dialog. Every other type goes through _TryShowEncourage with
 		// fixed string ids. The bCoin flag is passed on but not used there.
-		zEncourageReward.ENCOURAGE_TYPE etype = nType;
-		switch(etype)
+		switch(nType)
 		{
 		case zEncourageReward.ENCOURAGE_TYPE.GAIN_MONEY: 
 			{
 				// The reward shown is the offline earnings for 1200 s, which is 20 minutes. It is
 				// cast to long for display.
-				long lessTimeMoney = (long)zUserData.Instance.Offline_GetCalcMoneyWithTime(1200);
+				long lessTimeMoney = (long)zUserData.Instance.Offline_GetCalcMoneyWithTime(zConfig.fix_encourage_coin_time);
 				_TryShowEncourage(zData.GetString(511), zData.GetString(512), "+"+zUtils.FormatMoney(lessTimeMoney), true, nType);
 			}
 			break;
@@ -305,16 +304,16 @@ public class ui_mainmenu_hud : ui_base
                         zUserData.Instance.EncourageCancel(nType);
                     });
                 uiLogic.SetRefreshTimer((int timer) => {
-                    double dpET = zUserData.Instance.GetDoublePriceEndTime();
+                    double endTime = zUserData.Instance.GetDoublePriceEndTime();
                     double curTime = zTimeUtil.GetNowUtcTime();
                     // An end time of 0 means double price was never started. Both 0 and a past end
                     // time clear the time label.
-                    if(dpET == 0 || curTime > dpET)
+                    if(endTime == 0 || curTime > endTime)
                     {
                         uiLogic.SetTimeString("");
                         return;
                     }
-                    string strTime = zUtils.FormatTime(dpET - curTime);
+                    string strTime = zUtils.FormatTime(endTime - curTime);
                     uiLogic.SetTimeString(string.Format(zData.GetString(514), strTime));
                 });
             });
@@ -365,9 +364,9 @@ public class ui_mainmenu_hud : ui_base
         RefreshDebug();
 
 		Btn_Honor = transform.Find("Widget/LT/Btn_Honor").GetComponent<Button>();
-        Btn_Challange1 = transform.Find("Widget/LT/Btn_Challenge1").GetComponent<Button>();
-        Btn_Challange2 = transform.Find("Widget/LT/Btn_Challenge2").GetComponent<Button>();
-        Btn_Challange3 = transform.Find("Widget/LT/Btn_Challenge3").GetComponent<Button>();
+        Btn_Challenge1 = transform.Find("Widget/LT/Btn_Challenge1").GetComponent<Button>();
+        Btn_Challenge2 = transform.Find("Widget/LT/Btn_Challenge2").GetComponent<Button>();
+        Btn_Challenge3 = transform.Find("Widget/LT/Btn_Challenge3").GetComponent<Button>();
         Btn_Home = transform.Find("Widget/LT/Btn_Home").GetComponent<Button>();
 		Btn_Setting = transform.Find("Widget/CT/Btn_Setting").GetComponent<Button>();
 		Btn_HostLevelUp = transform.Find("Widget/CT/HostReaperInfo/Btn_HostLevelUp").GetComponent<Button>();
@@ -398,7 +397,7 @@ public class ui_mainmenu_hud : ui_base
         GroupBuffDisabled = transform.Find("Widget/LB/BuffDisabled");
 
         // The disabled buff buttons get an empty click listener, so clicking them does nothing.
-        for (int nType = 0; nType < 3; nType++)
+        for (int nType = 0; nType < (int)zUserData.BUFF_TYPE.MAX_BUFF; nType++)
         {
             int btnIndex = nType + 1;
             GroupBuffDisabled.Find("Btn_Buff" + btnIndex).gameObject.GetComponent<Button>().onClick.AddListener(() =>
@@ -473,9 +472,9 @@ public class ui_mainmenu_hud : ui_base
 		Btn_FillTrans_Enc.onClick.AddListener(()=>{
 			_HandleEncourage(zEncourageReward.ENCOURAGE_TYPE.FILL_TRANS);
 		});
-        Btn_Challange1.onClick.AddListener(OpenChallengeUI);
-        Btn_Challange2.onClick.AddListener(OpenChallengeUI);
-        Btn_Challange3.onClick.AddListener(() =>
+        Btn_Challenge1.onClick.AddListener(OpenChallengeUI);
+        Btn_Challenge2.onClick.AddListener(OpenChallengeUI);
+        Btn_Challenge3.onClick.AddListener(() =>
         {
             zUIMan.Instance().FlashTip(zData.GetString(629));
         });
@@ -785,7 +784,7 @@ public class ui_mainmenu_hud : ui_base
 		if(isMax)
 			strHostLevel = "MAX";
 		else
-			strHostLevel = string.Format(zData.GetString("4"), hostLevel );
+			strHostLevel = string.Format(zData.GetString(4), hostLevel );
 		HostInfoPanel.Find("Txt_HostLevel").GetComponent<Text>().text = strHostLevel;
 		// Exp is shown relative to the current level. Example: 150 exp between bounds 100 and 300
 		// shows 50/200 and a fill of 0.25.
@@ -904,15 +903,15 @@ public class ui_mainmenu_hud : ui_base
 	}
 
 	private void _RefreshButtons() {
-		bool isFarmOveview = isOverview();
+		bool isFarmOverview = isOverview();
 		int farmid = zGameLogic.Instance().GetCurFarmID();
-		Btn_Auto.gameObject.SetActive(!isFarmOveview && zUserData.Instance.IsAutoUnlocked());
-		Btn_Transporter.gameObject.SetActive(!isFarmOveview && zUserData.Instance.IsTransporterUnlocked());
-        Btn_BoxLevel.gameObject.SetActive(!isFarmOveview && zUserData.Instance.IsBoxUnlock());
+		Btn_Auto.gameObject.SetActive(!isFarmOverview && zUserData.Instance.IsAutoUnlocked());
+		Btn_Transporter.gameObject.SetActive(!isFarmOverview && zUserData.Instance.IsTransporterUnlocked());
+        Btn_BoxLevel.gameObject.SetActive(!isFarmOverview && zUserData.Instance.IsBoxUnlock());
 		Btn_PriceUp_Enc.gameObject.SetActive(zUserData.Instance.IsEncourageUnlocked());
 		Btn_Setting.gameObject.SetActive(zUserData.Instance.IsSettingUnlocked());
 
-		if(!isFarmOveview) {
+		if(!isFarmOverview) {
 			Transform tBtnImg = Btn_BoxLevel.transform.Find("RawImg_Icon");
 			RawImage rImg = tBtnImg.GetComponent<RawImage>();
 			if(rImg.texture != null)
@@ -952,11 +951,11 @@ public class ui_mainmenu_hud : ui_base
     string _GetChallengeString(int farmId, int cur, int need)
     {
         // The count is capped at the need, so overflow shows as need/need in the finish color.
-        string c = cur >= need ? ui_challenge.l_finish_color : ui_challenge.l_ing_color;
+        string color = cur >= need ? ui_challenge.l_finish_color : ui_challenge.l_ing_color;
 
         // The farm name string id is 1301 plus farmId minus 1. Example: farm 3 uses 1303.
         return string.Format(@"<color={3}>{0}{1}/{2}</color>", zData.GetString(1301 + farmId - 1)
-                                                        , Mathf.Min(cur, need), need, c);
+                                                        , Mathf.Min(cur, need), need, color);
     }
 
     int mChallengeTimer = 0;
@@ -965,16 +964,16 @@ public class ui_mainmenu_hud : ui_base
         double nowTime = zTimeUtil.GetNowUtcTime();
         zUserData.CHALLENGE_STATE eState = zUserData.Instance.GetChallengeState();
 
-        Btn_Challange1.gameObject.SetActive(eState == zUserData.CHALLENGE_STATE.CAN_ATTEND || eState == zUserData.CHALLENGE_STATE.IN_PROCESS);
-        Btn_Challange2.gameObject.SetActive(eState == zUserData.CHALLENGE_STATE.TIMEUP_AND_CAN_GETREWARD || eState == zUserData.CHALLENGE_STATE.IN_PROCESS_CAN_GETREWARD);
-        Btn_Challange3.gameObject.SetActive(eState == zUserData.CHALLENGE_STATE.WAIT_FOR_START);
+        Btn_Challenge1.gameObject.SetActive(eState == zUserData.CHALLENGE_STATE.CAN_ATTEND || eState == zUserData.CHALLENGE_STATE.IN_PROCESS);
+        Btn_Challenge2.gameObject.SetActive(eState == zUserData.CHALLENGE_STATE.TIMEUP_AND_CAN_GETREWARD || eState == zUserData.CHALLENGE_STATE.IN_PROCESS_CAN_GETREWARD);
+        Btn_Challenge3.gameObject.SetActive(eState == zUserData.CHALLENGE_STATE.WAIT_FOR_START);
         // The panel state is read before any change, so the success tip opens only on the first
         // tick after an in-progress run ends. After that the panel is hidden.
         bool isActive = InfoPanel_Challenge.gameObject.activeSelf;
         if (eState == zUserData.CHALLENGE_STATE.WAIT_FOR_START)
         {
             double nextOpenTime = zUserData.Instance.GetNextChallengeOpenTime();
-            Btn_Challange3.transform.Find("Text").GetComponent<Text>().text = zUtils.FormatTimeShort(nextOpenTime - nowTime);
+            Btn_Challenge3.transform.Find("Text").GetComponent<Text>().text = zUtils.FormatTimeShort(nextOpenTime - nowTime);
         }
 
         if(eState == zUserData.CHALLENGE_STATE.IN_PROCESS)
@@ -1053,15 +1052,15 @@ public class ui_mainmenu_hud : ui_base
 		
 		// Farms 1 through 9 are checked. The red spot shows as soon as one locked farm meets both
 		// its level and previous-farm conditions.
-		for(int i = 0; i < 9; i++)
+		for(int i = 0; i < zConfig.fix_farm_count; i++)
 		{
 			int nCurrFarmId = i + 1;
 			if( zUserData.Instance.GetFarmData(nCurrFarmId).unlocked == 0 )
 			{
 				int nLevel;
-				bool t1 = zUserData.Instance.IsFarmUnlocked_ConditionLv(nCurrFarmId, out nLevel);
-				bool t2 = zUserData.Instance.IsFarmUnlocked_CondtionPrev(nCurrFarmId);
-				if( t1 && t2 )
+				bool isLevelOk = zUserData.Instance.IsFarmUnlocked_ConditionLv(nCurrFarmId, out nLevel);
+				bool isPrevOk = zUserData.Instance.IsFarmUnlocked_CondtionPrev(nCurrFarmId);
+				if( isLevelOk && isPrevOk )
 				{
 					bCanUnlockNextFarm = true;
 					break;
@@ -1080,7 +1079,7 @@ public class ui_mainmenu_hud : ui_base
 		// A farm id of 0 or less sums rates over every unlocked farm. Inside a farm only that
 		// farm's rates are used.
 		if(farmId <= 0) { // overview
-			for(int i = 0; i < 9; i++)
+			for(int i = 0; i < zConfig.fix_farm_count; i++)
 			{
 				if(zUserData.Instance.GetFarmData(i+1).unlocked > 0) {
 					nGainSpeed += zUserData.Instance.Display_GetFarmGainSpeed(i + 1);
