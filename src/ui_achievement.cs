@@ -33,17 +33,17 @@ public class ui_achievement : ui_base
     #region PageViews
     public class subView_Overview : PageBase
     {
-        List<int> m_unlockedFarmIds = new List<int>();
+        List<int> m_farmIds = new List<int>();
         int m_unlockedNum;
 
         void PrepareData()
         {
             m_unlockedNum = 0;
-            m_unlockedFarmIds.Clear();
+            m_farmIds.Clear();
 
             // Nine farm slots, ids 1 to 9; every id is listed whether locked or not, so the list
             // always holds nine entries and only m_unlockedNum counts the unlocked ones.
-            for (int nFarm = 0; nFarm < 9; ++nFarm)
+            for (int nFarm = 0; nFarm < zConfig.fix_farm_count; ++nFarm)
             {
                 int nFarmID = nFarm + 1;
 
@@ -52,7 +52,7 @@ public class ui_achievement : ui_base
                 // from these two separate sources.
                 if (zUserData.Instance.GetFarmData(nFarmID).unlocked > 0) m_unlockedNum++;
 
-                m_unlockedFarmIds.Add(nFarmID);
+                m_farmIds.Add(nFarmID);
             }
         }
 
@@ -73,16 +73,16 @@ public class ui_achievement : ui_base
             // Rows are pooled: surplus children are hidden, and missing ones are cloned from child
             // 0, so the content must always keep at least one template child or GetChild(0)
             // throws.
-            if (nItemCount > m_unlockedFarmIds.Count)
+            if (nItemCount > m_farmIds.Count)
             {
-                for (int nItem = m_unlockedFarmIds.Count; nItem < nItemCount; ++nItem)
+                for (int nItem = m_farmIds.Count; nItem < nItemCount; ++nItem)
                 {
                     content.GetChild(nItem).gameObject.SetActive(false);
                 }
             }
             else
             {
-                for (int nItem = nItemCount; nItem < m_unlockedFarmIds.Count; ++nItem)
+                for (int nItem = nItemCount; nItem < m_farmIds.Count; ++nItem)
                 {
                     GameObject.Instantiate(content.GetChild(0).gameObject, content, false);
                 }
@@ -90,10 +90,10 @@ public class ui_achievement : ui_base
 
             // After the pooling step the child count is at least the list length, so this bound
             // normally equals the list count.
-            int nLastItemCount = Mathf.Min(content.childCount, m_unlockedFarmIds.Count);
+            int nLastItemCount = Mathf.Min(content.childCount, m_farmIds.Count);
             for (int nItem = 0; nItem < nLastItemCount; ++nItem)
             {
-                int nFarmID = m_unlockedFarmIds[nItem];
+                int nFarmID = m_farmIds[nItem];
                 Transform itemRoot = content.GetChild(nItem);
                 itemRoot.gameObject.SetActive(true);
 
@@ -191,9 +191,9 @@ public class ui_achievement : ui_base
                 }
             }
 
-            ui_root.Find("Widget/Progress/Slider/Txt_Slider").GetComponent<Text>().text = string.Format("{0}/{1}", m_unlockedNum, 9);
+            ui_root.Find("Widget/Progress/Slider/Txt_Slider").GetComponent<Text>().text = string.Format("{0}/{1}", m_unlockedNum, zConfig.fix_farm_count);
             // Fraction of the nine farms unlocked, so 3 unlocked gives 3/9, about 0.33.
-            ui_root.Find("Widget/Progress/Slider").GetComponent<Slider>().value = (float)m_unlockedNum / 9;
+            ui_root.Find("Widget/Progress/Slider").GetComponent<Slider>().value = (float)m_unlockedNum / zConfig.fix_farm_count;
         }
     }
 
@@ -221,11 +221,11 @@ public class ui_achievement : ui_base
             }
 
             // 2.未完成的排在已完成的之上
-            bool bCanUp_X = x.IsFinished();
-            bool bCanUp_Y = y.IsFinished();
-            if (bCanUp_X != bCanUp_Y)
+            bool bFinished_X = x.IsFinished();
+            bool bFinished_Y = y.IsFinished();
+            if (bFinished_X != bFinished_Y)
             {
-                if (bCanUp_X) return 1;
+                if (bFinished_X) return 1;
                 return -1;
             }
 
@@ -460,7 +460,7 @@ public class ui_achievement : ui_base
     /// One page object per toggle; the index matches subpanels and subToggles, so the three arrays
     /// must stay the same length and order.
     /// </summary>
-    PageBase[] mPgaeViews = new PageBase[subToggles.Length];
+    PageBase[] mPageViews = new PageBase[subToggles.Length];
     /// <summary>
     /// Stays -1 until a toggle selects a page; RefreshUI indexes with it, so an event that arrives
     /// before then would read outside the array.
@@ -518,12 +518,12 @@ public class ui_achievement : ui_base
             });
         }
 
-        mPgaeViews[0] = new subView_Overview();
-        mPgaeViews[1] = new subView_Achievement();
+        mPageViews[0] = new subView_Overview();
+        mPageViews[1] = new subView_Achievement();
 
-        for (int i = 0; i < mPgaeViews.Length; i++)
+        for (int i = 0; i < mPageViews.Length; i++)
         {
-            mPgaeViews[i].InitUI(this.transform.Find("Widget/subpanels/" + subpanels[i]));
+            mPageViews[i].InitUI(this.transform.Find("Widget/subpanels/" + subpanels[i]));
         }
 
         // 面板滑入
@@ -534,7 +534,7 @@ public class ui_achievement : ui_base
         // The panel starts below the screen by its own height plus the toggle bar height, then
         // slides up over 0.2 s. Closing is blocked until the slide ends.
         rt_panel.anchoredPosition = new Vector2(v_pos.x, -v_size.y - l_toggle_hei);
-        rt_panel.DOAnchorPos(v_pos, 0.2f).onComplete = delegate {
+        rt_panel.DOAnchorPos(v_pos, zConfig.fix_ui_slide_inout).onComplete = delegate {
             bCanClose = true;
         };
     }
@@ -559,7 +559,7 @@ public class ui_achievement : ui_base
             this.transform.Find("Widget/subpanels/" + subpanels[subs]).gameObject.SetActive(subpanelIdx == subs);
             // The page root is activated before SwitchOn, because the pages' RefreshUI returns
             // early when their root is inactive in the hierarchy.
-            mPgaeViews[subs].SwitchOn(subpanelIdx == subs);
+            mPageViews[subs].SwitchOn(subpanelIdx == subs);
         }
 
         mCurSelectPage = subpanelIdx;
@@ -568,7 +568,7 @@ public class ui_achievement : ui_base
     void RefreshUI()
     {
         _RefreshRedSpot();
-        mPgaeViews[mCurSelectPage].RefreshUI();
+        mPageViews[mCurSelectPage].RefreshUI();
     }
 
     public override void OnDestroyed()
@@ -576,7 +576,7 @@ public class ui_achievement : ui_base
         // Event handlers are dropped first so that no refresh runs against pages being released.
         mCleaner.DisposeCleaner();
 
-        foreach (PageBase page in mPgaeViews)
+        foreach (PageBase page in mPageViews)
         {
             page.Release();
         }
@@ -598,7 +598,7 @@ public class ui_achievement : ui_base
         Vector2 v_pos = rt_panel.anchoredPosition;
         Vector2 v_size = rt_panel.sizeDelta;
 
-        rt_panel.DOAnchorPos(new Vector2(v_pos.x, -v_size.y - l_toggle_hei), 0.2f).onComplete = delegate {
+        rt_panel.DOAnchorPos(new Vector2(v_pos.x, -v_size.y - l_toggle_hei), zConfig.fix_ui_slide_inout).onComplete = delegate {
             base.DestroyPanel();
         };
     }
