@@ -681,7 +681,7 @@ public class ui_farm_props : ui_base
         /// There are always eight rows. RefreshUI hides the ones at or beyond the farm's maximum
         /// auto count.
         /// </summary>
-        AutoItemViewSetter[] mAutoViews = new AutoItemViewSetter[8];
+        AutoItemViewSetter[] mAutoViews = new AutoItemViewSetter[zConfig.max_auto_reaper_count];
         public override void RefreshUI()
         {
             if (ui_root == null)
@@ -701,7 +701,7 @@ public class ui_farm_props : ui_base
 
             float speed = 0;
             int maxNum = zUserData.Instance.GetMaxAutoReaperNum(farmId);
-            for (int jj = 0; jj < 8; jj++)
+            for (int jj = 0; jj < zConfig.max_auto_reaper_count; jj++)
             {
                 if (jj >= maxNum)
                 {
@@ -710,11 +710,10 @@ public class ui_farm_props : ui_base
                 }
 
                 mAutoViews[jj].SetActive(true);
-                int aa = jj;
                 zUserData.AUTO_REAPER aData = farmData.autos[jj];
                 // A row can only be bought once the row before it is owned. Row 0 has no such
                 // requirement.
-                bool lowreached2 = aa > 0 && farmData.autos[aa - 1].lv > 0;
+                bool prevOwned = jj > 0 && farmData.autos[jj - 1].lv > 0;
                 if (aData.lv > 0)
                 {// 自动收集机已购买
                     mAutoViews[jj].SetBuyState(false, true);
@@ -738,10 +737,10 @@ public class ui_farm_props : ui_base
                 }
                 else
                 {// 自动收集机购买待解锁
-                    long buyPrice = zUserData.Instance.GetAutoPrice(farmId, aa);
+                    long buyPrice = zUserData.Instance.GetAutoPrice(farmId, jj);
                     // Interactable when this is row 0 or the row before it is owned, and money
                     // covers the price. The bitwise | is evaluated before &&.
-                    mAutoViews[jj].SetBuyState(true, (jj == 0) | lowreached2 && !(zUserData.Instance.money < buyPrice));
+                    mAutoViews[jj].SetBuyState(true, (jj == 0) | prevOwned && !(zUserData.Instance.money < buyPrice));
                     mAutoViews[jj].SetBuyPrice(buyPrice);
                 }
                 mAutoViews[jj].SetIcon("ui/art/icon_zidongshougeji", false);
@@ -782,19 +781,19 @@ public class ui_farm_props : ui_base
             }, ui_farm_props.Instance.mCleaner);
 
             // init common item view
-            for (int jj = 0; jj < 8; ++jj )
+            for (int jj = 0; jj < zConfig.max_auto_reaper_count; ++jj )
             {
                 mAutoViews[jj] = new AutoItemViewSetter();
                 GameObject itemView = GameObject.Instantiate(itemViewTempl, ui_root.Find("Widget/Scroll View/Viewport/Content"), false);
                 itemView.name = "commonItem" + jj;
                 // The index is copied so each handler keeps its own row's index, instead of
                 // sharing the loop variable.
-                int aa = jj;
-                mAutoViews[aa].InitUI(itemView.transform, aa/*| auto no|*/,
+                int autoIdx = jj;
+                mAutoViews[autoIdx].InitUI(itemView.transform, autoIdx/*| auto no|*/,
                     delegate()
                     {
                         int farmId = ui_farm_props.s_cur_farm_id;
-                        if (!zUserData.Instance.LevelUpAuto(farmId, aa))
+                        if (!zUserData.Instance.LevelUpAuto(farmId, autoIdx))
                         {
                             zUIMan.Instance().UISound(3008);
                             return;
@@ -804,7 +803,7 @@ public class ui_farm_props : ui_base
                     },
                     delegate() {
                         int farmId = ui_farm_props.s_cur_farm_id;
-                        if (!zUserData.Instance.BuyAuto(farmId, aa))
+                        if (!zUserData.Instance.BuyAuto(farmId, autoIdx))
                         {
                             zUIMan.Instance().UISound(3008);
                         }
@@ -824,7 +823,7 @@ public class ui_farm_props : ui_base
     /// Pages line up by index with subpanels and subToggles: box, transporter 0, transporter 1,
     /// then autos.
     /// </summary>
-    ui_farm_props.PageBase[] mPgaeViews = new PageBase[ui_farm_props.subToggles.Length];
+    ui_farm_props.PageBase[] mPageViews = new PageBase[ui_farm_props.subToggles.Length];
     /// <summary>
     /// The value -1 means no page is selected yet, and RefreshUI does nothing until a toggle
     /// selects one.
@@ -842,7 +841,7 @@ public class ui_farm_props : ui_base
         Transform tfLvUp = root.transform.Find("Btn_LevelUp");
         Transform hud_part = zUIMan.Instance().FindControl(targetControlObj);
         zUIMan.Instance().FlyGfxP2P(tfLvUp, Vector3.down * 40,
-            hud_part, Vector3.zero, 1.0f, 2.0f);
+            hud_part, Vector3.zero, zConfig.fix_fx_ui_fly_duration, 2.0f);
         if (bPlayButton)
             zUIMan.PlayBtnFx(tfLvUp, 1.0f);
     }
@@ -909,16 +908,16 @@ public class ui_farm_props : ui_base
                 });
         }
         // init pages views..
-        mPgaeViews[0] = new subView_Box();
-        mPgaeViews[1] = new subView_Transporter(0);
-        mPgaeViews[2] = new subView_Transporter(1);
-        mPgaeViews[3] = new subView_Autos();
+        mPageViews[0] = new subView_Box();
+        mPageViews[1] = new subView_Transporter(0);
+        mPageViews[2] = new subView_Transporter(1);
+        mPageViews[3] = new subView_Autos();
 
         GameObject itemView = transform.Find("Widget/ItemCommon").gameObject;
         itemView.SetActive(false);
-        for(int jj = 0; jj < mPgaeViews.Length; ++jj)
+        for(int jj = 0; jj < mPageViews.Length; ++jj)
         {
-            mPgaeViews[jj].InitUI(transform.Find("Widget/subpanels/"+subpanels[jj]), itemView);
+            mPageViews[jj].InitUI(transform.Find("Widget/subpanels/"+subpanels[jj]), itemView);
         }
 
         RectTransform rectTrans = transform.Find("Widget").GetComponent<RectTransform>();
@@ -927,7 +926,7 @@ public class ui_farm_props : ui_base
         // The panel starts below the screen, by its own height plus the toggle bar, and slides up.
         // It can only be closed after the slide finishes.
         rectTrans.anchoredPosition = new Vector2(origPos.x, -origSize.y - l_toggle_hei);
-        rectTrans.DOAnchorPos(origPos, 0.2f, false).onComplete = delegate()
+        rectTrans.DOAnchorPos(origPos, zConfig.fix_ui_slide_inout, false).onComplete = delegate()
         {
             zEventManager.Instance.RaiseEvent(zEventManager.ui_open_farm_props, null);
             bCanClose = true;
@@ -996,11 +995,11 @@ public class ui_farm_props : ui_base
     /// </summary>
     void InitFarmSelection()
     {
-        Transform content = transform.Find("Widget/Img_BottomBar/Scroll View/Viewport/Content").GetChild(0);
+        Transform templItem = transform.Find("Widget/Img_BottomBar/Scroll View/Viewport/Content").GetChild(0);
 
         // This padding entry lines up with the template child, which stays at index 0.
         m_UnlockedFarmIds.Add(0);
-        for (int jj = 0; jj < 9; ++jj)
+        for (int jj = 0; jj < zConfig.fix_farm_count; ++jj)
         {
             int id = jj + 1;
             if (zUserData.Instance.GetFarmData(id).unlocked > 0)
@@ -1015,7 +1014,7 @@ public class ui_farm_props : ui_base
             int farmId = m_UnlockedFarmIds[ii];
             if (farmId > 0)
             {
-                GameObject newItem = GameObject.Instantiate(content.gameObject, content.parent, false) as GameObject;
+                GameObject newItem = GameObject.Instantiate(templItem.gameObject, templItem.parent, false) as GameObject;
                 newItem.name = "farm_" + farmId;
 
                 string path_icon = zConfig.path_overview_icon[farmId - 1];
@@ -1044,10 +1043,10 @@ public class ui_farm_props : ui_base
                     });
             }
         }
-        GameObject tailItem = GameObject.Instantiate(content.gameObject, content.parent, false) as GameObject;
+        GameObject tailItem = GameObject.Instantiate(templItem.gameObject, templItem.parent, false) as GameObject;
         tailItem.transform.Find("ToggleItem").gameObject.SetActive(false);
 
-        content.transform.Find("ToggleItem").gameObject.SetActive(false);
+        templItem.transform.Find("ToggleItem").gameObject.SetActive(false);
 
         ScrollRect sv = transform.Find("Widget/Img_BottomBar/Scroll View").GetComponent<ScrollRect>();
         // The scroll view keeps this component from earlier instances of the panel, so the
@@ -1091,7 +1090,7 @@ public class ui_farm_props : ui_base
         {
             transform.Find("Widget/subpanels/" + subpanels[jj]).gameObject.SetActive(subpanelIdx == jj);
 
-            mPgaeViews[jj].SwitchOn(subpanelIdx == jj);
+            mPageViews[jj].SwitchOn(subpanelIdx == jj);
         }
         this.mCurSelectPage = subpanelIdx;
 
@@ -1115,7 +1114,7 @@ public class ui_farm_props : ui_base
     void RefreshUI()
     {
         if (this.mCurSelectPage >= 0)
-            mPgaeViews[mCurSelectPage].RefreshUI();
+            mPageViews[mCurSelectPage].RefreshUI();
     }
 
     public override void OnDestroyed()
@@ -1123,7 +1122,7 @@ public class ui_farm_props : ui_base
         // Disposing the cleaner removes every page's event handlers. After that, Release stops the
         // transporter tickers.
         mCleaner.DisposeCleaner();
-        foreach (PageBase pb in mPgaeViews)
+        foreach (PageBase pb in mPageViews)
         {
             pb.Release();
         }
@@ -1143,7 +1142,7 @@ public class ui_farm_props : ui_base
         Vector2 origSize = rectTrans.sizeDelta;
         // The panel slides back out to its starting offset before it is really destroyed and the
         // close event is raised.
-        rectTrans.DOAnchorPos(new Vector2(origPos.x, -origSize.y - l_toggle_hei), 0.2f, false).onComplete = delegate()
+        rectTrans.DOAnchorPos(new Vector2(origPos.x, -origSize.y - l_toggle_hei), zConfig.fix_ui_slide_inout, false).onComplete = delegate()
         {
             base.DestroyPanel();
             zEventManager.Instance.RaiseEvent(zEventManager.ui_close_farm_props, null);
