@@ -32,10 +32,10 @@ public class ui_reaper_main : ui_base, IPointerClickHandler, IDragHandler, IBegi
 
         Toggle[] t_toggles = new Toggle[] {t_tog_body, t_tog_blade, t_tog_wheel};
 
-        for (int i = 0; i < 3; ++i)
+        for (int i = 0; i < (int)zUserData.SKIN_TYPE.MAX_TYPES; ++i)
         {
-            int t_part_resid = (int)zUserData.Instance.host_part_skin[i];
-            string t_icon_path = (zUserData.Instance).GetReaperPartIconByResId((zUserData.SKIN_TYPE)i, (byte)t_part_resid);
+            byte t_part_resid = zUserData.Instance.host_part_skin[i];
+            string t_icon_path = zUserData.Instance.GetReaperPartIconByResId((zUserData.SKIN_TYPE)i, t_part_resid);
 
             // The lambda reads the loop variable i, so this relies on LoadSync running the
             // callback before the loop moves on. Index i is used both as the skin part type and as
@@ -165,7 +165,7 @@ public class ui_reaper_main : ui_base, IPointerClickHandler, IDragHandler, IBegi
                     if (zUserData.Instance.host_part_level[(int)mCurSelType] < t_unlock_lv)
                     {
                         // Strings 51 to 53 are looked up as 51 plus the part type index.
-                        zUIMan.Instance().FlashTip(string.Format(zData.GetString("50"), zData.GetString((51+(int)mCurSelType).ToString()), t_unlock_lv));
+                        zUIMan.Instance().FlashTip(string.Format(zData.GetString(50), zData.GetString(51+(int)mCurSelType), t_unlock_lv));
                         return ;
                     }
                 }
@@ -173,7 +173,7 @@ public class ui_reaper_main : ui_base, IPointerClickHandler, IDragHandler, IBegi
                 {
                     if (!zUserData.Instance.IsSkinDirectlyUnlocked(mCurSelType, t_resid))
                     {
-                        zUIMan.Instance().FlashTip(string.Format( zData.GetString(432), zData.GetString((51+(int)mCurSelType).ToString()) ));
+                        zUIMan.Instance().FlashTip(string.Format( zData.GetString(432), zData.GetString(51+(int)mCurSelType) ));
                         return ;
                     }
                 }
@@ -344,7 +344,7 @@ public class ui_reaper_main : ui_base, IPointerClickHandler, IDragHandler, IBegi
                 RectTransform t_rt_btn =  transform.Find("Widget/LevelInfo/Btn_LevelUp") as RectTransform;
                 Transform t_target = zUIMan.Instance().FindControl("ui_mainmenu_hud/Widget/CT/InfoPanel_Total/Img_Bg2");
 
-                zUIMan.Instance().FlyGfxP2P(t_rt_btn, Vector3.up * 10, t_target, Vector3.zero, 1.0f, 2.0f);
+                zUIMan.Instance().FlyGfxP2P(t_rt_btn, Vector3.up * 10, t_target, Vector3.zero, zConfig.fix_fx_ui_fly_duration, 2.0f);
 
                 zUIMan.PlayBtnFx(t_rt_btn, 1.0f);
             }
@@ -434,7 +434,7 @@ public class ui_reaper_main : ui_base, IPointerClickHandler, IDragHandler, IBegi
         // over 0.2 seconds. Closing stays disabled until the slide finishes.
         t_widget_ct_rt.anchoredPosition = new Vector2(t_pos_target.x, -t_pos_size.y - l_toggle_hei);
 
-        t_widget_ct_rt.DOAnchorPos( t_pos_target, 0.2f ).onComplete = ()=>
+        t_widget_ct_rt.DOAnchorPos( t_pos_target, zConfig.fix_ui_slide_inout ).onComplete = ()=>
         {
             zEventManager.Instance.RaiseEvent(zEventManager.ui_open_host_reaper, null);
             bCanClose = true;
@@ -492,7 +492,7 @@ public class ui_reaper_main : ui_base, IPointerClickHandler, IDragHandler, IBegi
         // Farm id 0 or host_rest of 1 shows the idle text whatever the work state is.
         if (t_farm_id == 0 || zUserData.Instance.host_rest == 1)
         {
-            t_state_text = zData.GetString((13).ToString());
+            t_state_text = zData.GetString(13);
         }
         else
         {
@@ -501,11 +501,11 @@ public class ui_reaper_main : ui_base, IPointerClickHandler, IDragHandler, IBegi
 
             if (t_state == zUserData.REAPER_WORK_STATE.Working_Manually)
             {
-                t_state_text = string.Format(zData.GetString((11).ToString()), t_farm_name);
+                t_state_text = string.Format(zData.GetString(11), t_farm_name);
             }
             else if (t_state == zUserData.REAPER_WORK_STATE.Working_Auto)
             {
-                t_state_text = string.Format(zData.GetString((12).ToString()), t_farm_name);
+                t_state_text = string.Format(zData.GetString(12), t_farm_name);
             }
         }
 
@@ -639,7 +639,7 @@ public class ui_reaper_main : ui_base, IPointerClickHandler, IDragHandler, IBegi
         // position.
         t_widget_ct_rt.DOComplete();
 
-        t_widget_ct_rt.DOAnchorPos(new Vector2(t_pos_target.x, -t_pos_size.y - l_toggle_hei), 0.2f).onComplete = ()=>
+        t_widget_ct_rt.DOAnchorPos(new Vector2(t_pos_target.x, -t_pos_size.y - l_toggle_hei), zConfig.fix_ui_slide_inout).onComplete = ()=>
         {
             base.DestroyPanel();
         };
