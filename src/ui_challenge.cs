@@ -83,12 +83,12 @@ public class ui_challenge : ui_base
                 {
                     // 计算两个target
                     int target1 = (int)zUserData.Instance.GetFarmData(farmId1)
-                        .CalcChallengeTarget(300, 1.2f);
+                        .CalcChallengeTarget(zConfig.fix_challenge_target_calc_duration, zConfig.fix_challenge_multi_coef);
                     int target2 = (int)zUserData.Instance.GetFarmData(farmId2)
-                        .CalcChallengeTarget(300, 1.2f);
+                        .CalcChallengeTarget(zConfig.fix_challenge_target_calc_duration, zConfig.fix_challenge_multi_coef);
 
                     // 计算金币gain，也是纯离线的逻辑，计算30分钟得到的离线收益
-                    double gainCoin = zUserData.Instance.Offline_GetCalcMoneyWithTime(1800d);
+                    double gainCoin = zUserData.Instance.Offline_GetCalcMoneyWithTime(zConfig.fix_challenge_coin_calc_duration);
 
                     zUserData.Instance.AttendChallenge(farmId1, farmId2, target1, target2,
                         (long)gainCoin,
@@ -202,12 +202,12 @@ public class ui_challenge : ui_base
             zUserData.Instance.GetChallengeFarm(out farm1, out farm2);
 
             need1 = (int)zUserData.Instance.GetFarmData(farm1)
-                .CalcChallengeTarget(300, 1.2f);
+                .CalcChallengeTarget(zConfig.fix_challenge_target_calc_duration, zConfig.fix_challenge_multi_coef);
             need2 = (int)zUserData.Instance.GetFarmData(farm2)
-                .CalcChallengeTarget(300, 1.2f);
+                .CalcChallengeTarget(zConfig.fix_challenge_target_calc_duration, zConfig.fix_challenge_multi_coef);
 
             // 金币和钻石，预先计算到
-            reward_coin = (long)zUserData.Instance.Offline_GetCalcMoneyWithTime(1800d);
+            reward_coin = (long)zUserData.Instance.Offline_GetCalcMoneyWithTime(zConfig.fix_challenge_coin_calc_duration);
             reward_d = zUserData.Instance.GetChallengeGainDiamond();
 
             // 限时

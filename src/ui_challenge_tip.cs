@@ -80,27 +80,27 @@ public class ui_challenge_tip : ui_base
         {
             return;
         }
-        int tile_id = 0;
+        int title_id = 0;
         int msg_id = 0;
         TextAnchor anchor = TextAnchor.MiddleLeft;
         if (_tipUsage == USAGE.TIP)
         {
-            tile_id = 623;
+            title_id = 623;
             msg_id = 624;
         }
         else if (_tipUsage == USAGE.SUCC)
         {
-            tile_id = 625;
-            msg_id = 626; ;
+            title_id = 625;
+            msg_id = 626;
             anchor = TextAnchor.MiddleCenter;
         }
         else if (_tipUsage == USAGE.FAIL)
         {
-            tile_id = 627;
+            title_id = 627;
             msg_id = 628;
         }
         transform.Find("Widget/Txt_Title")
-            .GetComponent<Text>().text = zData.GetString(tile_id);
+            .GetComponent<Text>().text = zData.GetString(title_id);
         transform.Find("Widget/Txt_Detail")
             .GetComponent<Text>().text = zData.GetString(msg_id);
         transform.Find("Widget/Txt_Detail")
