@@ -43,13 +43,13 @@ public class zUIPateMan : MonoBehaviour
 				var pate = Instantiate(o) as GameObject;
 				pate.transform.SetParent(mCanvas.transform, false);
 				RectTransform rc = pate.transform.Find("RawImg_Picture").GetComponent<RectTransform>();
-				float timePassed = 1;
+				float dropDuration = 1;
 
 				Quaternion q = Quaternion.Euler(new Vector3(0, 0, 0));
 
 				Sequence s = DOTween.Sequence();
-				s.Append(pate.transform.DOLocalMoveY(pate.transform.localPosition.y - 300, timePassed).SetEase(Ease.OutCirc));
-				s.Insert(0.5f * timePassed, rc.DORotateQuaternion(q, 0.3f));
+				s.Append(pate.transform.DOLocalMoveY(pate.transform.localPosition.y - 300, dropDuration).SetEase(Ease.OutCirc));
+				s.Insert(0.5f * dropDuration, rc.DORotateQuaternion(q, 0.3f));
 				s.onComplete = delegate()
 				{
 					zResourceManager.Instance.ReleaseResource(assetPath);
@@ -298,11 +298,11 @@ public class zUIPateMan : MonoBehaviour
     /// </summary>
     public void CleanUp()
     {
-        foreach (var pate in mPateMap.Keys)
+        foreach (var pateName in mPateMap.Keys)
         {
-            if (mPateMap[pate] != null)
+            if (mPateMap[pateName] != null)
             {
-                zUtils.DestroyGameObject(mPateMap[pate].gameObject);
+                zUtils.DestroyGameObject(mPateMap[pateName].gameObject);
             }
         }
         mPateMap.Clear();
@@ -311,7 +311,7 @@ public class zUIPateMan : MonoBehaviour
     private static string assetPath_factory_pate = "ui/prefabs/ui_plant_factory_pate";
 
     public void AddFactoryGenBoxStuffImage(Vector3 ptWorldGen, Vector3 ptWorldFactoryIn,
-        Vector3 ptWorldFactorOut, Vector3 boxSpot, float wholeDuration)
+        Vector3 ptWorldFactoryOut, Vector3 boxSpot, float wholeDuration)
     {
         zResourceManager.Instance.LoadSync(
             assetPath_factory_pate,
@@ -321,14 +321,14 @@ public class zUIPateMan : MonoBehaviour
                 go.transform.SetParent(mCanvas.transform, false);
                 go.name = "GenBoxStuff";
 
-                var h = go.AddComponent<plant_factory_pate>();
-                h.StartRun(ptWorldGen, ptWorldFactoryIn, ptWorldFactorOut, boxSpot, wholeDuration, true);
+                var factoryPate = go.AddComponent<plant_factory_pate>();
+                factoryPate.StartRun(ptWorldGen, ptWorldFactoryIn, ptWorldFactoryOut, boxSpot, wholeDuration, true);
             });
     }
 
 
     public void AddFactoryGenBagStuffImage(Vector3 ptWorldGen, Vector3 ptWorldFactoryIn,
-        Vector3 ptWorldFactorOut, Vector3 boxSpot, float wholeDuration)
+        Vector3 ptWorldFactoryOut, Vector3 boxSpot, float wholeDuration)
     {
         zResourceManager.Instance.LoadSync(
             assetPath_factory_pate,
@@ -337,8 +337,8 @@ public class zUIPateMan : MonoBehaviour
                 GameObject go = Instantiate(o) as GameObject;
                 go.transform.SetParent(mCanvas.transform, false);
                 go.name = "FactoryStuff";
-                var h = go.AddComponent<plant_factory_pate>();
-                h.StartRun(ptWorldGen, ptWorldFactoryIn, ptWorldFactorOut, boxSpot, wholeDuration, false);
+                var factoryPate = go.AddComponent<plant_factory_pate>();
+                factoryPate.StartRun(ptWorldGen, ptWorldFactoryIn, ptWorldFactoryOut, boxSpot, wholeDuration, false);
             });
     }
 
