@@ -11,7 +11,7 @@ public class ui_levelup : ui_base {
     }
 
     private void RefreshUI() {
-        var item = base.transform.Find("Scroll View/Viewport/Content").Find("Item");
+        var item = transform.Find("Scroll View/Viewport/Content").Find("Item");
         // The template is enabled while it is cloned so the copies start active, then hidden
         // again.
         item.gameObject.SetActive(true);

@@ -25,12 +25,12 @@ public class ui_levelup_reward : ui_base {
 	}
 
 	//升级宿主
-	void LevelUpAndGainMoney(bool bTripple) {
+	void LevelUpAndGainMoney(bool bTriple) {
         // Money is granted only if the level-up succeeds; on failure the panel stays open and
         // nothing is paid.
-        bool b = zUserData.Instance.LevelUpHost(zUserData.SKIN_TYPE.BODY);
-        if (b) {
-            if (bTripple) {
+        bool leveledUp = zUserData.Instance.LevelUpHost(zUserData.SKIN_TYPE.BODY);
+        if (leveledUp) {
+            if (bTriple) {
                 // For example, 200 shown gives 600 here.
                 zUserData.Instance.AddMoney(gainMoney * 3);
             }else{

@@ -55,17 +55,17 @@ public class ui_login_7days : ui_base {
             var explogin = zUserData.Instance.GetExpLogin(this.day);
             _stateUnsignedText.text = explogin.explain;
 
-            int day = zUserData.Instance.GetDailyRewardGotCount();
+            int gotCount = zUserData.Instance.GetDailyRewardGotCount();
             // With a count of 2 taken, day 3 is the one that can be claimed now, days 1 and 2 show
             // as signed, and days 4 to 7 show as unsigned with no effect.
-            if (day == this.day - 1) {
+            if (gotCount == this.day - 1) {
                 for (int i = 0; i < _sfxs.Count; i++) {
                     _sfxs[i].gameObject.SetActive(true);
                 }
 
                 _stateSigned.gameObject.SetActive(false);
                 _stateUnsigned.gameObject.SetActive(true);
-            } else if (day >= this.day) {
+            } else if (gotCount >= this.day) {
                 for (int i = 0; i < _sfxs.Count; i++) {
                     _sfxs[i].gameObject.SetActive(false);
                 }
@@ -124,24 +124,24 @@ public class ui_login_7days : ui_base {
 
     void OnClickBtnSign() {
         {
-            int day = zUserData.Instance.GetDailyRewardGotCount();
+            int gotCount = zUserData.Instance.GetDailyRewardGotCount();
             // Claims the next unclaimed day, whose number is the count taken so far plus one.
-            zUserData.EXP_LOGIN_VAR var = zUserData.Instance.GetExpLogin(day + 1);
+            zUserData.EXP_LOGIN_VAR reward = zUserData.Instance.GetExpLogin(gotCount + 1);
             //加money
-            if (var.gold > 0) {
+            if (reward.gold > 0) {
                 // The gold value is passed through the offline money calculation before it is
                 // added.
-                long gold = (long)zUserData.Instance.Offline_GetCalcMoneyWithTime(var.gold);
+                long gold = (long)zUserData.Instance.Offline_GetCalcMoneyWithTime(reward.gold);
                 zUserData.Instance.AddMoney(gold);
             }
 
             //加钻石
-            if (var.diamond > 0) {
-                zUserData.Instance.AddDiamond(var.diamond);
+            if (reward.diamond > 0) {
+                zUserData.Instance.AddDiamond(reward.diamond);
             }
 
             //加2倍双倍
-            if (var.doublebuff > 0) {
+            if (reward.doublebuff > 0) {
                 // This sets the multiplier to 2 rather than stacking it, and it does not check the
                 // size of doublebuff.
                 zUserData.Instance.double_price_scale = 2;
@@ -149,18 +149,18 @@ public class ui_login_7days : ui_base {
             }
 
             //解锁宿主皮肤
-            if (var.hostskin > 0) {
-                zUserData.Instance.UnlockSkinDirectly(zUserData.SKIN_TYPE.BODY, (byte)var.hostskin);
+            if (reward.hostskin > 0) {
+                zUserData.Instance.UnlockSkinDirectly(zUserData.SKIN_TYPE.BODY, (byte)reward.hostskin);
             }
 
             //解锁刀
-            if (var.bladeskin > 0) {
-                zUserData.Instance.UnlockSkinDirectly(zUserData.SKIN_TYPE.BLADE, (byte)var.bladeskin);
+            if (reward.bladeskin > 0) {
+                zUserData.Instance.UnlockSkinDirectly(zUserData.SKIN_TYPE.BLADE, (byte)reward.bladeskin);
             }
 
             //解锁车
-            if (var.wheelskin > 0) {
-                zUserData.Instance.UnlockSkinDirectly(zUserData.SKIN_TYPE.WHEEL, (byte)var.wheelskin);
+            if (reward.wheelskin > 0) {
+                zUserData.Instance.UnlockSkinDirectly(zUserData.SKIN_TYPE.WHEEL, (byte)reward.wheelskin);
             }
         }
 

@@ -73,8 +73,8 @@ public class ui_offline : ui_base
         transform.Find("Widget/Detail/Txt_Desc").GetComponent<Text>().text = "+" + zUtils.FormatMoney(mMoney);
         // Caps the displayed time at 2 hours (7200 seconds), so 3 hours away shows 3 hours and 2
         // hours.
-        double combinedTime = Math.Min(mTime, 2 * 60 * 60);
-        transform.Find("Widget/Txt_Desc").GetComponent<Text>().text = string.Format(zData.GetString(600), zUtils.FormatTime(mTime), zUtils.FormatTime(combinedTime));
+        double cappedTime = Math.Min(mTime, zConfig.fix_max_offline_time);
+        transform.Find("Widget/Txt_Desc").GetComponent<Text>().text = string.Format(zData.GetString(600), zUtils.FormatTime(mTime), zUtils.FormatTime(cappedTime));
         transform.Find("Widget/Txt_Desc2").GetComponent<Text>().text = string.Format(zData.GetString(619), new object[] {  });
     }
 }
