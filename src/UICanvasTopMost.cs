@@ -54,7 +54,7 @@ public class UICanvasTopMost : MonoBehaviour
 
 		Button btnNogo = mChannelTaskUI.Find ("Btn_NotOK").GetComponent<Button>();
 		Button btnOk = mChannelTaskUI.Find ("Btn_OK").GetComponent<Button>();
-		Slider sluder = mChannelTaskUI.Find ("Slider").GetComponent<Slider>();
+		Slider slider = mChannelTaskUI.Find ("Slider").GetComponent<Slider>();
 
 		if (bHasChnTask)
 		{
@@ -63,7 +63,7 @@ public class UICanvasTopMost : MonoBehaviour
 			// other state hides all three.
 			btnNogo.gameObject.SetActive(nTaskState == zUserData.TASK_STATE.NORMAL);
 			btnOk.gameObject.SetActive(nTaskState == zUserData.TASK_STATE.SUCC);
-			sluder.gameObject.SetActive(nTaskState == zUserData.TASK_STATE.NORMAL);
+			slider.gameObject.SetActive(nTaskState == zUserData.TASK_STATE.NORMAL);
 			if (nTaskState == zUserData.TASK_STATE.NORMAL)
 			{
 				double start_UTC, end_UTC;
@@ -71,11 +71,11 @@ public class UICanvasTopMost : MonoBehaviour
 				double time_now = zTimeUtil.GetNowUtcTime();
 
 				// Elapsed fraction capped at 1, e.g. start 100, end 200, now 150 gives 0.5.
-				sluder.value = Mathf.Min(1.0f, (float)((time_now - start_UTC) / (end_UTC - start_UTC)));
+				slider.value = Mathf.Min(1.0f, (float)((time_now - start_UTC) / (end_UTC - start_UTC)));
 				// Remaining time, never below 0.
-				int endTime = Mathf.Max(0, (int)(end_UTC - time_now));
+				int secondsLeft = Mathf.Max(0, (int)(end_UTC - time_now));
 
-				btnNogo.transform.Find ("Text").GetComponent<Text>().text = zUtils.Format(zData.GetString(5500), endTime);
+				btnNogo.transform.Find ("Text").GetComponent<Text>().text = zUtils.Format(zData.GetString(5500), secondsLeft);
 
 			}
 			else if (nTaskState == zUserData.TASK_STATE.SUCC)

@@ -53,7 +53,7 @@ public class ui_buffinfo : ui_base {
 
         // Three icon slots; only the one matching the buff type is shown, so types outside 0 to 2
         // show no icon.
-        for (int nItem = 0; nItem < 3; ++nItem)
+        for (int nItem = 0; nItem < (int)zUserData.BUFF_TYPE.MAX_BUFF; ++nItem)
         {
             int itemNum = nItem + 1;
             this.transform.Find("Widget/Detail/BuffIcon" + itemNum).gameObject.SetActive(nItem == (int)mBuffType);

@@ -22,7 +22,7 @@ public class ui_console : MonoBehaviour
         if (zUtils.g_showNotInFarmBenefit && zGameLogic.Instance().IsLogined())
         {
             // Farm ids 1 to 9 are fixed here, as in the unlock-all debug command.
-            for (int i = 0; i < 9; ++i)
+            for (int i = 0; i < zConfig.fix_farm_count; ++i)
             {
                 int farmId = i + 1;
                 var info = zUserData.Instance.GetFarmData(farmId);

@@ -11,7 +11,7 @@ public class ui_swipe : MonoBehaviour {
 	RectTransform	Pointer;
 	float			recordTimer;
 	STATE			mState;
-	Vector2			vec2;
+	Vector2			pointerPos;
 
 
 
@@ -29,9 +29,9 @@ public class ui_swipe : MonoBehaviour {
 			// Real time keeps it moving when time scale is zero. Radius 100 and pi per second give
 			// about one turn every 2 s.
 			float radians = Time.realtimeSinceStartup * 3.14f; 
-			vec2.x = Mathf.Cos(radians) * 100; 
-			vec2.y = Mathf.Sin(radians) * 100;
-			Pointer.anchoredPosition = vec2;
+			pointerPos.x = Mathf.Cos(radians) * 100; 
+			pointerPos.y = Mathf.Sin(radians) * 100;
+			Pointer.anchoredPosition = pointerPos;
 
 			// Touch time adds up across separate touches until it passes 0.5 s.
 			if(zTouchManager.Instance.IsOneFingerTouching())

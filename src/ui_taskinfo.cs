@@ -205,8 +205,8 @@ public class ui_taskinfo : ui_base {
 							zUIMan.Instance().UISound(3008);
                             zUIMan.Instance().FlashTip(zData.GetString(616));
 							if(jumpMode == TASK_JUMP_MODE.FARM_UPGRADE) {
-								int PropID = (int)jumpParameters[1];
-								zUIMan.Instance().ShowFarmProps(PropID);
+								int propId = (int)jumpParameters[1];
+								zUIMan.Instance().ShowFarmProps(propId);
 							}
 						} else {
 							// The stage change runs from the finish callback, after the panel is

@@ -20,14 +20,14 @@ public class ui_wait: ui_base {
 		    transform.Find ("Widget/Image/Txt_Content").GetComponent<Text>().text = content;
 		    mTimer  = zTimer.Instance.RunScheduleTask (0.3f, -1, delegate(int timer){
 			    nRepeatTime ++;
-			    string point = "";
+			    string dots = "";
 			    // Every 0.3 s the dots cycle "." , ".." , "" and show at most two.
 			    int count = nRepeatTime % 3;
 			    for(int i = 0;i < count;i++)
 			    {
-			    	point += ".";
+			    	dots += ".";
 			    }
-			    transform.Find ("Widget/Image/Txt_Content2").GetComponent<Text>().text = point;
+			    transform.Find ("Widget/Image/Txt_Content2").GetComponent<Text>().text = dots;
 		    });
 
 			m_bRun = true;
