@@ -138,7 +138,7 @@ public class ui_debug_cmd : ui_base
 
         InitOneCmd("解锁全部农场", "全部农场设置为解锁状态", () =>
         {
-            for (int i = 0; i < 9; ++i)
+            for (int i = 0; i < zConfig.fix_farm_count; ++i)
             {
                 int farmId = i + 1;
                 zUserData.Instance.GetFarmData(farmId).unlocked = 1;
@@ -150,8 +150,7 @@ public class ui_debug_cmd : ui_base
             zUIMan.Instance().FlashTip(zConfig.user_save_file());
         });
 
-        string allInfo = "";
-        allInfo = string.Format("deviceModel:{0}\nName:{1}\nGra:{2}\nVer:{3}\nOS:{4}",
+        string allInfo = string.Format("deviceModel:{0}\nName:{1}\nGra:{2}\nVer:{3}\nOS:{4}",
             SystemInfo.deviceModel, SystemInfo.deviceName, SystemInfo.graphicsDeviceName,
             SystemInfo.graphicsDeviceVersion, SystemInfo.operatingSystem);
         InitOneCmd("设备标识", allInfo, () =>
@@ -167,9 +166,9 @@ public class ui_debug_cmd : ui_base
                 zUIMan.Instance().FlashTip("<color=red>not in any farm</color>");
                 return;
             }
-            string num = GetCmdString();
+            string input = GetCmdString();
             // An empty field counts as 1; any other text must parse as an integer.
-            int realNum = num.Length > 0 ? int.Parse(num) : 1;
+            int realNum = input.Length > 0 ? int.Parse(input) : 1;
             zUserData.FarmData fd = zUserData.Instance.GetFarmData(curFarmId);
             // Storage changes by whole boxes: n boxes add n times Plant2Box units.
             fd.cur_storage += realNum * fd.Plant2Box();
@@ -183,8 +182,8 @@ public class ui_debug_cmd : ui_base
                 zUIMan.Instance().FlashTip("<color=red>not in any farm</color>");
                 return;
             }
-            string num = GetCmdString();
-            int realNum = num.Length > 0 ? int.Parse(num) : 1;
+            string input = GetCmdString();
+            int realNum = input.Length > 0 ? int.Parse(input) : 1;
             zUserData.FarmData fd = zUserData.Instance.GetFarmData(curFarmId);
             fd.cur_storage -= realNum * fd.Plant2Box();
             zEventManager.Instance.RaiseEvent(zEventManager.encourage_take_effect_fillTrans, new Dictionary<string, object>()
@@ -378,7 +377,6 @@ public class ui_debug_cmd : ui_base
         GameObject prefab = content.Find("Toggle").gameObject;
         // The template stays hidden; only its copies are shown.
         prefab.SetActive(false);
-        int index = 0;
         for (int i = 0; i < mList.Count; ++i)
         {
             // Copied into a local inside the loop so each toggle's listener keeps its own command.
@@ -400,13 +398,12 @@ public class ui_debug_cmd : ui_base
                 }
             });
 
-            if (index == 0)
+            if (i == 0)
             {
                 // Turning the first toggle on fires its listener, which fills the description and
                 // input and selects its action.
                 toggle.isOn = true;
             }
-            ++index;
         }
     }
 
