@@ -7,7 +7,7 @@ using UnityEngine.Events;
 /// </summary>
 public class LongPress : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
 {
-	public float press_threshhold = 0.5f;
+	public float press_threshold = 0.5f;
 	public float invokeInterval = 0.5f;
 
     //是否处于激活状态
@@ -53,7 +53,7 @@ public class LongPress : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 			pressedTime += Time.deltaTime;
 			// First callback after the threshold, then one every invokeInterval seconds; with both
 			// at 0.5 that is 0.5s, 1.0s, 1.5s and so on.
-			if (pressedTime > press_threshhold) {
+			if (pressedTime > press_threshold) {
 				if (!bLongPress) {
 					bLongPress = true;
 					InvokeCallback();

@@ -14,10 +14,10 @@ public class fx_finger_effect : MonoBehaviour
 
     void Start()
     {
-        float time1 = 0.5f;
-        // With the default 1.3 total, time2 is 0.7, so the dot and ring tweens end at 0.5 + 0.1 +
-        // 0.7 = 1.3 and each loop lasts totalDuration.
-        float time2 = totalDuration - 0.5f - 0.1f;
+        float backDuration = 0.5f;
+        // With the default 1.3 total, fadeDuration is 0.7, so the dot and ring tweens end at 0.5 +
+        // 0.1 + 0.7 = 1.3 and each loop lasts totalDuration.
+        float fadeDuration = totalDuration - 0.5f - 0.1f;
         Sequence seq = m_Seq = DOTween.Sequence();
 
         Vector3 fingerStartPos = finger.localPosition;
@@ -25,34 +25,34 @@ public class fx_finger_effect : MonoBehaviour
         // The finger reaches the origin at 0.5 s, which is when the dot and ring tweens are
         // inserted to start.
         d0.Append(finger.DOLocalMove(Vector3.zero, 0.5f));
-        d0.Append(finger.DOLocalMove(fingerStartPos, time1));
+        d0.Append(finger.DOLocalMove(fingerStartPos, backDuration));
         seq.Insert(0, d0);
 
         //point
         point.color = colorTrans;
         Sequence d1 = DOTween.Sequence();
         d1.Append(point.DOColor(colorNormal, 0.1f));
-        d1.Append(point.DOColor(colorTrans, time2));
+        d1.Append(point.DOColor(colorTrans, fadeDuration));
         seq.Insert(0.5f, d1);
 
         point.transform.localScale = Vector3.zero;
         Sequence d2 = DOTween.Sequence();
         d2.Append(point.transform.DOScale(Vector3.one, 0.1f));
-        d2.Append(point.transform.DOScale(Vector3.zero, time2));
+        d2.Append(point.transform.DOScale(Vector3.zero, fadeDuration));
         seq.Insert(0.5f, d2);
 
         //quan
         quan.color = colorTrans;
         Sequence d3 = DOTween.Sequence();
         d3.Append(quan.DOColor(colorNormal, 0.1f));
-        d3.Append(quan.DOColor(colorTrans, time2));
+        d3.Append(quan.DOColor(colorTrans, fadeDuration));
         seq.Insert(0.5f, d3);
 
         quan.transform.localScale = Vector3.zero;
         Sequence d4 = DOTween.Sequence();
         // The ring only grows, over the same 0.8 s the dot takes to pop in and shrink away; its
         // fade comes from d3.
-        d4.Append(quan.transform.DOScale(Vector3.one, 0.1f + time2));
+        d4.Append(quan.transform.DOScale(Vector3.one, 0.1f + fadeDuration));
         seq.Insert(0.5f, d4);
 
 
@@ -72,7 +72,7 @@ public class fx_finger_effect : MonoBehaviour
     }
 
     /// <summary>
-    /// Values below 0.6 make time2 negative, so keep this above 0.5 + 0.1.
+    /// Values below 0.6 make fadeDuration negative, so keep this above 0.5 + 0.1.
     /// </summary>
     public float totalDuration = 1.3f;
     private Color colorNormal = Color.white;

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 public class zUIChangeColor : MonoBehaviour
 {
 	public Color enableColor;
-	public Color distableColor;
+	public Color disableColor;
 
 	void Start()
 	{
@@ -15,10 +15,10 @@ public class zUIChangeColor : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Toggle handler: true uses enableColor, false distableColor. Needs a Graphic on this object.
+	/// Toggle handler: true uses enableColor, false disableColor. Needs a Graphic on this object.
 	/// </summary>
 	public void onValueChanged(bool b)
 	{
-		GetComponent<Graphic>().color = b ? enableColor : distableColor;
+		GetComponent<Graphic>().color = b ? enableColor : disableColor;
 	}
 }

@@ -51,23 +51,23 @@ public class zUIScrollContentMark : MonoBehaviour
             return;
         }
 
-        Vector2 orig_pos = content.anchoredPosition;
+        Vector2 contentPos = content.anchoredPosition;
 
         // Each axis is only updated when both of its arrows are assigned.
         if (leftHasMore && rightHasMore)
         {
             // The 1-unit margin keeps arrows from flickering on sub-pixel offsets.
-            leftHasMore.SetActive(orig_pos.x < -1);
+            leftHasMore.SetActive(contentPos.x < -1);
             // Example: x = -50, content width 500, viewport 400 gives 450 > 401, so the right
             // arrow stays on.
-            rightHasMore.SetActive(orig_pos.x + content.rect.width > viewPort.rect.width + 1);
+            rightHasMore.SetActive(contentPos.x + content.rect.width > viewPort.rect.width + 1);
         }
 
         if (upHasMore && downHasMore)
         {
             // y grows upward, so content scrolled down from the top has a positive y.
-            upHasMore.SetActive(orig_pos.y > 1);
-            downHasMore.SetActive(content.rect.height - orig_pos.y > viewPort.rect.height + 1);
+            upHasMore.SetActive(contentPos.y > 1);
+            downHasMore.SetActive(content.rect.height - contentPos.y > viewPort.rect.height + 1);
         }
 
     }
