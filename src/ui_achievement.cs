@@ -178,9 +178,9 @@ public class ui_achievement : ui_base
                 {
                     zUserData.Instance.IsFarmUnlocked_ConditionLv(nFarmID, out var nCondLevel);
 
-                    // Index 0 of host_part_level is compared with the unlock level; once it is
+                    // The body's host_part_level is compared with the unlock level; once it is
                     // reached the lock shows string 2001 instead of the level needed.
-                    if (zUserData.Instance.host_part_level[0] >= nCondLevel)
+                    if (zUserData.Instance.host_part_level[(int)zUserData.SKIN_TYPE.BODY] >= nCondLevel)
                     {
                         tfLock.Find("Text").GetComponent<Text>().text = zData.GetString(2001);
                     }

@@ -774,7 +774,7 @@ public class ui_mainmenu_hud : ui_base
 
 	private void _RefreshExpLevel()
 	{
-		int hostLevel = zUserData.Instance.host_part_level[0];
+		int hostLevel = zUserData.Instance.host_part_level[(int)zUserData.SKIN_TYPE.BODY];
 		long pre_level_exp;
 		long next_level_exp;
 		// GetExpToNext returns true at max level. The bounds are then not used for the ratio, so a

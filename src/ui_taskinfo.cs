@@ -224,7 +224,7 @@ public class ui_taskinfo : ui_base {
 						zUserData.Instance.IsFarmUnlocked_ConditionLv(farm_id, out reqLv);
 						// Level met but farm still locked: show tip 2001 and go to the overview.
 						// Otherwise tip 2000 names reqLv and the panel stays.
-						if (zUserData.Instance.host_part_level[0] >= reqLv) {
+						if (zUserData.Instance.host_part_level[(int)zUserData.SKIN_TYPE.BODY] >= reqLv) {
 							zUIMan.Instance().FlashTip(zData.GetString(2001));
 							if (zGameLogic.Instance().GetCurFarmID()==0) {
 								DestroyPanel();

@@ -619,7 +619,7 @@ public class zUIGuideMan : MonoBehaviour, ICanvasRaycastFilter, IPointerClickHan
                 string checkType = TryGetData("trigger_param", "");
                 if (checkType == "can_levelup")
                 {
-                    int host_level = zUserData.Instance.host_part_level[0];
+                    int host_level = zUserData.Instance.host_part_level[(int)zUserData.SKIN_TYPE.BODY];
                     long curLevelExp, nextLevelExp;
                     zUserData.Instance.GetExpToNext(host_level, out curLevelExp, out nextLevelExp);
 
@@ -660,7 +660,7 @@ public class zUIGuideMan : MonoBehaviour, ICanvasRaycastFilter, IPointerClickHan
                 else if(checkType.StartsWith("to_level_"))
                 {
                     int toLevel = int.Parse(checkType.Replace("to_level_", ""));
-                    if(zUserData.Instance.host_part_level[0]>=toLevel)
+                    if(zUserData.Instance.host_part_level[(int)zUserData.SKIN_TYPE.BODY]>=toLevel)
                     {
                         this.TryNext();
                     }

@@ -569,7 +569,7 @@ public class zUIMan : MonoBehaviour
 
     public static void CommonBodyLevelUpRoutine()
     {
-        int bodyLv = zUserData.Instance.host_part_level[0];
+        int bodyLv = zUserData.Instance.host_part_level[(int)zUserData.SKIN_TYPE.BODY];
         long curLevelExp;
         long nextLevelExp;
 
