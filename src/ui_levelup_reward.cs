@@ -18,7 +18,7 @@ public class ui_levelup_reward : ui_base {
 
     void UpdateUI() {
         string msg = (gainMoney > 0) ? string.Format("+{0}", gainMoney) : "0";
-        gameObject.transform.Find("Widget/Detail/Txt_Desc").gameObject.GetComponent<Text>().text = msg;
+        transform.Find("Widget/Detail/Txt_Desc").GetComponent<Text>().text = msg;
 
         // The ad option is hidden until the tutorial is finished.
         transform.Find("Widget/Buttons/Btn_Double").gameObject.SetActive(zUserData.Instance.IsGuideFinished());
