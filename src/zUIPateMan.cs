@@ -104,7 +104,7 @@ public class zUIPateMan : MonoBehaviour
     /// Creates the ring on first use and updates fillAmount after that. Until the async load adds
     /// the key, repeat calls start more loads and the second Add would throw.
     /// </summary>
-    public void SetCircleProgress(string pateUniqueName, Transform obj, Vector3 offset, float ratio)
+    public void SetCircleProgress(string pateUniqueName, Transform target, Vector3 offset, float ratio)
     {
         if (mPateMap.ContainsKey(pateUniqueName))
         {
@@ -120,7 +120,7 @@ public class zUIPateMan : MonoBehaviour
                     GameObject go = Instantiate(o) as GameObject;
                     go.transform.SetParent(mCanvas.transform, false);
                     zPate pate = go.AddComponent<zPate>();
-                    pate.target = obj;
+                    pate.target = target;
                     pate.offset3D = offset;
                     go.name = pateUniqueName;
                     mPateMap.Add(pateUniqueName, pate);
@@ -166,7 +166,7 @@ public class zUIPateMan : MonoBehaviour
     /// Root and cover animators start disabled, so the ring stays still until
     /// PlayFactoryCircleProgressReset runs.
     /// </summary>
-    public void AddFactoryCircleProgress(string pateUniqueName, Transform obj, Vector3 offset)
+    public void AddFactoryCircleProgress(string pateUniqueName, Transform target, Vector3 offset)
     {
         if (!mPateMap.ContainsKey(pateUniqueName))
         {
@@ -177,7 +177,7 @@ public class zUIPateMan : MonoBehaviour
                     GameObject go = Instantiate(o) as GameObject;
                     go.transform.SetParent(mCanvas.transform, false);
                     zPate pate = go.AddComponent<zPate>();
-                    pate.target = obj;
+                    pate.target = target;
                     pate.offset3D = offset;
                     go.name = pateUniqueName;
                     mPateMap.Add(pateUniqueName, pate);
@@ -207,11 +207,11 @@ public class zUIPateMan : MonoBehaviour
     /// Re-parents to the canvas and re-targets the label on every update, so a reused pate can
     /// follow a different object.
     /// </summary>
-    private void SetUpTransportStringPateInner(GameObject pateObj, Transform obj, Vector3 offset, string str)
+    private void SetUpTransportStringPateInner(GameObject pateObj, Transform target, Vector3 offset, string str)
     {
         pateObj.transform.SetParent(mCanvas.transform, false);
         zPate pate = pateObj.GetComponent<zPate>();
-        pate.target = obj;
+        pate.target = target;
         pate.offset3D = offset;
 
         Transform trans = pateObj.transform.Find("Txt_String");
@@ -220,11 +220,11 @@ public class zUIPateMan : MonoBehaviour
 
     }
 
-    public void SetTransporterStringPate(string pateUniqueName, Transform obj, Vector3 offset,  string str)
+    public void SetTransporterStringPate(string pateUniqueName, Transform target, Vector3 offset,  string str)
     {
         if (mPateMap.ContainsKey(pateUniqueName))
         {
-            SetUpTransportStringPateInner(mPateMap[pateUniqueName].gameObject, obj, offset, str);
+            SetUpTransportStringPateInner(mPateMap[pateUniqueName].gameObject, target, offset, str);
         }
         else
         {
@@ -238,7 +238,7 @@ public class zUIPateMan : MonoBehaviour
                     go.name = pateUniqueName;
                     mPateMap.Add(pateUniqueName, pate);
 
-                    SetUpTransportStringPateInner(go, obj, offset, str);
+                    SetUpTransportStringPateInner(go, target, offset, str);
                 });
         }
     }
