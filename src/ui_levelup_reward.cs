@@ -18,19 +18,19 @@ public class ui_levelup_reward : ui_base {
 
     void UpdateUI() {
         string msg = (gainMoney > 0) ? string.Format("+{0}", gainMoney) : "0";
-        gameObject.transform.Find("Widget/Detail/Txt_Desc").gameObject.GetComponent<Text>().text = msg;
+        transform.Find("Widget/Detail/Txt_Desc").GetComponent<Text>().text = msg;
 
         // The ad option is hidden until the tutorial is finished.
         transform.Find("Widget/Buttons/Btn_Double").gameObject.SetActive(zUserData.Instance.IsGuideFinished());
 	}
 
 	//升级宿主
-	void LevelUpAndGainMoney(bool bTripple) {
+	void LevelUpAndGainMoney(bool bTriple) {
         // Money is granted only if the level-up succeeds; on failure the panel stays open and
         // nothing is paid.
-        bool b = zUserData.Instance.LevelUpHost(zUserData.SKIN_TYPE.BODY);
-        if (b) {
-            if (bTripple) {
+        bool leveledUp = zUserData.Instance.LevelUpHost(zUserData.SKIN_TYPE.BODY);
+        if (leveledUp) {
+            if (bTriple) {
                 // For example, 200 shown gives 600 here.
                 zUserData.Instance.AddMoney(gainMoney * 3);
             }else{

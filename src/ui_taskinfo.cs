@@ -205,8 +205,8 @@ public class ui_taskinfo : ui_base {
 							zUIMan.Instance().UISound(3008);
                             zUIMan.Instance().FlashTip(zData.GetString(616));
 							if(jumpMode == TASK_JUMP_MODE.FARM_UPGRADE) {
-								int PropID = (int)jumpParameters[1];
-								zUIMan.Instance().ShowFarmProps(PropID);
+								int propId = (int)jumpParameters[1];
+								zUIMan.Instance().ShowFarmProps(propId);
 							}
 						} else {
 							// The stage change runs from the finish callback, after the panel is
@@ -224,7 +224,7 @@ public class ui_taskinfo : ui_base {
 						zUserData.Instance.IsFarmUnlocked_ConditionLv(farm_id, out reqLv);
 						// Level met but farm still locked: show tip 2001 and go to the overview.
 						// Otherwise tip 2000 names reqLv and the panel stays.
-						if (zUserData.Instance.host_part_level[0] >= reqLv) {
+						if (zUserData.Instance.host_part_level[(int)zUserData.SKIN_TYPE.BODY] >= reqLv) {
 							zUIMan.Instance().FlashTip(zData.GetString(2001));
 							if (zGameLogic.Instance().GetCurFarmID()==0) {
 								DestroyPanel();

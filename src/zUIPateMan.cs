@@ -43,13 +43,13 @@ public class zUIPateMan : MonoBehaviour
 				var pate = Instantiate(o) as GameObject;
 				pate.transform.SetParent(mCanvas.transform, false);
 				RectTransform rc = pate.transform.Find("RawImg_Picture").GetComponent<RectTransform>();
-				float timePassed = 1;
+				float dropDuration = 1;
 
 				Quaternion q = Quaternion.Euler(new Vector3(0, 0, 0));
 
 				Sequence s = DOTween.Sequence();
-				s.Append(pate.transform.DOLocalMoveY(pate.transform.localPosition.y - 300, timePassed).SetEase(Ease.OutCirc));
-				s.Insert(0.5f * timePassed, rc.DORotateQuaternion(q, 0.3f));
+				s.Append(pate.transform.DOLocalMoveY(pate.transform.localPosition.y - 300, dropDuration).SetEase(Ease.OutCirc));
+				s.Insert(0.5f * dropDuration, rc.DORotateQuaternion(q, 0.3f));
 				s.onComplete = delegate()
 				{
 					zResourceManager.Instance.ReleaseResource(assetPath);
@@ -104,7 +104,7 @@ public class zUIPateMan : MonoBehaviour
     /// Creates the ring on first use and updates fillAmount after that. Until the async load adds
     /// the key, repeat calls start more loads and the second Add would throw.
     /// </summary>
-    public void SetCircleProgress(string pateUniqueName, Transform obj, Vector3 offset, float ratio)
+    public void SetCircleProgress(string pateUniqueName, Transform target, Vector3 offset, float ratio)
     {
         if (mPateMap.ContainsKey(pateUniqueName))
         {
@@ -120,7 +120,7 @@ public class zUIPateMan : MonoBehaviour
                     GameObject go = Instantiate(o) as GameObject;
                     go.transform.SetParent(mCanvas.transform, false);
                     zPate pate = go.AddComponent<zPate>();
-                    pate.target = obj;
+                    pate.target = target;
                     pate.offset3D = offset;
                     go.name = pateUniqueName;
                     mPateMap.Add(pateUniqueName, pate);
@@ -166,7 +166,7 @@ public class zUIPateMan : MonoBehaviour
     /// Root and cover animators start disabled, so the ring stays still until
     /// PlayFactoryCircleProgressReset runs.
     /// </summary>
-    public void AddFactoryCircleProgress(string pateUniqueName, Transform obj, Vector3 offset)
+    public void AddFactoryCircleProgress(string pateUniqueName, Transform target, Vector3 offset)
     {
         if (!mPateMap.ContainsKey(pateUniqueName))
         {
@@ -177,7 +177,7 @@ public class zUIPateMan : MonoBehaviour
                     GameObject go = Instantiate(o) as GameObject;
                     go.transform.SetParent(mCanvas.transform, false);
                     zPate pate = go.AddComponent<zPate>();
-                    pate.target = obj;
+                    pate.target = target;
                     pate.offset3D = offset;
                     go.name = pateUniqueName;
                     mPateMap.Add(pateUniqueName, pate);
@@ -207,11 +207,11 @@ public class zUIPateMan : MonoBehaviour
     /// Re-parents to the canvas and re-targets the label on every update, so a reused pate can
     /// follow a different object.
     /// </summary>
-    private void SetUpTransportStringPateInner(GameObject pateObj, Transform obj, Vector3 offset, string str)
+    private void SetUpTransportStringPateInner(GameObject pateObj, Transform target, Vector3 offset, string str)
     {
         pateObj.transform.SetParent(mCanvas.transform, false);
         zPate pate = pateObj.GetComponent<zPate>();
-        pate.target = obj;
+        pate.target = target;
         pate.offset3D = offset;
 
         Transform trans = pateObj.transform.Find("Txt_String");
@@ -220,11 +220,11 @@ public class zUIPateMan : MonoBehaviour
 
     }
 
-    public void SetTransporterStringPate(string pateUniqueName, Transform obj, Vector3 offset,  string str)
+    public void SetTransporterStringPate(string pateUniqueName, Transform target, Vector3 offset,  string str)
     {
         if (mPateMap.ContainsKey(pateUniqueName))
         {
-            SetUpTransportStringPateInner(mPateMap[pateUniqueName].gameObject, obj, offset, str);
+            SetUpTransportStringPateInner(mPateMap[pateUniqueName].gameObject, target, offset, str);
         }
         else
         {
@@ -238,7 +238,7 @@ public class zUIPateMan : MonoBehaviour
                     go.name = pateUniqueName;
                     mPateMap.Add(pateUniqueName, pate);
 
-                    SetUpTransportStringPateInner(go, obj, offset, str);
+                    SetUpTransportStringPateInner(go, target, offset, str);
                 });
         }
     }
@@ -298,11 +298,11 @@ public class zUIPateMan : MonoBehaviour
     /// </summary>
     public void CleanUp()
     {
-        foreach (var pate in mPateMap.Keys)
+        foreach (var pateName in mPateMap.Keys)
         {
-            if (mPateMap[pate] != null)
+            if (mPateMap[pateName] != null)
             {
-                zUtils.DestroyGameObject(mPateMap[pate].gameObject);
+                zUtils.DestroyGameObject(mPateMap[pateName].gameObject);
             }
         }
         mPateMap.Clear();
@@ -311,7 +311,7 @@ public class zUIPateMan : MonoBehaviour
     private static string assetPath_factory_pate = "ui/prefabs/ui_plant_factory_pate";
 
     public void AddFactoryGenBoxStuffImage(Vector3 ptWorldGen, Vector3 ptWorldFactoryIn,
-        Vector3 ptWorldFactorOut, Vector3 boxSpot, float wholeDuration)
+        Vector3 ptWorldFactoryOut, Vector3 boxSpot, float wholeDuration)
     {
         zResourceManager.Instance.LoadSync(
             assetPath_factory_pate,
@@ -321,14 +321,14 @@ public class zUIPateMan : MonoBehaviour
                 go.transform.SetParent(mCanvas.transform, false);
                 go.name = "GenBoxStuff";
 
-                var h = go.AddComponent<plant_factory_pate>();
-                h.StartRun(ptWorldGen, ptWorldFactoryIn, ptWorldFactorOut, boxSpot, wholeDuration, true);
+                var factoryPate = go.AddComponent<plant_factory_pate>();
+                factoryPate.StartRun(ptWorldGen, ptWorldFactoryIn, ptWorldFactoryOut, boxSpot, wholeDuration, true);
             });
     }
 
 
     public void AddFactoryGenBagStuffImage(Vector3 ptWorldGen, Vector3 ptWorldFactoryIn,
-        Vector3 ptWorldFactorOut, Vector3 boxSpot, float wholeDuration)
+        Vector3 ptWorldFactoryOut, Vector3 boxSpot, float wholeDuration)
     {
         zResourceManager.Instance.LoadSync(
             assetPath_factory_pate,
@@ -337,8 +337,8 @@ public class zUIPateMan : MonoBehaviour
                 GameObject go = Instantiate(o) as GameObject;
                 go.transform.SetParent(mCanvas.transform, false);
                 go.name = "FactoryStuff";
-                var h = go.AddComponent<plant_factory_pate>();
-                h.StartRun(ptWorldGen, ptWorldFactoryIn, ptWorldFactorOut, boxSpot, wholeDuration, false);
+                var factoryPate = go.AddComponent<plant_factory_pate>();
+                factoryPate.StartRun(ptWorldGen, ptWorldFactoryIn, ptWorldFactoryOut, boxSpot, wholeDuration, false);
             });
     }
 
