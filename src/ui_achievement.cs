@@ -489,15 +489,15 @@ public class ui_achievement : ui_base
             DestroyPanel();
         });
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.sell_box_on_trans, delegate {
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.sell_box_on_trans, delegate {
             this.RefreshUI();
         }, mCleaner);
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.achievement_reward_event, delegate {
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.achievement_reward_event, delegate {
             this.RefreshUI();
         }, mCleaner);
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.achievement_red_spot, delegate
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.achievement_red_spot, delegate
         {
             _RefreshRedSpot();
         }, mCleaner);

@@ -335,20 +335,20 @@ public class ui_farm_props : ui_base
                 });
 
             // money_changed, transport_levelup_event
-            zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.money_changed, delegate(zEventManager.zGameEvent e)
+            zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.money_changed, delegate(zEventManager.zGameEvent e)
             {
                 RefreshUI();
             }, ui_farm_props.Instance.mCleaner);
-            zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.transport_levelup_event, delegate(zEventManager.zGameEvent e)
+            zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.transport_levelup_event, delegate(zEventManager.zGameEvent e)
             {
                 RefreshUI();
             }, ui_farm_props.Instance.mCleaner);
-            zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.encourage_changed, delegate(zEventManager.zGameEvent e)
+            zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.encourage_changed, delegate(zEventManager.zGameEvent e)
             {
                 RefreshUI();
             }, ui_farm_props.Instance.mCleaner);
 
-            zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.package_sell_lv_changed, delegate(zEventManager.zGameEvent e)
+            zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.package_sell_lv_changed, delegate(zEventManager.zGameEvent e)
             {
                 RefreshUI();
             }, ui_farm_props.Instance.mCleaner);
@@ -635,24 +635,24 @@ public class ui_farm_props : ui_base
             }            
 
             // transport_cd_event, transport_levelup_event
-            zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.transport_cd_event, delegate(zEventManager.zGameEvent e)
+            zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.transport_cd_event, delegate(zEventManager.zGameEvent e)
             {
                 Debug.Log(" === transport_cd_event ===");
                 RefreshUI();
             }, ui_farm_props.Instance.mCleaner);
-            zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.transport_levelup_event, delegate(zEventManager.zGameEvent e)
+            zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.transport_levelup_event, delegate(zEventManager.zGameEvent e)
             {
                 RefreshUI();
             }, ui_farm_props.Instance.mCleaner);
-            zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.package_sell_lv_changed, delegate(zEventManager.zGameEvent e)
+            zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.package_sell_lv_changed, delegate(zEventManager.zGameEvent e)
             {
                 RefreshUI();
             }, ui_farm_props.Instance.mCleaner);
-            zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.money_changed, delegate(zEventManager.zGameEvent e)
+            zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.money_changed, delegate(zEventManager.zGameEvent e)
             {
                 RefreshUI();
             }, ui_farm_props.Instance.mCleaner);
-            zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.encourage_changed, delegate(zEventManager.zGameEvent e)
+            zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.encourage_changed, delegate(zEventManager.zGameEvent e)
             {
                 RefreshUI();
             }, ui_farm_props.Instance.mCleaner);
@@ -758,24 +758,24 @@ public class ui_farm_props : ui_base
         {
             base.InitUI(root, itemViewTempl);
             // host_auto_changed
-            zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.host_auto_changed, delegate(zEventManager.zGameEvent e)
+            zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.host_auto_changed, delegate(zEventManager.zGameEvent e)
             {
                 RefreshUI();
             }, ui_farm_props.Instance.mCleaner);
-            zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.host_auto_number_change, delegate(zEventManager.zGameEvent e)
+            zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.host_auto_number_change, delegate(zEventManager.zGameEvent e)
             {
                 RefreshUI();
             }, ui_farm_props.Instance.mCleaner);
-            zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.money_changed, delegate(zEventManager.zGameEvent e)
+            zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.money_changed, delegate(zEventManager.zGameEvent e)
             {
                 RefreshUI();
             }, ui_farm_props.Instance.mCleaner);
-            zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.encourage_changed, delegate(zEventManager.zGameEvent e)
+            zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.encourage_changed, delegate(zEventManager.zGameEvent e)
             {
                 RefreshUI();
             }, ui_farm_props.Instance.mCleaner);
             // buff_state_changed
-            zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.buff_state_changed, delegate(zEventManager.zGameEvent e)
+            zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.buff_state_changed, delegate(zEventManager.zGameEvent e)
             {
                 RefreshUI();
             }, ui_farm_props.Instance.mCleaner);
@@ -932,7 +932,7 @@ public class ui_farm_props : ui_base
             bCanClose = true;
         };
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.guide_state_changed, delegate(zEventManager.zGameEvent e)
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.guide_state_changed, delegate(zEventManager.zGameEvent e)
             {
                 UpdateToggle();
             }, mCleaner);

@@ -50,7 +50,7 @@ public class ui_farm_unlock : ui_base {
         //Condition
         int level;
         bool isLevelOk = zUserData.Instance.IsFarmUnlocked_ConditionLv(buy_farmId, out level);
-        bool isCondtionPrevOk = zUserData.Instance.IsFarmUnlocked_ConditionPrev(buy_farmId);
+        bool isConditionPrevOk = zUserData.Instance.IsFarmUnlocked_ConditionPrev(buy_farmId);
         transform.Find("Widget/Condition1/RawImg_Yes").gameObject.SetActive(isLevelOk);
         transform.Find("Widget/Condition1/RawImg_No").gameObject.SetActive(!isLevelOk);
         // The required level comes from the out value and is shown even when the condition is
@@ -61,6 +61,6 @@ public class ui_farm_unlock : ui_base {
         Button btnUnlock = transform.Find("Widget/Btn_Unlock").GetComponent<Button>();
         // The previous-farm condition has no indicator of its own; it only affects whether the
         // button can be pressed.
-        zUIMan.Instance().SetButtonInteractable(btnUnlock, (isLevelOk && isCondtionPrevOk));
+        zUIMan.Instance().SetButtonInteractable(btnUnlock, (isLevelOk && isConditionPrevOk));
     }
 }

@@ -586,19 +586,19 @@ public class ui_mainmenu_hud : ui_base
 
         // Every handler is registered through mCleaner, so DisposeCleaner in OnDestroyed removes
         // them all together.
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.farm_ready,
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.farm_ready,
             (zEventManager.zGameEvent e) => {
                 // farm_ready runs OnShow(true), which also sets isReady and flushes the loaded
                 // callbacks.
                 OnShow(true);
             }, mCleaner);
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.host_reaper_skin_changed,
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.host_reaper_skin_changed,
             (zEventManager.zGameEvent e) => {
                 RefreshHostReaper();
             }, mCleaner);
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.money_changed,
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.money_changed,
             (zEventManager.zGameEvent e) => {
 				string mtype = e.content["type"] as string;
 				// This expects content["value"] to be a boxed long. A boxed int or double throws
@@ -619,80 +619,80 @@ public class ui_mainmenu_hud : ui_base
                 _RefreshMoney();
             }, mCleaner);
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.host_exp_changed,
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.host_exp_changed,
             (zEventManager.zGameEvent e) => {
                 _RefreshExpLevel();
             }, mCleaner);
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.host_level_changed,
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.host_level_changed,
             (zEventManager.zGameEvent e) => {
                 _RefreshGainData();
                 _RefreshExpLevel();
 				_RefreshHomeRedSpot();
 				_RefreshButtons();
             }, mCleaner);
-		zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.transport_levelup_event,
+		zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.transport_levelup_event,
 			(zEventManager.zGameEvent e)=> {
 				_RefreshGainData();
 			}, mCleaner);
-		zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.host_auto_changed,
+		zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.host_auto_changed,
 			(zEventManager.zGameEvent e)=> {
 				_RefreshGainData();
 			}, mCleaner);
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.host_auto_number_change,
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.host_auto_number_change,
             (zEventManager.zGameEvent e) => {
 				_RefreshGainData();
 				_RefreshHomeRedSpot();
             }, mCleaner);
-		zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.host_state_changed,
+		zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.host_state_changed,
 			(zEventManager.zGameEvent e)=> {
                 Debug.Log("change!");
                 _RefreshGainData();
 				_RefreshBtnMode();
 			}, mCleaner);
-		zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.cur_scene_host_reaper_move_state,
+		zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.cur_scene_host_reaper_move_state,
 			(zEventManager.zGameEvent e)=> {
 				_RefreshGainData();
 			}, mCleaner);
-		zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.encourage_changed,
+		zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.encourage_changed,
 			(zEventManager.zGameEvent e)=> {
                 _RefreshMoney();
 				_RefreshGainData();
 				_RefreshEncourageButtonsOneForOnce();
             }, mCleaner);
-		zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.guide_state_changed,
+		zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.guide_state_changed,
 			(zEventManager.zGameEvent e)=> {
 				_RefreshButtons();
 				_RefreshEncourageButtonsOneForOnce();
 			}, mCleaner);
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.challenge_changed,
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.challenge_changed,
           (zEventManager.zGameEvent e) => {
               _RefreshChallengeTimer();
           }, mCleaner);
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.challenge_prgs_changed,
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.challenge_prgs_changed,
           (zEventManager.zGameEvent e) => {
               _RefreshChallengeTimer();
           }, mCleaner);
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.achievement_reward_event, 
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.achievement_reward_event, 
 			(zEventManager.zGameEvent e)=>{
 				_RefreshAchievement();
 		}, mCleaner);
-		zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.achievement_red_spot,
+		zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.achievement_red_spot,
 			(zEventManager.zGameEvent e)=>{
 				_RefreshAchievement();
 		}, mCleaner);
 
-		zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.reap_all_start,
+		zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.reap_all_start,
 			(zEventManager.zGameEvent e)=> {
 				_RefreshGainData();
 			}, mCleaner);
-		zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.reap_all_finish,
+		zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.reap_all_finish,
 			(zEventManager.zGameEvent e)=> {
 				_RefreshGainData();
 			}, mCleaner);
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.buff_state_changed,
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.buff_state_changed,
             (zEventManager.zGameEvent e) => {
                 _RefreshGainData();
                 UpdateBuffIcons();

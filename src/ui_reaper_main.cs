@@ -352,22 +352,22 @@ public class ui_reaper_main : ui_base, IPointerClickHandler, IDragHandler, IBegi
 
         // Handlers are registered through mCleaner, which is disposed in OnDestroyed so they stop
         // firing after the panel closes.
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.host_reaper_skin_changed, ( zEventManager.zGameEvent e ) => {
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.host_reaper_skin_changed, ( zEventManager.zGameEvent e ) => {
             RefreshHostReaper();
             UpdateToggleIcon();
         }, mCleaner);
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.host_state_changed, ( zEventManager.zGameEvent e ) => {
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.host_state_changed, ( zEventManager.zGameEvent e ) => {
             UpdateState();
         }, mCleaner);
-        zEventManager.Instance.AddEventHanderWithCleaner( zEventManager.host_level_changed, (zEventManager.zGameEvent e) => { 
+        zEventManager.Instance.AddEventHandlerWithCleaner( zEventManager.host_level_changed, (zEventManager.zGameEvent e) => { 
             UpdateItemList(); 
             UpdateLevelInfo();          
         }, mCleaner);
-        zEventManager.Instance.AddEventHanderWithCleaner( zEventManager.money_changed, (zEventManager.zGameEvent e) =>
+        zEventManager.Instance.AddEventHandlerWithCleaner( zEventManager.money_changed, (zEventManager.zGameEvent e) =>
         {
             UpdateLevelInfo();
         }, mCleaner);
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.host_exp_changed, (zEventManager.zGameEvent e)=>
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.host_exp_changed, (zEventManager.zGameEvent e)=>
         {
             UpdateLevelInfo();
         }, mCleaner);

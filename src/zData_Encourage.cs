@@ -109,7 +109,7 @@ public class zEncourage_GainMoney : zEncourageReward
         long have_money = zUserData.Instance.money;
 
         // 主角色的等级
-        int host_lv = zUserData.Instance.host_part_level[0];
+        int host_lv = zUserData.Instance.host_part_level[(int)zUserData.SKIN_TYPE.BODY];
         long need_money4next;
         // The Get*Cost helpers return false when a next level exists, and the out cost is only
         // used in that case.
@@ -125,7 +125,7 @@ public class zEncourage_GainMoney : zEncourageReward
         }
 
         // 镰刀的等级
-        int blade_lv = zUserData.Instance.host_part_level[1];
+        int blade_lv = zUserData.Instance.host_part_level[(int)zUserData.SKIN_TYPE.BLADE];
         if (zUserData.Instance.GetBladeNextCost(blade_lv, out var next_cost) == false)
         {   // 还能升级
             is_all_max_lv = false;
@@ -136,7 +136,7 @@ public class zEncourage_GainMoney : zEncourageReward
         }
 
         // 车轮的等级
-        int wheel_lv = zUserData.Instance.host_part_level[2];
+        int wheel_lv = zUserData.Instance.host_part_level[(int)zUserData.SKIN_TYPE.WHEEL];
         if (zUserData.Instance.GetWheelNextCost(wheel_lv, out var next_cost_wheel) == false)
         {   // 还能升级
             is_all_max_lv = false;

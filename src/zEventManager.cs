@@ -148,9 +148,9 @@ public class zEventManager
 	/// Ties removal to the cleaner, so the handler goes away when the cleaner runs its cleanups.
 	/// The same name and delegate are captured for the later RemoveHandler.
 	/// </summary>
-	public void AddEventHanderWithCleaner(string event_name, zGameEventHandleFunction handleFunc, zUtils.zCleaner cleaner)
+	public void AddEventHandlerWithCleaner(string event_name, zGameEventHandleFunction handleFunc, zUtils.zCleaner cleaner)
 	{
-		AddEventHander(event_name, handleFunc);
+		AddEventHandler(event_name, handleFunc);
 		cleaner.AddCleanup(delegate
 		{
 			RemoveHandler(event_name, handleFunc);
@@ -161,7 +161,7 @@ public class zEventManager
 	/// Registering the same delegate twice for one event is refused with a warning, so each handler
 	/// runs at most once per raise.
 	/// </summary>
-	public void AddEventHander(string event_name, zGameEventHandleFunction handleFunc)
+	public void AddEventHandler(string event_name, zGameEventHandleFunction handleFunc)
 	{
 		bool alreadyAdded = false;
 		zEventHandler handler;

@@ -649,7 +649,7 @@ public class zFarmLand : zSceneMap
             }
         });
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.box_taken_by_worker, delegate (zEventManager.zGameEvent e)
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.box_taken_by_worker, delegate (zEventManager.zGameEvent e)
         {
             // Each box-taken event uses one box queued by a FETCHING_BOX state change, in FIFO
             // order. An event with nothing queued only logs.
@@ -679,24 +679,24 @@ public class zFarmLand : zSceneMap
             }
         }, mCleaner);
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.host_auto_number_change, delegate (zEventManager.zGameEvent e)
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.host_auto_number_change, delegate (zEventManager.zGameEvent e)
         {
             UpdateAutoReapers(true);
         }, mCleaner);
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.host_auto_changed, delegate (zEventManager.zGameEvent e)
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.host_auto_changed, delegate (zEventManager.zGameEvent e)
         {
             UpdateAutoReapers(false);
         }, mCleaner);
 
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.host_state_changed, delegate (zEventManager.zGameEvent e) {
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.host_state_changed, delegate (zEventManager.zGameEvent e) {
 
             if (mHostReaper != null)    // 主收割机
                 mHostReaper.UpdateHostAutoOrManually();
         }, mCleaner);
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.host_reaper_skin_changed, delegate (zEventManager.zGameEvent e) {
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.host_reaper_skin_changed, delegate (zEventManager.zGameEvent e) {
 
             if (mHostReaper != null)    // 主收割机
                 mHostReaper.RefreshModel(
@@ -705,7 +705,7 @@ public class zFarmLand : zSceneMap
                 );
         }, mCleaner);
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.transport_state_change_in_cur_scene, delegate (zEventManager.zGameEvent e) {
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.transport_state_change_in_cur_scene, delegate (zEventManager.zGameEvent e) {
 
             int farmId = (int)e.content["farmId"];
             int transId = (int)e.content["transId"];
@@ -730,27 +730,27 @@ public class zFarmLand : zSceneMap
             }
         }, mCleaner);
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.transporter_leave, delegate (zEventManager.zGameEvent e) {
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.transporter_leave, delegate (zEventManager.zGameEvent e) {
             OnTransporterLeave();
         }, mCleaner);
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.transporter_return, delegate (zEventManager.zGameEvent e) {
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.transporter_return, delegate (zEventManager.zGameEvent e) {
             OnTransporterReturn();
         }, mCleaner);
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.host_level_changed, delegate (zEventManager.zGameEvent e) {
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.host_level_changed, delegate (zEventManager.zGameEvent e) {
             if(mHostReaper != null)
             {
                 mHostReaper.RefreshMoveSpeedBase();
             }
         }, mCleaner);
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.encourage_changed, delegate (zEventManager.zGameEvent e) {
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.encourage_changed, delegate (zEventManager.zGameEvent e) {
             Debug.Log("encourage!");
             UpdateByEncourage();
         }, mCleaner);
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.sell_box_on_trans, delegate (zEventManager.zGameEvent e)
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.sell_box_on_trans, delegate (zEventManager.zGameEvent e)
         {
             int farmId = (int)e.content["farmId"];
             if (farmId == m_FarmID)
@@ -768,7 +768,7 @@ public class zFarmLand : zSceneMap
 
        
 
-        zEventManager.Instance.AddEventHanderWithCleaner(zEventManager.encourage_take_effect_fillTrans, delegate (zEventManager.zGameEvent e)
+        zEventManager.Instance.AddEventHandlerWithCleaner(zEventManager.encourage_take_effect_fillTrans, delegate (zEventManager.zGameEvent e)
         {
             int cnt = (int)e.content["count"];
             if (cnt > 0)

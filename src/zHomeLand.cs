@@ -318,12 +318,12 @@ public class zHomeLand : zSceneMap {
         }
 
         // Events for host stuff changed
-        zEventManager.Instance.AddEventHanderWithCleaner( zEventManager.host_reaper_skin_changed, ( e ) =>
+        zEventManager.Instance.AddEventHandlerWithCleaner( zEventManager.host_reaper_skin_changed, ( e ) =>
         {
             RefreshHostReaper();
         }, mCleaner );
 
-        zEventManager.Instance.AddEventHanderWithCleaner( zEventManager.host_level_changed, ( e ) =>
+        zEventManager.Instance.AddEventHandlerWithCleaner( zEventManager.host_level_changed, ( e ) =>
         {
             foreach( var pair in mFarmBlocks )
             {
@@ -331,7 +331,7 @@ public class zHomeLand : zSceneMap {
             }
         }, mCleaner );
 
-        zEventManager.Instance.AddEventHanderWithCleaner( zEventManager.got_new_farm, ( e ) =>
+        zEventManager.Instance.AddEventHandlerWithCleaner( zEventManager.got_new_farm, ( e ) =>
         {
             foreach( var pair in mFarmBlocks )
             {

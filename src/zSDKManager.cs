@@ -217,7 +217,7 @@ public class zSDKManager : MonoBehaviour
 
         dic.Add("max_farm", zUserData.Instance.GetFarmMaxUnlocked());
         dic.Add("enter_farm", zGameLogic.Instance().GetCurFarmID());
-        dic.Add("max_reaper_lv", zUserData.Instance.host_part_level[0]);
+        dic.Add("max_reaper_lv", zUserData.Instance.host_part_level[(int)zUserData.SKIN_TYPE.BODY]);
         dic.Add("diamonds_amount", zUserData.Instance.diamond);
         dic.Add("coins_amount", zUserData.Instance.money);
 

@@ -300,7 +300,7 @@ public class zUIGuideMan : MonoBehaviour, ICanvasRaycastFilter, IPointerClickHan
             string eventType = TryGetData("trigger_param", "");
             if (eventType.Length > 0)
             {
-                zEventManager.Instance.AddEventHander(eventType, EventHandler);
+                zEventManager.Instance.AddEventHandler(eventType, EventHandler);
             }
         }
         else if (nextData == "delay")

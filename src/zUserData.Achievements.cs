@@ -155,7 +155,7 @@ public partial class zUserData
 				}
 			case ACHIEVMENT_TYPE.REAPER_BODY_LV:
 				{
-					return zUserData.Instance.host_part_level[0];
+					return zUserData.Instance.host_part_level[(int)SKIN_TYPE.BODY];
 				}
 			case ACHIEVMENT_TYPE.AUTO_REAPER_CNT:
 				{

@@ -254,7 +254,7 @@ public partial class zUserData
         {
             return false;
         }
-        if (host_part_level[0] < zConfig.challenge_unlock_min_lv)
+        if (host_part_level[(int)SKIN_TYPE.BODY] < zConfig.challenge_unlock_min_lv)
         {
             return false;
         }

@@ -514,7 +514,7 @@ public partial class zUserData
 				return false;
 			}
 			// Index 0 is BODY. Other parts are capped at the body level.
-			int body_lv = Instance.host_part_level[0];
+			int body_lv = Instance.host_part_level[(int)SKIN_TYPE.BODY];
 			if(cur_lv>=body_lv)
 			{
 				zUIMan.Instance().FlashTip(zData.GetString(40));
@@ -546,7 +546,7 @@ public partial class zUserData
             CheckAchievementNotify(out bHasNotiDontcare);
 			// Reaching body level 11 starts the challenge guide; this is the same threshold used
 			// by IsChallengeUnlocked.
-			if(host_part_level[0] == zConfig.challenge_unlock_min_lv && !zConfig.debug_skip_guide)
+			if(host_part_level[(int)SKIN_TYPE.BODY] == zConfig.challenge_unlock_min_lv && !zConfig.debug_skip_guide)
 			{
 				zUIGuideMan.Instance.StartGuide(zConfig.fix_challenge_guide_begin);
 			}
@@ -1533,9 +1533,8 @@ public partial class zUserData
             Instance.CheckAchievementNotify(out bHasDontKnow);
         }
 		
-		// Index 1 is the blade and index 2 the wheel.
-		int bladeLv = Instance.host_part_level[1];
-		int wheelLv = Instance.host_part_level[2];
+		int bladeLv = Instance.host_part_level[(int)SKIN_TYPE.BLADE];
+		int wheelLv = Instance.host_part_level[(int)SKIN_TYPE.WHEEL];
 		expAddFromHost = Instance.GetHostReaperPerSecond(bladeLv, wheelLv) * deltaTime;
     }
 
@@ -2131,7 +2130,7 @@ public partial class zUserData
 
 	public bool ShouldShowChallengeGuide(bool bGoon)
 	{
-		if(host_part_level[0] < zConfig.challenge_unlock_min_lv)
+		if(host_part_level[(int)SKIN_TYPE.BODY] < zConfig.challenge_unlock_min_lv)
 		{
 			return false;
 		}
@@ -2829,12 +2828,12 @@ public partial class zUserData
 
     public float GetHostBladeSpeed()
     {
-        int bladeLv = Instance.host_part_level[1];
+        int bladeLv = Instance.host_part_level[(int)SKIN_TYPE.BLADE];
         return zUtils.JsonToFloat(zData.GetData("EXP_BLADE_LVUP", bladeLv.ToString(), "speed"));
     }
     public float GetHostWheelSpeed()
     {
-        int wheelLv = Instance.host_part_level[2];
+        int wheelLv = Instance.host_part_level[(int)SKIN_TYPE.WHEEL];
         return zUtils.JsonToFloat(zData.GetData("EXP_WHEEL_LVUP", wheelLv.ToString(), "speed"));
     }
     public float GetPlantResis(int farmId)
@@ -3050,7 +3049,7 @@ public partial class zUserData
     {
         JsonData data = zData.GetDataTable("EXP_FARM_HOSTLV");
         needLv = (int)data[farmId.ToString()]["hostlv"];
-        return host_part_level[0] >= needLv;
+        return host_part_level[(int)SKIN_TYPE.BODY] >= needLv;
     }
 
 
