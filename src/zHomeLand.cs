@@ -209,7 +209,7 @@ public class zHomeLand : zSceneMap {
             bool bUnlocked = zUserData.Instance.IsFarmUnlocked( mFarmId );
             int lv;
             zUserData.Instance.IsFarmUnlocked_ConditionLv( mFarmId, out lv );
-            int host_lv = zUserData.Instance.host_part_level[ 0 ];
+            int host_lv = zUserData.Instance.host_part_level[ (int)zUserData.SKIN_TYPE.BODY ];
             // The unlock effect shows only for a locked farm whose required level the first host
             // part level already meets.
             mTrans.Find( "Fx" ).gameObject.SetActive( bUnlocked == false && host_lv >= lv );
